@@ -1,0 +1,28 @@
+using UnityEngine;
+using System;
+using System.Xml;
+using Util = UtilityMethods;
+
+public class StopAmbienceModel : ScriptModel {
+
+  public StopAmbienceModel(NextScriptable nextScriptable) : base(nextScriptable) {}
+
+  public override void fromXML(System.Xml.XmlElement elem) {
+  }
+  
+  public override void toXML(XmlWriter writer) {
+    writer.WriteStartElement("stopAmbience", null);
+    writer.WriteEndElement();
+  }
+
+  public override void start(LevelModel level) {
+    level.gm.soundManager.StopAmbience();
+    nextScriptable.nextScript(this);
+  }
+
+  public override void onFrame(LevelModel level) {
+    //nop
+  }
+  public override void onKey(String key, LevelModel level) {}
+
+}

@@ -1,0 +1,3 @@
+public abstract class MenuView {
+	public abstract void Update ();
+}
