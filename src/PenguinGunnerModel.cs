@@ -83,7 +83,7 @@ public class PenguinGunnerModel : MonsterModel
 					num += 360.0;
 				}
 				this.RunningTimer -= d;
-				if (this.RunningTimer <= 0f && !this.level.tiles.IsLineObstructed(hitbox.center, hitbox2.center, false))
+				if (this.RunningTimer <= 0f && !this.level.tiles.IsLineObstructed(hitbox.center, hitbox2.center))
 				{
 					if ((num < 45.0 || num > 315.0 || (num > 135.0 && num < 215.0)) && this.facingRight == (this.level.chris.position.x > this.position.x) && this.level.IsInCameraStrict(this, 0f, 0f, 0f, 0f) && this.RechargeTimer <= 0f)
 					{
@@ -161,7 +161,7 @@ public class PenguinGunnerModel : MonsterModel
 							SoundManager.PlaySound(this.level.gm.soundManager.laserHiSound, this.view.audioSource2, 0.8f, 0.8f, 0.9f, 1.1f, true, this.position);
 						}
 					}
-					if (this.level.tiles.IsLineObstructed(hitbox.center, hitbox2.center, false) || (this.level.chris.position.x >= this.position.x - 1.5f && this.level.chris.position.x <= this.position.x + 1.5f))
+					if (this.level.tiles.IsLineObstructed(hitbox.center, hitbox2.center) || (this.level.chris.position.x >= this.position.x - 1.5f && this.level.chris.position.x <= this.position.x + 1.5f))
 					{
 						this.FiringModeTimer = 0f;
 						this.IsRunning = true;
@@ -182,6 +182,10 @@ public class PenguinGunnerModel : MonsterModel
 			}
 		}
 		this.FixedUpdateMovement();
+	}
+
+	public override void PlayAnimation(string animationName)
+	{
 	}
 
 	public override void OnDamageChris()

@@ -98,6 +98,10 @@ public class PenguinSliderModel : MonsterModel
 		this.FixedUpdateMovement();
 	}
 
+	public override void PlayAnimation(string animationName)
+	{
+	}
+
 	public override void OnDamageChris()
 	{
 	}

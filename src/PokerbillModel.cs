@@ -206,6 +206,10 @@ public class PokerbillModel : MonsterModel
 		this.level.AddParticle(particleModel);
 	}
 
+	public override void PlayAnimation(string animationName)
+	{
+	}
+
 	public override void OnDamageChris()
 	{
 		if (this.level.levelName.EndsWith("PokerbillPen"))

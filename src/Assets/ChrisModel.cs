@@ -823,7 +823,7 @@ public class ChrisModel : MovingModel {
         LevelModel level = gm.level;
 
         float modCeiling = Math.Abs((position.y + CHRIS_HEIGHT - 0.2f) % level.tiles.tileHeight);
-        if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.ALWAYS_FLOAT) {
+        if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.NO_FLOAT) {
             if (modCeiling > 0.2f && modCeiling < 0.8f) {
                 return;
             }
@@ -983,7 +983,7 @@ public class ChrisModel : MovingModel {
                 if (velocity.y < -4) {
                     JustLandedTimer = 8f;
                     // ReSharper disable once CompareOfFloatsByEqualityOperator
-                    if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.ALWAYS_FLOAT) {
+                    if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.NO_FLOAT) {
                         JustLandedTimer = 10f;
                     }
                 }
@@ -1253,7 +1253,7 @@ public class ChrisModel : MovingModel {
             JustFellTimer = 0f;
             JumpCanSlowTimer = CHRIS_PUNCH_FRAMES;
             if (Hanging) {
-                if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.ALWAYS_FLOAT) {
+                if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.NO_FLOAT) {
                     YAccel = 0;
                     StruggleHang();
                 } else {
@@ -1261,7 +1261,7 @@ public class ChrisModel : MovingModel {
                     YAccel = CHRIS_SWORD_FRAMES;
                 }
             } else {
-                if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.ALWAYS_FLOAT) {
+                if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.NO_FLOAT) {
                     StopHanging();
                     YAccel = 10;
                 } else {
@@ -2532,7 +2532,7 @@ public class ChrisModel : MovingModel {
     }
 
     private bool CanSwitchSpells() {
-        if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.TOTAL_BALLOON || gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.ALWAYS_FLOAT) {
+        if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.TOTAL_BALLOON || gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.NO_FLOAT) {
             return false;
         }
 

@@ -80,7 +80,7 @@ public class SpellModel : MovingModel
                 scale = 2f;
                 speed = 20f;
             }
-            Pow pow = new Pow(GetHitbox(), velocity.x * 1.5f, velocity.y * 1.5f, scale, speed, pierce: false, dud: false, gravelRock: true, smashable: false);
+            Pow pow = new Pow(GetHitbox(), velocity.x * 1.5f, velocity.y * 1.5f, scale, speed, charged: false, defense: false, isMagic: true, isMelee: false);
             level.pows.Add(pow);
 
             ThrowOffFirespark(false);
@@ -100,7 +100,7 @@ public class SpellModel : MovingModel
 
             FixedUpdateMovement();
 
-            Pow pow = new Pow(GetHitbox(), velocity.x * 1.5f, velocity.y * 1.5f, scale: 1.0f, speed: 8f, pierce: false, dud: false, gravelRock: true, smashable: false);
+            Pow pow = new Pow(GetHitbox(), velocity.x * 1.5f, velocity.y * 1.5f, damage: 1.0f, iframes: 8f, charged: false, defense: false, isMagic: true, isMelee: false);
             level.pows.Add(pow);
 
             if (JustBouncedTimer > 0)
@@ -169,7 +169,7 @@ public class SpellModel : MovingModel
 
             float scale = 1f;
 
-            Pow pow = new Pow(GetHitbox(), velocity.x * 1.5f, velocity.y * 1.5f, scale, speed: 8f, pierce: false, dud: false, gravelRock: false, smashable: false);
+            Pow pow = new Pow(GetHitbox(), velocity.x * 1.5f, velocity.y * 1.5f, scale, iframes: 8f, charged: false, defense: false, isMagic: false, isMelee: false);
             level.pows.Add(pow);
 
             Vector2 pos = (Vector2)this.position + velocity.normalized * -0.5f;
@@ -190,7 +190,7 @@ public class SpellModel : MovingModel
 
             float scale = 1f;
 
-            Pow pow = new Pow(GetHitbox(), velocity.x * 1.5f, velocity.y * 1.5f, scale, speed: 8f, pierce: false, dud: false, gravelRock: true, smashable: false);
+            Pow pow = new Pow(GetHitbox(), velocity.x * 1.5f, velocity.y * 1.5f, scale, iframes: 8f, charged: false, defense: false, isMagic: true, isMelee: false);
             level.pows.Add(pow);
 
             Util.ThrowOffGreenSpark(this.position, level);

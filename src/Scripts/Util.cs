@@ -284,7 +284,7 @@ public static class Util {
     /// <param name="spriteRenderer">A sprite renderer object on the object containing the point</param>
     /// <param name="bitmapPoint">A point in bitmap coordinates</param>
     /// <returns>The same point, in world coordinates</returns>
-    public static Vector2 ConvertBitmapPointToWorldPoint(SpriteRenderer spriteRenderer, Vector2 bitmapPoint, bool scalePointBy22Percent) {
+    public static Vector2 ConvertBitmapPointToWorldPoint(SpriteRenderer spriteRenderer, Vector2 bitmapPoint, bool scalePointBy22Percent = false) {
 	if (scalePointBy22Percent) {
 	    bitmapPoint.x *= 0.22f;
 	    bitmapPoint.y *= 0.22f;

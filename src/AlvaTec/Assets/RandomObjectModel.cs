@@ -448,7 +448,7 @@ public class RandomObjectModel : MonsterModel
         Vector2 vector = this.view.spriteRenderer.bounds.center;
         if (objectType != RandomObjectModel.ObjectTypes.CheckeredFlag)
         {
-            vector = this.position + new Vector2(0f, 0.4f);
+            vector = (Vector2)this.position + new Vector2(0f, 0.4f);
         }
         Vector2 vector2 = new Vector2(UnityEngine.Random.Range(vector.x - 0.4f, vector.x + 0.4f), UnityEngine.Random.Range(vector.y - 0.4f, vector.y + 0.4f));
         string particleType = "Sparkle";

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Util = ChrisLib.Util;
 
 public class ChrisView
 {
@@ -462,7 +461,7 @@ public class ChrisView
 		{
 			if (chrisModel.SonicBurstPunchDurationTimer > 14)
 			{
-				if (float_state == ChrisModel.FloatStateEnum.NOT_FLOATING)
+				if (float_state == ChrisModel.FloatStateEnum.NORMAL)
 					currentSprite = chrisSprites.chrisSonicBurstPunch[1];
 				else
 					currentSprite = chrisSprites.chrisSonicBurstPunch[2];
@@ -471,7 +470,7 @@ public class ChrisView
 				currentSprite = chrisSprites.chrisSonicBurstPunch[0];
 			else if (chrisModel.SonicBurstPunchDurationTimer > 3)
 				currentSprite = chrisSprites.chrisSonicBurstPunch[3];
-			else if (float_state == ChrisModel.FloatStateEnum.NOT_FLOATING)
+			else if (float_state == ChrisModel.FloatStateEnum.NORMAL)
 				currentSprite = chrisSprites.chrisSonicBurstPunch[1];
 			else
 				currentSprite = chrisSprites.chrisSonicBurstPunch[2];
@@ -479,7 +478,7 @@ public class ChrisView
 			// Animation trumps fist animation
 			fistSpriteRenderer.enabled = false;
 		}
-		else if (float_state == ChrisModel.FloatStateEnum.NOT_FLOATING || float_state == ChrisModel.FloatStateEnum.MORPH_OUT)
+		else if (float_state == ChrisModel.FloatStateEnum.NORMAL || float_state == ChrisModel.FloatStateEnum.MORPH_OUT)
 			UpdateAnimationNormal();
 		else 
 			UpdateAnimationFloating();

@@ -105,7 +105,7 @@ public class CollectableView{
 			floatFrame -= 360;
 		}
 
-		floatOffset = Mathf.Sin(floatFrame*macros.DEGREES_TO_RADIANS*2f)/16f;
+		floatOffset = Mathf.Sin(floatFrame*Mathf.Deg2Rad*2f)/16f;
 
 		if( floatOffset != 0f) {
 			Vector3 position = collectablePrefab.transform.position;

@@ -222,7 +222,7 @@ public class CountJuniorBossModel : MonsterModel
 	private void StartFlying(){
 		FlyingDestination = new Vector2(UnityEngine.Random.Range(3f, 12f), UnityEngine.Random.Range(-4f, -8f));
 		int tries = 0;
-		while ((FlyingDestination - position).magnitude < 3 && tries < 100){
+		while ((FlyingDestination - (Vector2)position).magnitude < 3 && tries < 100){
 			FlyingDestination = new Vector2(UnityEngine.Random.Range(3f, 12f), UnityEngine.Random.Range(-4f, -8f));
 			tries++;
 		}
@@ -293,7 +293,7 @@ public class CountJuniorBossModel : MonsterModel
 		}
 
 		// he laughs if chris dies
-		if (behaviorState != BehaviorStates.DYING && level.chris.DeathState != Chris.DeathStates.ALIVE){
+		if (behaviorState != BehaviorStates.DYING && level.chris.DeathState != ChrisModel.DeathStateEnum.ALIVE){
 			behaviorState = BehaviorStates.LAUGHING;
 			velocity = new Vector2(0, 0);
 			if (laserStream != null){
@@ -315,22 +315,22 @@ public class CountJuniorBossModel : MonsterModel
 				ChooseNextMove();
 			}
 		} else if (behaviorState == BehaviorStates.FLYING){
-			velocity = (FlyingDestination - position).normalized * 5;
+			velocity = (FlyingDestination - (Vector2)position).normalized * 5;
 			if (level.gm.gameData.IsMeanMode()){
 				velocity *= 1.2f;
 			}
 			facingRight = velocity.x > 0;
 		
 			
-			if ((FlyingDestination - position).magnitude < 1){
+			if ((FlyingDestination - (Vector2)position).magnitude < 1){
 				ChooseNextMove();
 			}
 		} else if (behaviorState == BehaviorStates.AVOID_BOUNCE){
-			velocity = (FlyingDestination - position).normalized * 10;
+			velocity = (FlyingDestination - (Vector2)position).normalized * 10;
 			facingRight = velocity.x > 0;
 		
 			
-			if ((FlyingDestination - position).magnitude < 1){
+			if ((FlyingDestination - (Vector2)position).magnitude < 1){
 				ChooseNextMove();
 			}
 		} else if (behaviorState == BehaviorStates.SWIPING){
@@ -421,10 +421,10 @@ public class CountJuniorBossModel : MonsterModel
 			
 		} else if (behaviorState == BehaviorStates.BEAM_ACROSS){
 			if (IsPreAttack){
-				velocity = (FlyingDestination - position).normalized * 10;
+				velocity = (FlyingDestination - (Vector2)position).normalized * 10;
 				facingRight = velocity.x > 0;
 				
-				if ((FlyingDestination - position).magnitude < 1){
+				if ((FlyingDestination - (Vector2)position).magnitude < 1){
 					AnimationFrame = 0;
 					IsPreAttack = false;
 					facingRight = level.chris.position.x > position.x;
@@ -459,10 +459,10 @@ public class CountJuniorBossModel : MonsterModel
 
 		} else if (behaviorState == BehaviorStates.BEAM_DOWN){
 			if (IsPreAttack){
-				velocity = (FlyingDestination - position).normalized * 10;
+				velocity = (FlyingDestination - (Vector2)position).normalized * 10;
 				facingRight = velocity.x > 0;
 				
-				if ((FlyingDestination - position).magnitude < 1){
+				if ((FlyingDestination - (Vector2)position).magnitude < 1){
 					AnimationFrame = 0;
 					IsPreAttack = false;
 					facingRight = position.x < 7;

@@ -155,7 +155,7 @@ public class GameMaster : Singleton<GameMaster>
 
     gameData = SaveLoadManager.CreateNewNormalGameData();
     gameData.difficulty = titleScreen.startDifficulty;
-	  if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Unset)
+	  if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Ridiculously_Easy)
 	  {
       gameData.unlocksBlocked = true;
 	  }
@@ -170,7 +170,7 @@ public class GameMaster : Singleton<GameMaster>
 
     gameData = SaveLoadManager.CreateNewQuickStartGameData();
     gameData.difficulty = titleScreen.startDifficulty;
-	  if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Unset)
+	  if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Ridiculously_Easy)
 	  {
       gameData.unlocksBlocked = true;
 	  }
@@ -185,7 +185,7 @@ public class GameMaster : Singleton<GameMaster>
 
     gameData = SaveLoadManager.CreateNewPreEgyptGameData();
     gameData.difficulty = titleScreen.startDifficulty;
-	  if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Unset)
+	  if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Ridiculously_Easy)
 	  {
       gameData.unlocksBlocked = true;
 	  }
@@ -200,7 +200,7 @@ public class GameMaster : Singleton<GameMaster>
 
     gameData = SaveLoadManager.CreateNewPreVortexGameData();
     gameData.difficulty = titleScreen.startDifficulty;
-	  if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Unset)
+	  if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Ridiculously_Easy)
 	  {
       gameData.unlocksBlocked = true;
 	  }
@@ -215,7 +215,7 @@ public class GameMaster : Singleton<GameMaster>
 
     gameData = SaveLoadManager.CreateNewEndGameData();
     gameData.difficulty = titleScreen.startDifficulty;
-    if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Unset)
+    if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Ridiculously_Easy)
       {
       gameData.unlocksBlocked = true;
       }
@@ -230,7 +230,7 @@ public class GameMaster : Singleton<GameMaster>
 
 	  gameData = SaveLoadManager.CreateNewNormalGameData();
     gameData.difficulty = titleScreen.startDifficulty;
-    if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Unset)
+    if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Ridiculously_Easy)
     {
       gameData.unlocksBlocked = true;
     }
@@ -259,7 +259,7 @@ public class GameMaster : Singleton<GameMaster>
 
     gameData = SaveLoadManager.CreateNewPreEgyptGameData();
     gameData.difficulty = titleScreen.startDifficulty;
-    if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Unset)
+    if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Ridiculously_Easy)
     {
       gameData.unlocksBlocked = true;
     }
@@ -274,7 +274,7 @@ public class GameMaster : Singleton<GameMaster>
 
     gameData = SaveLoadManager.CreateNewPlaythroughDemoGameData();
     gameData.difficulty = titleScreen.startDifficulty;
-	  if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Unset)
+	  if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Ridiculously_Easy)
 	  {
       gameData.unlocksBlocked = true;
 	  }
@@ -289,7 +289,7 @@ public class GameMaster : Singleton<GameMaster>
 
     gameData = SaveLoadManager.CreateNewQuickStartGameDataAfterMexico();
     gameData.difficulty = titleScreen.startDifficulty;
-    if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Unset)
+    if (gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gameData.difficulty == GameData.DifficultyEnum.Ridiculously_Easy)
     {
       gameData.unlocksBlocked = true;
     }

@@ -140,7 +140,7 @@ public class LargeUrchinModel : MonsterModel
 		if (this.CombatPhase == 2)
 		{
 			this.velocity = new Vector2(0f, 0f);
-			if (!this.level.chris.hypnotized || this.level.chris.DeathState != Chris.DeathStates.ALIVE)
+			if (!this.level.chris.hypnotized || this.level.chris.DeathState != ChrisModel.DeathStateEnum.ALIVE)
 			{
 				this.level.chris.hypnotized = false;
 				this.CombatPhase = 3;
@@ -387,7 +387,7 @@ public class LargeUrchinModel : MonsterModel
 				return;
 			}
 		}
-		if (this.hp <= 18f && this.hp > 0f && this.CombatPhase == 1 && !this.level.chris.KnockedBack && (this.position - this.level.chris.position).magnitude > 4f && this.level.chris.DeathState == Chris.DeathStates.ALIVE)
+		if (this.hp <= 18f && this.hp > 0f && this.CombatPhase == 1 && !this.level.chris.KnockedBack && (this.position - this.level.chris.position).magnitude > 4f && this.level.chris.DeathState == ChrisModel.DeathStateEnum.ALIVE)
 		{
 			if (this.Stronger)
 			{

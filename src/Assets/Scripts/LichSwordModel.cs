@@ -58,7 +58,7 @@ public class LichSwordModel : MonsterModel
 
 	public override Rect GetHitbox()
 	{
-		if (Math.Sin ((angle * MathConstants.DEG_TO_RAD))>.5)
+		if (Math.Sin ((angle * Mathf.Deg2Rad))>.5)
 		{
 			Rect ret = new Rect(position.x - 0.25f, position.y - 0.25f, 0.5f, 0.5f);
 			return ret;
@@ -125,7 +125,7 @@ public class LichSwordModel : MonsterModel
 
     public override List<Rect> GetMonsterPows()
 	{
-        float correctedAngle = (angle + 90) * MathConstants.DEG_TO_RAD;
+        float correctedAngle = (angle + 90) * Mathf.Deg2Rad;
         pows[0] = new Rect(position.x + (float)Math.Cos(correctedAngle) * 1.0F - 0.25f, position.y + (float)Math.Sin(correctedAngle) * 1.0F - 0.25f, 0.5f, 0.5f);
         pows[1] = new Rect(position.x + (float)Math.Cos(correctedAngle) * 0.5F - 0.25f, position.y + (float)Math.Sin(correctedAngle) * 0.5F - 0.25f, 0.5f, 0.5f);
         pows[2] = new Rect(position.x - (float)Math.Cos(correctedAngle) * 0.5F - 0.25f, position.y - (float)Math.Sin(correctedAngle) * 0.5F - 0.25f, 0.5f, 0.5f);

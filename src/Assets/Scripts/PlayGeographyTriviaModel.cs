@@ -13,7 +13,7 @@ public class PlayGeographyTriviaModel : ScriptModel
 		
 	public override void toXML(XmlWriter writer)
 	{
-		writer.WriteStartElement("playGeographyTriviaMenu");
+		writer.WriteStartElement("playGeographyTrivia");
 		writer.WriteEndElement();
 	}
 

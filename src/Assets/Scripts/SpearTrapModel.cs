@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using TMPro;
-using UnityEngine.Video;
 
 public class SpearTrapModel : MonsterModel
 {
@@ -171,8 +169,8 @@ public class SpearTrapModel : MonsterModel
         {
             spearTrapModel = monsterModel;
 
-            frontHolePrefab = Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX, startY), Quaternion.identity);
-            backHolePrefab = Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX, startY), Quaternion.identity);
+            frontHolePrefab = MonoBehaviour.Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX, startY), Quaternion.identity);
+            backHolePrefab = MonoBehaviour.Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX, startY), Quaternion.identity);
 
 
             frontHoleRenderer = frontHolePrefab.GetComponent<SpriteRenderer>();
@@ -231,8 +229,8 @@ public class SpearTrapModel : MonsterModel
         {
             base.Undraw();
 
-            Destroy(frontHolePrefab.gameObject);
-            Destroy(backHolePrefab.gameObject);
+            MonoBehaviour.Destroy(frontHolePrefab.gameObject);
+            MonoBehaviour.Destroy(backHolePrefab.gameObject);
         }
     }
 }

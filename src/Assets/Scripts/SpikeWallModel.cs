@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using TMPro;
 using System;
-using UnityEngine.Video;
 
 public class SpikeWallModel : MonsterModel
 {
@@ -168,7 +166,7 @@ public class SpikeWallModel : MonsterModel
 
             for(int i = 0; i < 5; i++)
             {
-                Component stone = Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX-1, startY + 2 + i*1f), Quaternion.identity);
+                Component stone = MonoBehaviour.Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX-1, startY + 2 + i*1f), Quaternion.identity);
                 SpriteRenderer stoneRenderer = stone.GetComponent<SpriteRenderer>();
                 stoneRenderer.sortingLayerName = spriteRenderer.sortingLayerName;
                 stoneRenderer.sortingOrder = spriteRenderer.sortingOrder + 1 + i;
@@ -180,7 +178,7 @@ public class SpikeWallModel : MonsterModel
 
             for (int i = 0; i < 6; i++)
             {
-                Component stone = Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX - 2, startY + 1 + i * 1f), Quaternion.identity);
+                Component stone = MonoBehaviour.Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX - 2, startY + 1 + i * 1f), Quaternion.identity);
                 SpriteRenderer stoneRenderer = stone.GetComponent<SpriteRenderer>();
                 stoneRenderer.sortingLayerName = spriteRenderer.sortingLayerName;
                 stoneRenderer.sortingOrder = spriteRenderer.sortingOrder + 13 + i;
@@ -191,7 +189,7 @@ public class SpikeWallModel : MonsterModel
 
             for (int i = 0; i < 6; i++)
             {
-                Component spike = Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX, startY + i*1f + 0.5f), Quaternion.identity);
+                Component spike = MonoBehaviour.Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX, startY + i*1f + 0.5f), Quaternion.identity);
                 SpriteRenderer spikeRenderer = spike.GetComponent<SpriteRenderer>();
                 spikeRenderer.sortingLayerName = spriteRenderer.sortingLayerName;
                 spikeRenderer.sortingOrder = spriteRenderer.sortingOrder + 7 + i;
@@ -237,15 +235,15 @@ public class SpikeWallModel : MonsterModel
 
             for(int i = 0;i < 5; i++)
             {
-                Destroy(stonePrefabs[i].gameObject);
+                MonoBehaviour.Destroy(stonePrefabs[i].gameObject);
             }
             for (int i = 0; i < 6; i++)
             {
-                Destroy(stone2Prefabs[i].gameObject);
+                MonoBehaviour.Destroy(stone2Prefabs[i].gameObject);
             }
             for (int i = 0; i < 6; i++)
             {
-                Destroy(spikePrefabs[i].gameObject);
+                MonoBehaviour.Destroy(spikePrefabs[i].gameObject);
             }
         }
     }

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using TMPro;
-using UnityEngine.Video;
 
 public class TailpipeSmogModel : MonsterModel
 {
@@ -176,7 +174,7 @@ public class TailpipeSmogModel : MonsterModel
         public TailpipeSmogView(TailpipeSmogModel monsterModel, float startX, float startY) : base(monsterModel, startX, startY)
         {
 
-            smogPrefab = Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX, startY), Quaternion.identity);
+            smogPrefab = MonoBehaviour.Instantiate(monsterModel.level.gm.monsterPrefab, new Vector3(startX, startY), Quaternion.identity);
             smogRenderer = smogPrefab.GetComponent<SpriteRenderer>();
             smogRenderer.sortingLayerName = "Monsters Front";
 
@@ -265,7 +263,7 @@ public class TailpipeSmogModel : MonsterModel
         public override void Undraw()
         {
             base.Undraw();
-            Destroy(smogPrefab.gameObject);
+            MonoBehaviour.Destroy(smogPrefab.gameObject);
         }
     }
 }

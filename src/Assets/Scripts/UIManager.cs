@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class UIManager : Singleton<SpriteManager>
+public class UIManager : Singleton<UIManager>
 {
     public GameObject[] balloonMeters = new GameObject[10];
     public Text cookieCounterText;
@@ -447,7 +447,7 @@ public class UIManager : Singleton<SpriteManager>
             hp = 0.01f;
             maxHealth = 3;
         }
-        else if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.NONE)
+        else if (gm.gameData.floatAbility == GameData.FloatAbilitiesEnum.NO_FLOAT)
         {
             if (hp > 3) hp = 3;
             maxHealth = 3;

@@ -166,7 +166,7 @@ public class ParticleModel : MovingModel
 	public bool fadeOut;
 	public bool fadeOutImmediately;
 	public float rotation;
-	public bool lockVelocityToJalrano;
+	public bool lockVelocityToChris;
 	public float alpha = 1f;
 	public float scale = 1f;
 	public float multiplyScale = 1f;
@@ -202,8 +202,8 @@ public class ParticleModel : MovingModel
 		if (!landed && this.velocity.y > -14)
 			this.velocity.y += ay * framesToUpdate;
 		
-		if (lockVelocityToJalrano)
-			this.velocity = level.jalrano.apparentVelocity;
+		if (lockVelocityToChris)
+			this.velocity = level.chris.apparentVelocity;
 		
 		this.FixedUpdateMovement();
 		

@@ -67,6 +67,10 @@ public class PenguinGrenadierModel : MonsterModel
 		this.FixedUpdateMovement();
 	}
 
+	public override void PlayAnimation(string animationName)
+	{
+	}
+
 	public override void OnDamageChris()
 	{
 	}

@@ -59,6 +59,10 @@ public class PenguinGunnerGeneratorModel : MonsterModel
 		}
 	}
 
+	public override void PlayAnimation(string animationName)
+	{
+	}
+
 	public override void OnDamageChris()
 	{
 	}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Xml;
-using Util = UtilityMethods;
 
 public class MagicMeterOnModel : ConditionModel {
 

@@ -6,7 +6,6 @@ using Rewired;
 
 using System.Text;
 using System.Collections.Generic;
-using Util = UtilityMethods;
 using System;
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Xml;
-using Util = UtilityMethods;
 
 public class StopMusicModel : ScriptModel {
 

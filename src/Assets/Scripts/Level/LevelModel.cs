@@ -132,7 +132,7 @@ public class LevelModel : NextScriptable {
 	}
 
 	public void StartVictoryScript() {
-		if (chris.DeathState != ChrisModel.DEATH_STATE_ENUM.NO_DEATH) {
+		if (chris.DeathState != ChrisModel.DeathStateEnum.ALIVE) {
 			return;
 		}
 		
@@ -144,7 +144,7 @@ public class LevelModel : NextScriptable {
 	}
 
 	public void StartCustomScript1() {
-		if (chris.DeathState != ChrisModel.DEATH_STATE_ENUM.NO_DEATH) {
+		if (chris.DeathState != ChrisModel.DeathStateEnum.ALIVE) {
 			return;
 		}
 		
@@ -156,7 +156,7 @@ public class LevelModel : NextScriptable {
 	}
 
 	public void StartCustomScript2() {
-		if (chris.DeathState != ChrisModel.DEATH_STATE_ENUM.NO_DEATH) {
+		if (chris.DeathState != ChrisModel.DeathStateEnum.ALIVE) {
 			return;
 		}
 
@@ -301,7 +301,7 @@ public class LevelModel : NextScriptable {
 	public void CheckHotspots() {
 		//Hotspot check before movement
 		Rect chrisHitbox = chris.GetHitbox(false);
-		if (chris.DeathState == ChrisModel.DEATH_STATE_ENUM.NO_DEATH && chris.OverInflateTimer <= 0) {
+		if (chris.DeathState == ChrisModel.DeathStateEnum.ALIVE && chris.OverInflateTimer <= 0) {
 			for (int i = 0; i < hotspots.Count; i++) {
 				HotspotModel hotspot = hotspots[i];
 				if (currentHotspot == null && !hotspot.played && chrisHitbox.Overlaps(hotspot.rect) && !hotspot.onPunch) {
@@ -561,7 +561,7 @@ public class LevelModel : NextScriptable {
 		}
 
 		//Chris pow check - only the first pow hitting a monster is applied per fixed update
-		if (chris.DeathState == ChrisModel.DEATH_STATE_ENUM.NO_DEATH) {
+		if (chris.DeathState == ChrisModel.DeathStateEnum.ALIVE) {
 			Rect chrisHitbox = chris.GetHitbox(false);
 
 			for (int i = 0; i < monsters.Count; i++) {

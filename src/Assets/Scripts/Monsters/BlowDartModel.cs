@@ -120,7 +120,7 @@ public class BlowDartModel : MonsterModel
             else
                 this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.templeTraps[7];
 
-            this.UpdateShadingAndLighting((Dictionary<TileModel, TileView>)null, (Dictionary<ChrisModel, ChrisView>)null, false, false, 1f);
+            this.UpdateShadingAndLighting(null, null, false, false, 1f);
         }
     }
 }

@@ -113,7 +113,7 @@ public class DartModel : MonsterModel
             
             this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
             this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.woe[14];
-            this.UpdateShadingAndLighting((Dictionary<TileModel, TileView>) null, (Dictionary<ChrisModel, ChrisView>) null, false, false, 1f);
+            this.UpdateShadingAndLighting(null, null, false, false, 1f);
         }
     }
 }

@@ -142,7 +142,7 @@ public class EggGrenadeModel : MonsterModel
             this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
             this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.penguin[28];
             this.showHighlights = false;
-            this.UpdateShadingAndLighting((Dictionary<TileModel, TileView>)null, (Dictionary<ChrisModel, ChrisView>)null, false, false, 1f);
+            this.UpdateShadingAndLighting(null, null, false, false, 1f);
         }
     }
 }

@@ -188,7 +188,7 @@ public class FireRainModel : MonsterModel
             
             this.showHighlights = false;
             
-            this.UpdateShadingAndLighting((Dictionary<TileModel, TileView>) null, (Dictionary<ChrisModel, ChrisView>) null, false, false, 1f);
+            this.UpdateShadingAndLighting(null, null, false, false, 1f);
         }
     }
 }

@@ -204,7 +204,7 @@ public class FireballModel : MonsterModel
             else
                 this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.candelabra[7];
             
-            this.UpdateShadingAndLighting((Dictionary<TileModel, TileView>) null, (Dictionary<ChrisModel, ChrisView>) null, false, false, 1f);
+            this.UpdateShadingAndLighting(null, null, false, false, 1f);
         }
     }
 }

@@ -120,7 +120,7 @@ public class FlyingRockModel : MonsterModel
         {
             this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
             this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.miscParticles[110 + version];
-            this.UpdateShadingAndLighting((Dictionary<TileModel, TileView>)null, (Dictionary<ChrisModel, ChrisView>)null, false, false, 1f);
+            this.UpdateShadingAndLighting(null, null, false, false, 1f);
         }
     }
 }

@@ -139,7 +139,7 @@ public class HomingLaserModel : MonsterModel
             else
                 this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.elDoctorPinguino[23];
             
-            this.UpdateShadingAndLighting((Dictionary<TileModel, TileView>)null, (Dictionary<ChrisModel, ChrisView>)null, false, false, 1f);
+            this.UpdateShadingAndLighting(null, null, false, false, 1f);
         }
     }
 }

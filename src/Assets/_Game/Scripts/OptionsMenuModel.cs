@@ -67,7 +67,7 @@ public class OptionsMenuModel : MenuModel {
 
     public void StartSetDifficulty(GameData.DifficultyEnum difficulty) {
         string query = Util.Localize("CHANGE.DIFFICULTY.SETTING");
-        if (difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || difficulty == GameData.DifficultyEnum.Mr_Nice) {
+        if (difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || difficulty == GameData.DifficultyEnum.Ridiculously_Easy) {
             if (!gm.gameData.unlocksBlocked) {
                 query = Util.Localize("NEW.MODES.WONT.BE.UNLOCKABLE.CONTINUE");
             }
@@ -81,7 +81,7 @@ public class OptionsMenuModel : MenuModel {
     public void FinishSetDifficulty(GameData.DifficultyEnum difficulty) {
         gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
         gm.gameData.difficulty = difficulty;
-        if (gm.gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gm.gameData.difficulty == GameData.DifficultyEnum.Mr_Nice) {
+        if (gm.gameData.difficulty == GameData.DifficultyEnum.Easier_Than_Recommended || gm.gameData.difficulty == GameData.DifficultyEnum.Ridiculously_Easy) {
             gm.gameData.unlocksBlocked = true;
         }
         ReturnToOptionsMenu();

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using GameAnalyticsSDK;
 
 /// Slime model is either jumper type or shooter slime type
 /// Jumper Type:

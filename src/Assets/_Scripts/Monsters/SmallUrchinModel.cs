@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameAnalyticsSDK;
 
 public class SmallUrchinModel : MonsterModel
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameAnalyticsSDK;
 
 /// Snowman is shooting type monster that aims at lining up with chris
 public class SnowmanModel : MonsterModel

@@ -130,7 +130,7 @@ public class BuzzkillModel : MonsterModel {
 			}
 		}
 
-		if (level.chris.DeathState != ChrisModel.DeathStateType.ALIVE && behaviorState != BehaviorStates.POSING) {
+		if (level.chris.DeathState != ChrisModel.DeathStateEnum.ALIVE && behaviorState != BehaviorStates.POSING) {
 			AnimationFrame = 0;
 			behaviorState = BehaviorStates.POSING;
 		}

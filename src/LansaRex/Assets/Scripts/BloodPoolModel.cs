@@ -43,7 +43,7 @@ public class BloodPoolModel : MonsterModel
 
     public override void OnDamageChris()
     {
-        if (!view.audioSource.isPlaying && level.chris.DeathState == LevelModel.DeathStates.Alive)
+        if (!view.audioSource.isPlaying && level.chris.DeathState == ChrisModel.DeathStateEnum.ALIVE)
         {
             SoundManager.PlaySound(level.gm.soundManager.splashSound,view.audioSource,1f,1f,0.95f,1.05f,true,level.chris.position);
         }

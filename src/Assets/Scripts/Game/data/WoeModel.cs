@@ -150,7 +150,7 @@ public class WoeModel : MonsterModel {
         }
 
         // In case Chris died and Woe's behavior wasn't changed somewhere
-        if (level.chris.DeathState != ChrisModel.DeathStates.ALIVE && behaviorState != BehaviorStates.POSING) {
+        if (level.chris.DeathState != ChrisModel.DeathStateEnum.ALIVE && behaviorState != BehaviorStates.POSING) {
             AnimationFrame = 0;
             behaviorState = BehaviorStates.POSING;
         }
@@ -166,7 +166,7 @@ public class WoeModel : MonsterModel {
 
         // Phase 1
         if (behaviorState == BehaviorStates.AIMING_DART) {
-            if (position.y >= -20 || level.chris.DeathState != ChrisModel.DeathStates.ALIVE) {
+            if (position.y >= -20 || level.chris.DeathState != ChrisModel.DeathStateEnum.ALIVE) {
                 behaviorState = BehaviorStates.FINISHED_WITH_DARTS;
                 velocity.x = -8;
                 TransitionOutOfDartThrowTimer = 10;
@@ -598,7 +598,7 @@ public class WoeModel : MonsterModel {
     void SendPurpleBalloons2() {
         PurpleBalloonTimer = 150;
 
-        float angle = UnityEngine.Random.Range(0, M.PI * 2);
+        float angle = UnityEngine.Random.Range(0, Mathf.PI * 2);
 
         int dir = UnityEngine.Random.Range(0, 5);
         for (int i = 0; i < 4; i++) {
@@ -619,7 +619,7 @@ public class WoeModel : MonsterModel {
 
             Vector2 center = new Vector2(level.tiles.tileWidth * level.tiles.tileCols / 2, -level.tiles.tileHeight * level.tiles.tileRows / 2);
             Vector2 offsetMain = center - new Vector2((float)Math.Cos(angle) * 9, (float)Math.Sin(angle) * 9);
-            offsetMain = offsetMain + new Vector2((float)Math.Cos(angle + M.PI / 2) * offset, (float)Math.Sin(angle + M.PI / 2) * offset);
+            offsetMain = offsetMain + new Vector2((float)Math.Cos(angle + Mathf.PI / 2) * offset, (float)Math.Sin(angle + Mathf.PI / 2) * offset);
             var balloon = new NormalBalloonModel(level, offsetMain.x, offsetMain.y, NormalBalloonModel.NormalBalloonTypes.Purple);
             balloon.velocity = new Vector2((float)Math.Cos(angle) * 7, (float)Math.Sin(angle) * 7);
             balloon.MovementTimer = 0;
@@ -975,7 +975,7 @@ public class WoeModel : MonsterModel {
         SetY(UnityEngine.Random.Range(2f, -level.tiles.tileHeight * level.tiles.tileRows - 2));
 
         wave2Velocity = ((Vector2)level.chris.position - (Vector2)position).normalized * 12;
-        wave2Angle = UnityEngine.Vector2.Angle(wave2Velocity, new Vector2(1, 0)) * M.PI/180;
+        wave2Angle = UnityEngine.Vector2.Angle(wave2Velocity, new Vector2(1, 0)) * Mathf.PI/180;
     }
 
     void StartSummoningFireball() {

@@ -192,7 +192,7 @@ public class MosquitoModel : MonsterModel {
 					position.y += hoverOffset;
 
 				if(mosquitoType == MosquitoTypes.NORMAL || mosquitoType == MosquitoTypes.SUMMONED || mosquitoType == MosquitoTypes.RED) {
-                    Rect chrisHitbox = level.chris.GetHitbox(includeSoftHitbox:false);
+                    Rect chrisHitbox = level.chris.GetHitbox(forceHuman:false);
 					facingRight = level.chris.position.x > position.x;
 
                     Vector2 vectorTowardChris = chrisHitbox.center - (Vector2)position;
@@ -320,7 +320,7 @@ public class MosquitoModel : MonsterModel {
 	private void HandleIrradiatedMosquitoBehavior() {
 		velocity = new Vector2(0, 0);
 
-		if (level.IsInCamera(this, forgiveness:0) && mosquitoType != MosquitoTypes.IRRADIATED_STATIC2) {
+		if (level.IsInCamera(this, extra:0) && mosquitoType != MosquitoTypes.IRRADIATED_STATIC2) {
 			AcidDripTimer += Time.deltaTime / Time.fixedDeltaTime;
 			if (AcidDripTimer >= 36f) {
 				AcidDripTimer = 0;

@@ -129,7 +129,7 @@ public class IceCreatureModel : MonsterModel {
         {
             StartExploding();
         }
-        if (level.chris.DeathState != Chris.DeathStates.NONE && onGround && behaviorState != BehaviorStates.ROARING && hp > 0)
+        if (level.chris.DeathState != ChrisModel.DeathStateEnum.ALIVE && onGround && behaviorState != BehaviorStates.ROARING && hp > 0)
         {
             StartRoaring();
         }

@@ -36,10 +36,10 @@ public class EarnAchievementModel : ScriptModel
 	{
 		bool awardAchievement = true;
 
-		if (minDifficulty == "Recommended" && level.gm.gameData.difficulty < GameData.Difficulty.RECOMMENDED) {
+		if (minDifficulty == "Recommended" && level.gm.gameData.difficulty < GameData.DifficultyEnum.Recommended) {
 			awardAchievement = false;
 		} 
-		if (minDifficulty == "Hard For No Reason" && level.gm.gameData.difficulty < GameData.Difficulty.HARD_FOR_NO_REASON) {
+		if (minDifficulty == "Hard For No Reason" && level.gm.gameData.difficulty < GameData.DifficultyEnum.Hard_For_No_Reason) {
 			awardAchievement = false;
 		}
 		if (minPercent && level.gm.gameData.GetCompletionPercentage() > 14) {

@@ -129,7 +129,7 @@ public class ElDoctorPinguinoModel : MonsterModel {
             }
         }
 
-        if (this.level.chris.DeathState != Chris.DEATH_STATE_NONE && behaviorState != BehaviorStates.POSING) {
+        if (this.level.chris.DeathState != ChrisModel.DeathStateEnum.ALIVE && behaviorState != BehaviorStates.POSING) {
             this.AnimationFrame = 0f;
             behaviorState = BehaviorStates.POSING;
         }
@@ -912,8 +912,8 @@ public class ElDoctorPinguinoModel : MonsterModel {
 		    }
 		    
 		    UpdateShadingAndLighting();
-		    Util.UpdateShadingAndLighting(monsterModel.level, monsterModel, this.gunPrefab, this.gunRenderer, Color.black);
-		    Util.UpdateShadingAndLighting(monsterModel.level, monsterModel, this.penguinPrefab, this.penguinRenderer, Color.black);
+		    Util.UpdateShadingAndLighting(monsterModel.level, monsterModel, this.gunPrefab, this.gunRenderer, Color.black, true, 0f);
+		    Util.UpdateShadingAndLighting(monsterModel.level, monsterModel, this.penguinPrefab, this.penguinRenderer, Color.black, true, 0f);
 		    if (this.audioSource.isPlaying) {
 			    SoundManager.PanSoundToLocation(this.audioSource, this.monsterModel.position);
 		    }

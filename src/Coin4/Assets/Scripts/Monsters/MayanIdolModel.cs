@@ -1,5 +1,4 @@
 using UnityEngine;
-using FreeJSON;
 
 public class MayanIdolModel : MonsterModel
 {

@@ -213,7 +213,7 @@ public class YukiModel : MonsterModel
                 this.BlinkingInvulnerableTimer = 0f;
             }
         }
-        if (this.level.chris.DeathState != ChrisModel.DeathStates.ALIVE && this.behaviorState != YukiModel.BehaviorStates.POSING && this.behaviorState != YukiModel.BehaviorStates.UPPERCUT && this.behaviorState != YukiModel.BehaviorStates.FALLING && this.behaviorState != YukiModel.BehaviorStates.FLIPPING1 && this.behaviorState != YukiModel.BehaviorStates.FLIPPING2)
+        if (this.level.chris.DeathState != ChrisModel.DeathStateEnum.ALIVE && this.behaviorState != YukiModel.BehaviorStates.POSING && this.behaviorState != YukiModel.BehaviorStates.UPPERCUT && this.behaviorState != YukiModel.BehaviorStates.FALLING && this.behaviorState != YukiModel.BehaviorStates.FLIPPING1 && this.behaviorState != YukiModel.BehaviorStates.FLIPPING2)
         {
             this.AnimationFrame = 0f;
             this.behaviorState = YukiModel.BehaviorStates.POSING;
@@ -506,7 +506,7 @@ public class YukiModel : MonsterModel
                         float num2 = float.MaxValue;
                         for (int i = 0; i < this.FlipPoints1.Length; i++)
                         {
-                            float magnitude = (this.position - this.FlipPoints1[i]).magnitude;
+                            float magnitude = ((Vector2)this.position - this.FlipPoints1[i]).magnitude;
                             if (magnitude < num2)
                             {
                                 num2 = magnitude;
@@ -520,7 +520,7 @@ public class YukiModel : MonsterModel
                         float num3 = float.MaxValue;
                         for (int j = 0; j < this.FlipPoints2.Length; j++)
                         {
-                            float magnitude2 = (this.position - this.FlipPoints2[j]).magnitude;
+                            float magnitude2 = ((Vector2)this.position - this.FlipPoints2[j]).magnitude;
                             if (magnitude2 < num3)
                             {
                                 num3 = magnitude2;
@@ -603,7 +603,7 @@ public class YukiModel : MonsterModel
                 this.FiredStar = true;
                 NinjaStarModel ninjaStarModel = new NinjaStarModel(this.level, this.position.x + (this.facingRight ? 0.4f : -0.4f), this.position.y + 1.85f);
                 Vector2 b = new Vector2(hitbox.center.x, hitbox.center.y + 0.3f);
-                ninjaStarModel.velocity = (b - ninjaStarModel.position).normalized * 12f;
+                ninjaStarModel.velocity = (b - (Vector2)ninjaStarModel.position).normalized * 12f;
                 this.level.AddMonster(ninjaStarModel);
                 SoundManager.PlaySound(this.level.gm.soundManager.superBounceStartSound, this.view.audioSource2, 0.8f, 0.8f, 1.3f, 1.4f, true, this.position);
                 this.StarsThrown++;
@@ -694,7 +694,7 @@ public class YukiModel : MonsterModel
         } else if (this.behaviorState == YukiModel.BehaviorStates.FLIPPING1)
         {
             this.AnimationFrame += deltaTimeRate;
-            Vector2 a = this.FlipPoints1[this.CurFlipPoint] - this.position;
+            Vector2 a = this.FlipPoints1[this.CurFlipPoint] - (Vector2)this.position;
             this.velocity = a.normalized * 11f;
             if (this.level.gm.gameData.IsMeanMode())
             {
@@ -734,7 +734,7 @@ public class YukiModel : MonsterModel
         } else if (this.behaviorState == YukiModel.BehaviorStates.FLIPPING2)
         {
             this.AnimationFrame += deltaTimeRate;
-            Vector2 a2 = this.FlipPoints2[this.CurFlipPoint] - this.position;
+            Vector2 a2 = this.FlipPoints2[this.CurFlipPoint] - (Vector2)this.position;
             this.velocity = a2.normalized * 12f;
             if (this.level.gm.gameData.IsMeanMode())
             {

@@ -120,7 +120,7 @@ public class SmogMonsterModel : MonsterModel {
 				this.BlinkingInvulnerableTimer = 0f;
 			}
 		}
-		if (this.level.chris.DeathState != ChrisModel.DeathStates.NONE && this.behaviorState != SmogMonsterModel.BehaviorStates.POSING && this.behaviorState != SmogMonsterModel.BehaviorStates.SPIDER_SPINNING && this.behaviorState != SmogMonsterModel.BehaviorStates.CROSSING_IN_PIECES) {
+		if (this.level.chris.DeathState != ChrisModel.DeathStateEnum.ALIVE && this.behaviorState != SmogMonsterModel.BehaviorStates.POSING && this.behaviorState != SmogMonsterModel.BehaviorStates.SPIDER_SPINNING && this.behaviorState != SmogMonsterModel.BehaviorStates.CROSSING_IN_PIECES) {
 			this.AnimationTimer = 0f;
 			this.behaviorState = SmogMonsterModel.BehaviorStates.POSING;
 		}

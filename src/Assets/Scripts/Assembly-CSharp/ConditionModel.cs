@@ -1,0 +1,10 @@
+using System.Xml;
+
+public interface ConditionModel {
+
+  bool check(LevelModel level);
+
+  void fromXML(XmlElement elem);
+
+  void toXML(XmlWriter writer);
+}

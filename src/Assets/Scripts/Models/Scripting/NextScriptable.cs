@@ -1,0 +1,4 @@
+public interface NextScriptable
+{
+	void nextScript(ScriptModel caller);
+}

@@ -1,0 +1,17 @@
+// Stand-in for Rewired's InputAction (an action defined in the input manager).
+namespace Rewired
+{
+    public class InputAction
+    {
+        public int id { get; }
+        public string name { get; }
+        public InputActionType type { get; }
+
+        public InputAction(int id, string name, InputActionType type)
+        {
+            this.id = id;
+            this.name = name;
+            this.type = type;
+        }
+    }
+}

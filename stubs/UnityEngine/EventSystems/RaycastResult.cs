@@ -1,0 +1,9 @@
+// Stand-in for Unity's UnityEngine.EventSystems.RaycastResult (a UI element found under the pointer).
+namespace UnityEngine.EventSystems
+{
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+        public Vector2 screenPosition;
+    }
+}
