@@ -37,6 +37,7 @@ public static class MainScene
         gm.soundManager = soundManager;
         gm.spriteManager = spriteManager;
         gm.uiManager = uiManager;
+        FillArt(gm);
         FillArt(soundManager);
         FillArt(spriteManager);
         FillArt(uiManager);
@@ -172,7 +173,11 @@ public static class MainScene
                 continue;
             }
             Type type = field.FieldType;
-            if (type.IsArray && (type.GetElementType() == typeof(Sprite) || type.GetElementType() == typeof(AudioClip)))
+            if (type == typeof(string) && field.IsPublic)
+            {
+                field.SetValue(target, "");
+            }
+            else if (type.IsArray && (type.GetElementType() == typeof(Sprite) || type.GetElementType() == typeof(AudioClip)))
             {
                 Array old = (Array)field.GetValue(target);
                 if (old != null && old.Length > 0 && old.GetValue(0) != null)

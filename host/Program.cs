@@ -36,7 +36,6 @@ public class Program
             return "";
         }
         string rest = string.Join(" ", words.Skip(1));
-        float number;
         switch (words[0])
         {
             case "press":
@@ -121,6 +120,16 @@ public class Program
         if (menu != null)
         {
             lines.Add("menu: " + menu.GetType().Name + Cursor(menu));
+            FieldInfo viewField = typeof(MenuModel).GetField("view", BindingFlags.Instance | BindingFlags.NonPublic);
+            object view = menu is MenuModel ? viewField.GetValue(menu) : null;
+            foreach (FieldInfo field in view != null ? view.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : new FieldInfo[0])
+            {
+                Text text = field.GetValue(view) as Text;
+                if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+                {
+                    lines.Add("  " + field.Name + ": " + Shown(text));
+                }
+            }
         }
         if (gm.level != null && gm.level.chris != null)
         {
@@ -138,14 +147,24 @@ public class Program
                 }
             }
         }
-        foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+        UIManager ui = gm.uiManager;
+        if (ui.dialogBox != null && ui.dialogBox.activeSelf && !string.IsNullOrEmpty(ui.dialogBoxText.text))
         {
-            if (text.enabled && text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.text))
+            lines.Add("dialog: " + Shown(ui.dialogBoxText));
+        }
+        foreach (Text text in new[] { ui.instructionText, ui.locationNameText, ui.credits1Text, ui.credits2Text })
+        {
+            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
             {
-                lines.Add("text " + text.gameObject.name + ": " + text.text.Replace("\n", " / "));
+                lines.Add("text " + text.gameObject.name + ": " + Shown(text));
             }
         }
         return string.Join("\n", lines) + "\n";
+    }
+
+    static string Shown(Text text)
+    {
+        return text.text.Replace("\n", " / ");
     }
 
     static string Cursor(object menu)

@@ -21,7 +21,7 @@ namespace Rewired
             this.hardwareIdentifier = hardwareIdentifier;
         }
 
-        internal abstract bool IsElementPressed(ActionElementMap elementMap);
+        internal abstract bool IsElementPressed(ActionElementMap elementMap, bool previousFrame);
 
         internal abstract string GetElementName(int elementIdentifierId);
 
@@ -70,9 +70,14 @@ namespace Rewired
             return new ControllerPollingInfo();
         }
 
-        internal override bool IsElementPressed(ActionElementMap elementMap)
+        internal override bool IsElementPressed(ActionElementMap elementMap, bool previousFrame)
         {
-            return elementMap.keyCode != KeyCode.None && Input.GetKey(elementMap.keyCode);
+            KeyCode key = elementMap.keyCode;
+            if (key == KeyCode.None)
+            {
+                return false;
+            }
+            return previousFrame ? (Input.GetKey(key) && !Input.GetKeyDown(key)) || Input.GetKeyUp(key) : Input.GetKey(key);
         }
 
         internal override string GetElementName(int elementIdentifierId)
@@ -139,10 +144,14 @@ namespace Rewired
             return new ControllerPollingInfo();
         }
 
-        internal override bool IsElementPressed(ActionElementMap elementMap)
+        internal override bool IsElementPressed(ActionElementMap elementMap, bool previousFrame)
         {
             int button = elementMap.elementIdentifierId - FirstButtonId;
-            return button >= 0 && button < elementNames.Length - FirstButtonId && Input.GetMouseButton(button);
+            if (button < 0 || button >= elementNames.Length - FirstButtonId)
+            {
+                return false;
+            }
+            return previousFrame ? (Input.GetMouseButton(button) && !Input.GetMouseButtonDown(button)) || Input.GetMouseButtonUp(button) : Input.GetMouseButton(button);
         }
 
         internal override string GetElementName(int elementIdentifierId)
@@ -172,7 +181,7 @@ namespace Rewired
             this.hardwareTypeGuid = hardwareTypeGuid;
         }
 
-        internal override bool IsElementPressed(ActionElementMap elementMap)
+        internal override bool IsElementPressed(ActionElementMap elementMap, bool previousFrame)
         {
             return false;
         }

@@ -12,16 +12,21 @@ namespace Rewired
 
         private class ActionState
         {
-            public float value;
-            public float previousValue;
             public float overrideValue;
+            public float overrideBefore;
+            public int overrideSetFrame = int.MinValue;
             public readonly float[] lastPressTime = { float.NegativeInfinity, float.NegativeInfinity };
             public readonly bool[] doublePressed = new bool[2];
+
+            public float OverrideValue(bool previousFrame)
+            {
+                return previousFrame && overrideSetFrame == Time.frameCount - 1 ? overrideBefore : overrideValue;
+            }
         }
 
         private readonly Dictionary<int, ActionState> states = new Dictionary<int, ActionState>();
         private readonly HashSet<string> reportedUnknownActions = new HashSet<string>();
-        private int syncedFrame = -1;
+        private int observedFrame = -1;
         private bool hasMousePosition;
         private float lastMouseX;
         private float lastMouseY;
@@ -46,54 +51,51 @@ namespace Rewired
 
         public bool GetButton(string actionName)
         {
-            ActionState state = GetState(actionName);
-            return state != null && IsPressed(state.value, PositiveIndex);
+            return IsPressed(actionName, PositiveIndex, false);
         }
 
         public bool GetButtonDown(string actionName)
         {
-            ActionState state = GetState(actionName);
-            return state != null && IsPressed(state.value, PositiveIndex) && !IsPressed(state.previousValue, PositiveIndex);
+            return IsPressed(actionName, PositiveIndex, false) && !IsPressed(actionName, PositiveIndex, true);
         }
 
         public bool GetButtonUp(string actionName)
         {
-            ActionState state = GetState(actionName);
-            return state != null && !IsPressed(state.value, PositiveIndex) && IsPressed(state.previousValue, PositiveIndex);
+            return !IsPressed(actionName, PositiveIndex, false) && IsPressed(actionName, PositiveIndex, true);
         }
 
         public bool GetNegativeButton(string actionName)
         {
-            ActionState state = GetState(actionName);
-            return state != null && IsPressed(state.value, NegativeIndex);
+            return IsPressed(actionName, NegativeIndex, false);
         }
 
         public bool GetNegativeButtonDown(string actionName)
         {
-            ActionState state = GetState(actionName);
-            return state != null && IsPressed(state.value, NegativeIndex) && !IsPressed(state.previousValue, NegativeIndex);
+            return IsPressed(actionName, NegativeIndex, false) && !IsPressed(actionName, NegativeIndex, true);
         }
 
         public bool GetNegativeButtonDoublePressDown(string actionName)
         {
-            ActionState state = GetState(actionName);
-            return state != null && state.doublePressed[NegativeIndex];
+            InputAction action = FindAction(actionName);
+            return action != null && states[action.id].doublePressed[NegativeIndex];
         }
 
         public float GetAxisRaw(string actionName)
         {
-            ActionState state = GetState(actionName);
-            return state != null ? state.value : 0f;
+            InputAction action = FindAction(actionName);
+            return action != null ? ReadValue(action, false) : 0f;
         }
 
         public bool GetAnyButtonUp()
         {
-            Sync();
-            foreach (ActionState state in states.Values)
+            Observe();
+            foreach (InputAction action in ReInput.mapping.Actions)
             {
+                float value = ReadValue(action, false);
+                float previousValue = ReadValue(action, true);
                 for (int pole = PositiveIndex; pole <= NegativeIndex; pole++)
                 {
-                    if (!IsPressed(state.value, pole) && IsPressed(state.previousValue, pole))
+                    if (!IsPressed(value, pole) && IsPressed(previousValue, pole))
                     {
                         return true;
                     }
@@ -106,7 +108,7 @@ namespace Rewired
         {
         }
 
-        // Host-facing: adds value (-1..1) to what the bound keys give the action until set again; 1 holds a button action, 0 releases.
+        // Host-facing: adds value (-1..1) to what the bound keys give the action from the next frame on; 1 holds a button action, 0 releases.
         public void SetAxisOverride(string actionName, float value)
         {
             InputAction action = ReInput.mapping.GetAction(actionName);
@@ -114,7 +116,13 @@ namespace Rewired
             {
                 throw new ArgumentException("No Rewired action named " + actionName);
             }
-            states[action.id].overrideValue = Mathf.Clamp(value, -1f, 1f);
+            ActionState state = states[action.id];
+            if (state.overrideSetFrame != Time.frameCount)
+            {
+                state.overrideBefore = state.overrideValue;
+                state.overrideSetFrame = Time.frameCount;
+            }
+            state.overrideValue = Mathf.Clamp(value, -1f, 1f);
         }
 
         public PlayerSaveData GetSaveData(bool userAssignableMapsOnly)
@@ -127,19 +135,21 @@ namespace Rewired
             return new PlayerSaveData(behaviors.ToArray(), mapSaveData);
         }
 
-        private ActionState GetState(string actionName)
+        private InputAction FindAction(string actionName)
         {
-            Sync();
+            Observe();
             InputAction action = ReInput.mapping.GetAction(actionName);
-            if (action == null)
+            if (action == null && reportedUnknownActions.Add(actionName))
             {
-                if (reportedUnknownActions.Add(actionName))
-                {
-                    Debug.LogError("Rewired: no action named \"" + actionName + "\".");
-                }
-                return null;
+                Debug.LogError("Rewired: no action named \"" + actionName + "\".");
             }
-            return states[action.id];
+            return action;
+        }
+
+        private bool IsPressed(string actionName, int pole, bool previousFrame)
+        {
+            InputAction action = FindAction(actionName);
+            return action != null && IsPressed(ReadValue(action, previousFrame), pole);
         }
 
         private bool IsPressed(float value, int pole)
@@ -148,26 +158,45 @@ namespace Rewired
             return pole == PositiveIndex ? value > deadZone : value < -deadZone;
         }
 
-        private void Sync()
+        private float ReadValue(InputAction action, bool previousFrame)
         {
-            int frame = Time.frameCount;
-            if (frame == syncedFrame)
+            float value = states[action.id].OverrideValue(previousFrame);
+            foreach (ControllerMap map in controllers.maps.AllMaps)
+            {
+                if (!map.enabled)
+                {
+                    continue;
+                }
+                foreach (ActionElementMap elementMap in map.AllMaps)
+                {
+                    if (elementMap.actionId == action.id && map.controller.IsElementPressed(elementMap, previousFrame))
+                    {
+                        value += elementMap.axisContribution == Pole.Positive ? 1f : -1f;
+                    }
+                }
+            }
+            return Mathf.Clamp(value, -1f, 1f);
+        }
+
+        private void Observe()
+        {
+            if (observedFrame == Time.frameCount)
             {
                 return;
             }
-            syncedFrame = frame;
+            observedFrame = Time.frameCount;
             float now = Time.unscaledTime;
             bool overridden = false;
             foreach (InputAction action in ReInput.mapping.Actions)
             {
                 ActionState state = states[action.id];
-                state.previousValue = state.value;
-                state.value = Mathf.Clamp(ReadMappedValue(action.id) + state.overrideValue, -1f, 1f);
+                float value = ReadValue(action, false);
+                float previousValue = ReadValue(action, true);
                 overridden |= state.overrideValue != 0f;
                 for (int pole = PositiveIndex; pole <= NegativeIndex; pole++)
                 {
                     state.doublePressed[pole] = false;
-                    if (IsPressed(state.value, pole) && !IsPressed(state.previousValue, pole))
+                    if (IsPressed(value, pole) && !IsPressed(previousValue, pole))
                     {
                         if (now - state.lastPressTime[pole] <= behaviors[0].buttonDoublePressSpeed)
                         {
@@ -182,26 +211,6 @@ namespace Rewired
                 }
             }
             UpdateLastActiveController(overridden);
-        }
-
-        private float ReadMappedValue(int actionId)
-        {
-            float value = 0f;
-            foreach (ControllerMap map in controllers.maps.AllMaps)
-            {
-                if (!map.enabled)
-                {
-                    continue;
-                }
-                foreach (ActionElementMap elementMap in map.AllMaps)
-                {
-                    if (elementMap.actionId == actionId && map.controller.IsElementPressed(elementMap))
-                    {
-                        value += elementMap.axisContribution == Pole.Positive ? 1f : -1f;
-                    }
-                }
-            }
-            return value;
         }
 
         private void UpdateLastActiveController(bool overridden)
@@ -240,7 +249,7 @@ namespace Rewired
 
             public Controller GetLastActiveController()
             {
-                player.Sync();
+                player.Observe();
                 return lastActiveController;
             }
 
