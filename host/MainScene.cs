@@ -44,6 +44,7 @@ public static class MainScene
         FillNamed(soundManager.music, "music");
         FillNamed(soundManager.ambience, "ambience");
         FillNamed(spriteManager.chrisHighlight, "highlight");
+        FillNamed(spriteManager.monsterShading, "monster shading");
 
         GameObject cameraObject = new GameObject("Main Camera");
         gm.camera = cameraObject.AddComponent<Camera>();
@@ -76,15 +77,79 @@ public static class MainScene
         gm.monsterPrefab = Prefab("Monster", 3);
         gm.particlePrefab = Prefab("Particle", 0);
         gm.spellPrefab = Prefab("Spell", 1);
+        BuildMenuTexts();
 
         foreach (string arg in Options(args, "--qa")) gm.QA_MODE = true;
         foreach (string arg in Options(args, "--demo")) gm.DEMO_MODE = true;
         foreach (string arg in Options(args, "--steam-demo")) gm.STEAM_DEMO_MODE = true;
         foreach (string arg in Options(args, "--builder")) gm.LEVEL_BUILDER_MODE = true;
         foreach (string dir in Options(args, "--data")) Application.persistentDataPath = dir;
+        int monitors = 1;
+        foreach (string count in Options(args, "--monitors")) monitors = int.Parse(count);
+        Display.displays = new Display[monitors];
+        for (int i = 0; i < monitors; i++) Display.displays[i] = new Display();
+        foreach (string name in Options(args, "--level")) gm.LEVEL_BUILDER_LEVEL = name;
+        if (gm.LEVEL_BUILDER_MODE)
+        {
+            BuildLevelBuilder(gm);
+        }
 
+        GogGalaxyManager.Initialize();
         gmObject.SetActive(true);
         return gm;
+    }
+
+    static void BuildLevelBuilder(GameMaster gm)
+    {
+        LevelBuilder builder = new GameObject("LevelBuilder").AddComponent<LevelBuilder>();
+        builder.gm = gm;
+        gm.levelBuilder = builder;
+        builder.modeDropdown = BuilderDropdown(gm, "ModeDropdown", builder.onModeDropdownChanged);
+        foreach (string mode in Enum.GetNames(typeof(LevelBuilder.BuilderModeEnum)))
+        {
+            builder.modeDropdown.options.Add(new Dropdown.OptionData(mode));
+        }
+        builder.modeDropdown.RefreshShownValue();
+        builder.categoryDropdown = BuilderDropdown(gm, "CategoryDropdown", builder.onCategoryDropdownChanged);
+        builder.categoryDropdown.options.Add(new Dropdown.OptionData("General"));
+        builder.categoryDropdown.RefreshShownValue();
+        builder.selectorDropdown = BuilderDropdown(gm, "SelectorDropdown", builder.onSelectorDropdownChanged);
+        GameObject save = new GameObject("SaveButton", typeof(RectTransform));
+        save.transform.SetParent(gm.levelBuilderPanel.transform);
+        save.AddComponent<Image>();
+        save.AddComponent<ClickHandler>().onClick = builder.WriteOutXMLFile;
+    }
+
+    static Dropdown BuilderDropdown(GameMaster gm, string name, Action onChanged)
+    {
+        GameObject dropdownObject = new GameObject(name, typeof(RectTransform));
+        dropdownObject.transform.SetParent(gm.levelBuilderPanel.transform);
+        Dropdown dropdown = dropdownObject.AddComponent<Dropdown>();
+        GameObject label = new GameObject("Label", typeof(RectTransform));
+        label.transform.SetParent(dropdownObject.transform);
+        dropdown.captionText = label.AddComponent<Text>();
+        dropdown.onValueChanged.AddListener(value => onChanged());
+        return dropdown;
+    }
+
+    static readonly string[,] MenuTexts =
+    {
+        { "PlayGameText", "PLAY" }, { "OptionsText", "OPTIONS" }, { "CreditsText", "CREDITS" }, { "QuitText", "QUIT" },
+        { "GameSlotMenuDeleteText", "DELETE" },
+        { "GameModeMenuText1", "GAMETYPE.STORYMODE.TITLEONLY" }, { "GameModeMenuText2", "GAMETYPE.QUICKSTART.TITLEONLY" },
+        { "GameModeMenuText3", "GAMETYPE.MEANMODE.TITLEONLY" }, { "GameModeMenuText4", "GAMETYPE.DEVELOPERCOMMENTARY.TITLEONLY" },
+        { "DifficultyMenuText1", "DIFFICULTY.RECOMMENDED.TITLEONLY" }, { "DifficultyMenuText2", "DIFFICULTY.HARDFORNOREASON.TITLEONLY" },
+        { "DifficultyMenuText3", "DIFFICULTY.EASIERTHANRECOMMENDED.TITLEONLY" }, { "DifficultyMenuText4", "DIFFICULTY.RIDICULOUSLYEASY.TITLEONLY" },
+    };
+
+    static void BuildMenuTexts()
+    {
+        for (int i = 0; i < MenuTexts.GetLength(0); i++)
+        {
+            GameObject textObject = new GameObject(MenuTexts[i, 0], typeof(RectTransform));
+            textObject.AddComponent<Text>();
+            textObject.AddComponent<MenuTerm>().term = MenuTexts[i, 1];
+        }
     }
 
     static IEnumerable<string> Options(string[] args, string name)
@@ -137,7 +202,7 @@ public static class MainScene
             {
                 section = ArtNamesOf(line.Substring(1, line.Length - 2));
             }
-            else
+            else if (!section.Contains(line))
             {
                 section.Add(line);
             }
@@ -225,5 +290,25 @@ public static class MainScene
         }
         blank.name = name;
         return blank;
+    }
+}
+
+public class ClickHandler : MonoBehaviour
+{
+    public Action onClick;
+}
+
+public class MenuTerm : MonoBehaviour
+{
+    public string term;
+    string language;
+
+    void Update()
+    {
+        if (language != I2.Loc.LocalizationManager.CurrentLanguageCode)
+        {
+            language = I2.Loc.LocalizationManager.CurrentLanguageCode;
+            GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTranslation(term);
+        }
     }
 }

@@ -48,19 +48,65 @@ public class Program
                 return "";
             case "key":
                 frames = words.Length > 2 ? int.Parse(words[2]) : 1;
-                Hold(new List<KeyCode> { (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true) }, frames);
+                Hold(words[1].Split('+').Select(name => (KeyCode)Enum.Parse(typeof(KeyCode), name, true)).ToList(), frames);
                 return "";
             case "wait":
                 Frames(words.Length > 1 ? int.Parse(words[1]) : 1);
                 return "";
+            case "level":
+                CreditsModule.PopulateCredits();
+                gm.gameData = SaveLoadManager.CreateNewNormalGameData();
+                gm.gameData.slotNumber = gm.currentSlot;
+                gm.StartLevel(rest, true, true, true, 0, 0, true, ChrisModel.FloatStateEnum.NORMAL);
+                Frames(1);
+                return "";
+            case "mouse":
+                Input.mousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0f);
+                Frames(1);
+                return "";
+            case "rightclick":
+                return RightClick(words.Skip(1).ToArray());
+            case "dropdown":
+                return ChooseDropdown(words[1], string.Join(" ", words.Skip(2)));
+            case "save":
+                GameObject.Find("SaveButton").GetComponent<ClickHandler>().onClick();
+                return "saved " + System.IO.Path.GetFullPath("level-out.xml") + "\n";
             case "look":
                 return Look();
             case "quit":
                 Application.Quit();
                 return "";
             default:
-                return "unknown command: " + words[0] + " (press ACTION, hold ACTION VALUE FRAMES, key NAME [FRAMES], wait N, look, quit)\n";
+                return "unknown command: " + words[0] + " (press ACTION, hold ACTION VALUE FRAMES, key NAME[+NAME] [FRAMES], wait N, level NAME, mouse X Y, rightclick [X Y] [KEY...], dropdown mode|category|selector OPTION, save, look, quit)\n";
         }
+    }
+
+    string RightClick(string[] words)
+    {
+        int keys = 0;
+        if (words.Length >= 2 && float.TryParse(words[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x))
+        {
+            Input.mousePosition = new Vector3(x, float.Parse(words[1], CultureInfo.InvariantCulture), 0f);
+            keys = 2;
+        }
+        List<KeyCode> held = words.Skip(keys).Select(word => (KeyCode)Enum.Parse(typeof(KeyCode), word, true)).ToList();
+        held.Add(KeyCode.Mouse1);
+        Hold(held, 1);
+        return "";
+    }
+
+    string ChooseDropdown(string which, string choice)
+    {
+        LevelBuilder builder = gm.levelBuilder;
+        Dropdown dropdown = which == "mode" ? builder.modeDropdown : which == "category" ? builder.categoryDropdown : builder.selectorDropdown;
+        int index = dropdown.options.FindIndex(option => string.Equals(option.text, choice, StringComparison.OrdinalIgnoreCase));
+        if (index < 0 && !int.TryParse(choice, out index))
+        {
+            return "no option " + choice + " in " + which + ": " + string.Join(", ", dropdown.options.Select(option => option.text)) + "\n";
+        }
+        dropdown.value = index;
+        Frames(1);
+        return "";
     }
 
     public void Frames(int count)
@@ -102,11 +148,22 @@ public class Program
         List<string> lines = new List<string>();
         if (gm.LEVEL_BUILDER_MODE && gm.level != null)
         {
-            lines.Add("mode: level builder, level " + gm.levelName);
+            lines.Add("mode: level builder, level " + gm.level.levelName);
+            LevelBuilder builder = gm.levelBuilder;
+            LevelModel edited = gm.level;
+            int tiles = edited.tiles.tiles.Sum(column => column.Count(tile => !string.IsNullOrEmpty(tile)));
+            Vector3 mouse = gm.camera.ScreenToWorldPoint(Input.mousePosition);
+            lines.Add("builder: " + builder.modeDropdown.captionText.text + " / " + builder.categoryDropdown.captionText.text + " / " + builder.selectorDropdown.captionText.text);
+            lines.Add(string.Format(CultureInfo.InvariantCulture, "camera: x={0:0.00} y={1:0.00} mouse: x={2:0.00} y={3:0.00}", gm.camera.transform.position.x, gm.camera.transform.position.y, mouse.x, mouse.y));
+            lines.Add("placed: tiles=" + tiles + " collectables=" + edited.collectables.Count + " decorations=" + edited.decorations.Count + " hotspots=" + edited.hotspots.Count + " monsters=" + edited.monsters.Count);
         }
         else if (gm.level != null)
         {
             lines.Add("mode: level " + gm.levelName + " (" + gm.level.displayName + ")");
+            if (gm.level.spriteManager != null && gm.level.view.tileViews != null)
+            {
+                lines.Add("drawn: sprite set " + gm.level.spriteSet + " (" + gm.level.spriteManager.sprites.Length + " sprites), " + gm.level.view.tileViews.Count + " tiles, " + gm.level.view.decalViews.Count + " decals");
+            }
         }
         else if (gm.worldMap != null)
         {
@@ -127,7 +184,7 @@ public class Program
                 Text text = field.GetValue(view) as Text;
                 if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
                 {
-                    lines.Add("  " + field.Name + ": " + Shown(text));
+                    lines.Add("  " + field.Name + ": " + Shown(text) + (Dim(text) ? " (dim)" : ""));
                 }
             }
         }
@@ -135,9 +192,12 @@ public class Program
         {
             ChrisModel chris = gm.level.chris;
             GameData data = gm.gameData;
-            lines.Add(string.Format(CultureInfo.InvariantCulture, "chris: x={0:0.00} y={1:0.00} {2} {3}{4}{5} health={6}/{7} balloons={8}/{9} cookies={10}",
-                chris.position.x, chris.position.y, chris.DeathState, chris.FloatState, chris.Crouched ? " crouched" : "", chris.Hanging ? " hanging" : "",
-                data.health, data.maxHealth, data.balloons, data.maxBalloons, data.cookies));
+            if (data != null)
+            {
+                lines.Add(string.Format(CultureInfo.InvariantCulture, "chris: x={0:0.00} y={1:0.00} {2} {3}{4}{5} health={6}/{7} balloons={8}/{9} cookies={10}",
+                    chris.position.x, chris.position.y, chris.DeathState, chris.FloatState, chris.Crouched ? " crouched" : "", chris.Hanging ? " hanging" : "",
+                    data.health, data.maxHealth, data.balloons, data.maxBalloons, data.cookies));
+            }
             Rect camera = gm.GetCameraRect();
             foreach (MonsterModel monster in gm.level.monsters)
             {
@@ -147,12 +207,31 @@ public class Program
                 }
             }
         }
+        if (gm.level == null && gm.worldMap != null && gm.worldMap.chris != null)
+        {
+            WorldMapModel map = gm.worldMap;
+            lines.Add(string.Format(CultureInfo.InvariantCulture, "map: chris x={0:0.00} y={1:0.00}{2}{3}", map.chris.position.x, map.chris.position.y,
+                map.CloseLocationData != null ? " near " + map.CloseLocationData.name : "", map.WaitingForFadeOut ? " (entering)" : ""));
+            List<string> places = new List<string>();
+            int dot = 0;
+            foreach (string name in map.worldMapNames)
+            {
+                GameData.WorldLocationData data;
+                bool available = gm.gameData.worldMapLocations.TryGetValue(name, out data) ? data.available : WorldMapModel.worldMapLocations[name].defaultAvailable;
+                if (available && dot < map.view.dotViews.Count)
+                {
+                    WorldMapDotView view = map.view.dotViews[dot++];
+                    places.Add(name + (view.icon != null ? " (" + view.icon + ")" : "") + (view.checkpointRenderer.enabled ? " [checkpoint]" : ""));
+                }
+            }
+            lines.Add("places: " + string.Join(", ", places));
+        }
         UIManager ui = gm.uiManager;
         if (ui.dialogBox != null && ui.dialogBox.activeSelf && !string.IsNullOrEmpty(ui.dialogBoxText.text))
         {
             lines.Add("dialog: " + Shown(ui.dialogBoxText));
         }
-        foreach (Text text in new[] { ui.instructionText, ui.locationNameText, ui.credits1Text, ui.credits2Text })
+        foreach (Text text in gm.level == null && gm.worldMap != null ? new Text[0] : new[] { ui.instructionText, ui.locationNameText, ui.credits1Text, ui.credits2Text })
         {
             if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
             {
@@ -160,6 +239,12 @@ public class Program
             }
         }
         return string.Join("\n", lines) + "\n";
+    }
+
+    static bool Dim(Text text)
+    {
+        Color unset = new Color(50 / 255f, 50 / 255f, 50 / 255f, 1f);
+        return text.color != unset && Mathf.Max(text.color.r, Mathf.Max(text.color.g, text.color.b)) < 0.5f;
     }
 
     static string Shown(Text text)

@@ -18,6 +18,11 @@ namespace Rewired
             {
             }
 
+            internal void Reset()
+            {
+                player = null;
+            }
+
             public Player GetPlayer(int playerId)
             {
                 if (playerId != 0)

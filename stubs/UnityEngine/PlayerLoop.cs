@@ -84,6 +84,7 @@ namespace UnityEngine
             Screen.Reset();
             Cursor.visible = true;
             SceneManager.Reset();
+            Rewired.ReInput.players.Reset();
         }
 
         public static void Broadcast(string message, params object[] args)
