@@ -45,6 +45,7 @@ public static class MainScene
         FillNamed(soundManager.ambience, "ambience");
         FillNamed(spriteManager.chrisHighlight, "highlight");
         FillNamed(spriteManager.monsterShading, "monster shading");
+        FillNamed(spriteManager.chrisShading, "chris shading");
 
         GameObject cameraObject = new GameObject("Main Camera");
         gm.camera = cameraObject.AddComponent<Camera>();
@@ -62,6 +63,12 @@ public static class MainScene
         canvasObject.AddComponent<CanvasScaler>();
         gm.reverbMixerGroup = new AudioMixerGroup();
         new GameObject("EventSystem").AddComponent<EventSystem>();
+        foreach (string name in new[] { "LibraryReaderMenuMainText", "InventoryReaderMenuMainText" })
+        {
+            Text page = new GameObject(name, typeof(RectTransform)).AddComponent<Text>();
+            page.rectTransform.sizeDelta = new Vector2(1200f, 520f);
+            page.fontSize = 40;
+        }
 
         gm.HUD = new GameObject("HUD", typeof(RectTransform));
         gm.MenuSystem = new GameObject("MenuSystem", typeof(RectTransform));

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Rewired;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class Program
@@ -50,14 +51,22 @@ public class Program
                 frames = words.Length > 2 ? int.Parse(words[2]) : 1;
                 Hold(words[1].Split('+').Select(name => (KeyCode)Enum.Parse(typeof(KeyCode), name, true)).ToList(), frames);
                 return "";
+            case "click":
+            case "hover":
+                return Mouse(words[0] == "click", words[1], words.Length > 2 && words[2] == "right");
             case "wait":
                 Frames(words.Length > 1 ? int.Parse(words[1]) : 1);
                 return "";
             case "level":
+                MethodInfo newGameData = typeof(SaveLoadManager).GetMethod("CreateNew" + (words.Length > 2 ? words[2] : "Normal") + "GameData");
+                if (newGameData == null)
+                {
+                    return "no game data SaveLoadManager.CreateNew" + words[2] + "GameData\n";
+                }
                 CreditsModule.PopulateCredits();
-                gm.gameData = SaveLoadManager.CreateNewNormalGameData();
+                gm.gameData = (GameData)newGameData.Invoke(null, null);
                 gm.gameData.slotNumber = gm.currentSlot;
-                gm.StartLevel(rest, true, true, true, 0, 0, true, ChrisModel.FloatStateEnum.NORMAL);
+                gm.StartLevel(words[1], true, true, true, 0, 0, true, ChrisModel.FloatStateEnum.NORMAL);
                 Frames(1);
                 return "";
             case "mouse":
@@ -77,7 +86,7 @@ public class Program
                 Application.Quit();
                 return "";
             default:
-                return "unknown command: " + words[0] + " (press ACTION, hold ACTION VALUE FRAMES, key NAME[+NAME] [FRAMES], wait N, level NAME, mouse X Y, rightclick [X Y] [KEY...], dropdown mode|category|selector OPTION, save, look, quit)\n";
+                return "unknown command: " + words[0] + " (press ACTION, hold ACTION VALUE FRAMES, key NAME[+NAME] [FRAMES], click NAME [right], hover NAME, wait N, level NAME [QuickStart|PreEgypt|PreVortex...], mouse X Y, rightclick [X Y] [KEY...], dropdown mode|category|selector OPTION, save, look, quit)\n";
         }
     }
 
@@ -106,6 +115,39 @@ public class Program
         }
         dropdown.value = index;
         Frames(1);
+        return "";
+    }
+
+    string Mouse(bool click, string name, bool right)
+    {
+        MethodInfo handler = typeof(GameMaster).GetMethod((click ? "HandleClick_" : "HandleHover_") + name);
+        if (handler == null)
+        {
+            return "no GameMaster." + (click ? "HandleClick_" : "HandleHover_") + name + "\n";
+        }
+        Input.mousePosition += new Vector3(1f, 1f, 0f);
+        Frames(1);
+        int button = right ? 1 : 0;
+        if (click)
+        {
+            Input.SetMouseButton(button, true);
+            Frames(1);
+            Input.SetMouseButton(button, false);
+            Frames(1);
+        }
+        PointerEventData pointer = new PointerEventData(EventSystem.current);
+        pointer.position = Input.mousePosition;
+        pointer.button = (PointerEventData.InputButton)button;
+        try
+        {
+            handler.Invoke(gm, handler.GetParameters().Length == 0 ? null : new object[] { pointer });
+            Frames(1);
+        }
+        catch (TargetInvocationException e)
+        {
+            PlayerLoop.errors.Add(e.InnerException);
+            return "Exception: " + e.InnerException + "\n";
+        }
         return "";
     }
 
@@ -203,8 +245,37 @@ public class Program
             {
                 if (camera.Contains(monster.position))
                 {
-                    lines.Add(string.Format(CultureInfo.InvariantCulture, "monster: {0} x={1:0.00} y={2:0.00} hp={3}/{4}", monster.type, monster.position.x, monster.position.y, monster.hp, monster.maxHp));
+                    lines.Add(string.Format(CultureInfo.InvariantCulture, "monster: {0} x={1:0.00} y={2:0.00} hp={3}/{4}{5}", monster.type, monster.position.x, monster.position.y, monster.hp, monster.maxHp, monster.IsDead() ? " dead" : ""));
                 }
+            }
+            if (gm.HUD.activeSelf)
+            {
+                UIManager hud = gm.uiManager;
+                List<string> parts = new List<string>();
+                if (hud.cookieCounterText.enabled)
+                {
+                    parts.Add("cookies " + hud.cookieCounterText.text);
+                }
+                int shown = hud.balloonMeters.Count(meter => meter.activeSelf);
+                if (shown > 0)
+                {
+                    parts.Add("balloons " + hud.balloonMeters.Count(meter => meter.activeSelf && meter.transform.GetChild(2).GetComponent<Image>().enabled) + "/" + shown);
+                }
+                if (hud.magicIcon.activeSelf)
+                {
+                    parts.Add("action " + gm.gameData.currentAction + " (icon " + hud.magicIcon.transform.GetChild(2).GetComponent<Image>().sprite.name + ")");
+                }
+                if (hud.magicMeter.activeSelf)
+                {
+                    parts.Add(string.Format(CultureInfo.InvariantCulture, "magic {0}/{1}", gm.gameData.mp, gm.gameData.maxMp));
+                }
+                lines.Add("hud: " + string.Join(", ", parts));
+            }
+            MonsterModel boss = gm.level != null ? gm.level.bossHealthBarTarget : null;
+            if (boss != null && gm.uiManager.bossHealthMeter.activeSelf)
+            {
+                lines.Add(string.Format(CultureInfo.InvariantCulture, "boss bar: {0} hp={1:0.##}/{2} fill={3:0.000}", boss.type, boss.hp, boss.maxHp,
+                    gm.uiManager.bossHealthMeter.transform.GetChild(1).GetComponent<Image>().fillAmount));
             }
         }
         if (gm.level == null && gm.worldMap != null && gm.worldMap.chris != null)

@@ -195,7 +195,7 @@ public class GeographyTriviaMenuModel : MenuModel {
                   else curQuestion = deck[selectedQuestions[questionIndex]];
                 }
                 else {
-                    gm.gameData.global["GeographyTriviaScore"] = ((correctAnswers / 5f) * 100f).ToString();
+                    gm.gameData.global["GeographyTriviaScore"] = ((correctAnswers / 5f) * 100f).ToString("G7");
                     onCancel();
                 }
             }

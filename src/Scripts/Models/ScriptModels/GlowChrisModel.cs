@@ -15,7 +15,7 @@ public class GlowChrisModel : ScriptModel {
 	}
 		
 	override public void toXML(XmlWriter writer) {
-		writer.WriteStartElement("startTransformation");
+		writer.WriteStartElement("glowChris");
 		writer.WriteAttributeString("color", color);
 		writer.WriteEndElement();
 	}
