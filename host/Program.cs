@@ -229,6 +229,16 @@ public class Program
                     lines.Add("  " + field.Name + ": " + Shown(text) + (Dim(text) ? " (dim)" : ""));
                 }
             }
+            foreach (string group in new[] { "flags", "books" })
+            {
+                FieldInfo groupField = view != null ? view.GetType().GetField(group, BindingFlags.Instance | BindingFlags.NonPublic) : null;
+                GameObject shown = groupField != null ? groupField.GetValue(view) as GameObject : null;
+                if (shown != null && shown.transform.localScale.x > 0f)
+                {
+                    lines.Add("  " + group + ": " + string.Join(" ", view.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Where(f => f.Name.StartsWith(group.TrimEnd('s')) && f.GetValue(view) is Image image && image.enabled).Select(f => f.Name)));
+                }
+            }
         }
         if (gm.level != null && gm.level.chris != null)
         {
@@ -325,7 +335,7 @@ public class Program
 
     static string Cursor(object menu)
     {
-        foreach (string name in new[] { "selection", "cursor", "cursorPosition", "selectedIndex", "choice" })
+        foreach (string name in new[] { "selection", "cursor", "cursorPosition", "selectedIndex", "choice", "state" })
         {
             FieldInfo field = menu.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (field == null || (!field.FieldType.IsEnum && field.FieldType != typeof(int) && field.FieldType != typeof(bool)))

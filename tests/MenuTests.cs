@@ -93,11 +93,15 @@ public class MenuTests
         GameMaster gm = program.gm;
         Run(program, Down, "press Confirm", "wait 2");
         Assert.IsType<VideoMenuModel>(Menu(program));
-        Run(program, Down, Right, Right, Up, Up, Up, Right, "wait 2");
-        Assert.Contains("bloomOnValue: No", program.Look());
-        Assert.Contains("vsyncValue: Every Frame", program.Look());
-        Run(program, Down, "press Confirm", "wait 2");
+        Run(program, Down, Right, Right, Down, Right, Down, Right, Down, Down, Right, "wait 2");
+        Assert.Equal("Every Frame", Shown(program, "vsyncValue"));
+        Assert.Equal("Yes", Shown(program, "windowedValue"));
+        Assert.Equal("1280 x 720", Shown(program, "resolutionValue"));
+        Assert.Equal("No", Shown(program, "bloomOnValue"));
+        Run(program, Down, "press Confirm", "wait 5");
         Assert.Equal(1, QualitySettings.vSyncCount);
+        Assert.False(Screen.fullScreen);
+        Assert.Equal(1280, Screen.width);
         Assert.False(gm.bloomEffect.enabled);
         Assert.Contains("bloomOn=\"False\"", SettingsFile());
         Assert.Contains("vsync=\"1\"", SettingsFile());
@@ -500,6 +504,7 @@ public class MenuTests
         Program program = InLibraryWith(SaveLoadManager.CreateNewPreEgyptGameData);
         GameMaster gm = program.gm;
         gm.gameData.global["GotFlagUSA"] = "true";
+        gm.gameData.global["GotSkyBookJ"] = "true";
         Run(program, "press Menu", "wait 40");
         Assert.IsType<InventoryMenuModel>(Menu(program));
         Assert.True(gm.paused);
@@ -508,6 +513,9 @@ public class MenuTests
         Assert.Equal("Magic 50/50", Shown(program, "magicText"));
         Assert.Equal(gm.GetHintText() + " (dim)", Shown(program, "cloudText"));
         Assert.Null(Shown(program, "completionText"));
+        Assert.Equal("book8", Shown(program, "books"));
+        Assert.Contains("flagUSA", Shown(program, "flags"));
+        Assert.DoesNotContain("flagJapan", Shown(program, "flags"));
 
         Run(program, Down, "press Confirm", "wait 2");
         Assert.Equal(GameData.ActionEnum.FIREBALL, gm.gameData.currentAction);

@@ -8,19 +8,16 @@ using Xunit;
 public class MonsterTests
 {
     HashSet<string> seen = new HashSet<string>();
+    bool measuring;
 
     static Program StartLevel(string name)
     {
         UnityEngine.Random.InitState(7);
         Program program = Session.Start();
-        GameMaster gm = program.gm;
-        CreditsModule.PopulateCredits();
-        gm.gameData = SaveLoadManager.CreateNewNormalGameData();
-        gm.gameData.difficulty = gm.titleScreen.startDifficulty;
-        gm.gameData.slotNumber = gm.currentSlot;
-        gm.StartLevel("Game1/NormalMode/" + name, true, true, true, 0, 0, true, ChrisModel.FloatStateEnum.NORMAL);
+        program.Run("level Game1/NormalMode/" + name);
         program.Frames(20);
-        Assert.Equal("Game1/NormalMode/" + name, gm.level.levelName);
+        Assert.Equal(GameData.DifficultyEnum.Recommended, program.gm.gameData.difficulty);
+        Assert.Equal("Game1/NormalMode/" + name, program.gm.level.levelName);
         return program;
     }
 
@@ -28,6 +25,10 @@ public class MonsterTests
     {
         for (int i = 0; i < frames; i++)
         {
+            if (!measuring)
+            {
+                program.gm.gameData.health = program.gm.gameData.maxHealth;
+            }
             program.Frames(1);
             foreach (MonsterModel monster in program.gm.level.monsters)
             {
@@ -54,12 +55,14 @@ public class MonsterTests
         ChrisModel chris = program.gm.level.chris;
         data.health = data.maxHealth;
         chris.BlinkingInvulnerableTimer = 0;
+        measuring = true;
         for (int i = 0; i < 150 && data.health == data.maxHealth; i++)
         {
             List<Rect> pows = monster.GetMonsterPows();
             chris.position = pows != null && pows.Count > 0 ? pows[0].center : monster.GetHitbox().center;
             Run(program, 1);
         }
+        measuring = false;
         bool hurt = data.health < data.maxHealth;
         data.health = data.maxHealth;
         chris.BlinkingInvulnerableTimer = 0;
@@ -152,7 +155,7 @@ public class MonsterTests
         float fullBar = BarFill(gm);
         Assert.True(Hurts(program, boss), boss.type + " does not hurt Chris");
         List<string> fought = new List<string> { boss.type };
-        bool barFollowed = false;
+        bool barFollowed = false, inflate = false;
         for (int frame = 0; frame < 4000 && level.instructionMessage != victoryText; frame++)
         {
             gm.gameData.health = gm.gameData.maxHealth;
@@ -161,8 +164,10 @@ public class MonsterTests
                 boss = level.bossHealthBarTarget;
                 fought.Add(boss.type);
             }
-            if (boss is BuzzkillModel)
+            inflate |= boss is BuzzkillModel && boss.hp <= 1;
+            if (inflate)
             {
+                gm.gameData.maxBalloons = gm.gameData.balloons = 2;
                 level.chris.FloatState = ChrisModel.FloatStateEnum.FLOATING;
             }
             float before = boss.hp;
@@ -171,8 +176,9 @@ public class MonsterTests
                 boss.Damage(Punch(boss));
             }
             Run(program, 1);
-            if (boss.hp < before && boss.hp > 0 && gm.uiManager.bossHealthMeter.activeSelf)
+            if (boss.hp < before && boss.hp >= 1 && level.bossHealthBarTarget == boss)
             {
+                Assert.Equal(Mathf.Clamp01((boss.hp + 0.041f) / 100.041f + 0.041f), BarFill(gm), 3);
                 barFollowed |= BarFill(gm) < fullBar;
             }
         }
@@ -186,7 +192,7 @@ public class MonsterTests
     public void AlabamaMonstersLiveHurtAndDie()
     {
         Program program = StartLevel("Alabama/Alabama9");
-        Expect(program, "pokerbill/km spider/hkm bat/hkm normal_balloon/p collectable_generator/p kid/p memory_character/p random_object/p "
+        Expect(program, "pokerbill/hkm spider/hkm bat/hkm normal_balloon/p collectable_generator/p kid/p memory_character/p random_object/p "
             + "world_map/p world_map_pin/p world_map_arrow/pm", "");
     }
 
@@ -225,7 +231,7 @@ public class MonsterTests
     public void MexicoMonstersAndMayanIdol()
     {
         Program program = StartLevel("Mexico/Jungle2");
-        Expect(program, "boulder/hm tree_frog/hk spear_trap/h mayan_spitting_face/p boulder_generator/p", "blow_dart");
+        Expect(program, "tree_frog/hk spear_trap/h mayan_spitting_face/p boulder_generator/p boulder/hm", "blow_dart");
         Beat(StartLevel("Mexico/JungleBoss"), "The idol is beaten!", "mayan_idol");
     }
 
@@ -291,7 +297,7 @@ public class MonsterTests
     public void EgyptMonstersSusanAndSelqet()
     {
         Program program = StartLevel("Egypt/Desert2");
-        Expect(program, "mummy/hk spike_wall/h sandstorm_generator/p", "flying_rock");
+        Expect(program, "mummy/hk spike_wall/h sandstorm_generator/p", "flying_rock bat");
         Beat(StartLevel("Egypt/DesertBoss"), "Susan and Selqet are beaten!", "susan", "selqet");
     }
 

@@ -23,7 +23,7 @@ public class ScriptTests
     static void RunTo(Program program, string script)
     {
         LevelModel level = program.gm.level;
-        for (int i = 0; i < 600 && (level.currentHotspot == null || level.currentHotspot.scripts[level.currentScript].GetType().Name != script); i++)
+        for (int i = 0; i < 600 && (script == null ? level.currentHotspot != null : level.currentHotspot == null || level.currentHotspot.scripts[level.currentScript].GetType().Name != script); i++)
         {
             program.Run("wait 1");
             if (level.currentMessage != null && level.currentMessage.currentCharacter >= level.currentMessage.msg.Length)
@@ -59,6 +59,12 @@ public class ScriptTests
             Assert.True(Flag(program, "A." + condition + ".no") != Flag(program, "B." + condition + ".no"), condition);
         }
         Assert.True(Flag(program, "A.unlocksAllowed.yes") && Flag(program, "B.isSteamDemo.no"));
+        Program demo = Session.Start("--steam-demo");
+        demo.Run("level Game1/NormalMode/Alabama/Alabama2");
+        demo.gm.gameData.unlocksBlocked = true;
+        demo.Run("wait 5");
+        Assert.True(Flag(demo, "A.unlocksAllowed.no") && Flag(demo, "B.isSteamDemo.yes"));
+        Assert.True(Flag(demo, "B.locked.yes"));
         Assert.True(Flag(program, "FlowPartA") && Flag(program, "FlowPartB"));
         Assert.True(Flag(program, "FlowQueryYes") && Flag(program, "FlowQueryNo"));
         Assert.True(Flag(program, "FlowDone"));
@@ -175,7 +181,7 @@ public class ScriptTests
     }
 
     [Fact]
-    public void TransitionsStartRestartAndLeaveLevels()
+    public void TransitionsStartRestartAndEndTheGame()
     {
         Program program = Level("Alabama3");
         program.Run("wait 20");
@@ -198,11 +204,11 @@ public class ScriptTests
         Assert.Equal(3f, program.gm.level.chris.position.x);
         Say(program);
         program.Run("wait 90");
-        Assert.Contains("queryText: Float up to the world map?", program.Look());
+        Assert.Contains("queryText: Cross the creek to the windy field?", program.Look());
         program.Run("hold Move Horizontal Menu -1 1");
         program.Run("press Confirm");
         program.Run("wait 60");
-        Assert.StartsWith("mode: world map", program.Look());
+        Assert.Equal("Game1/NormalMode/Alabama/Alabama7", program.gm.levelName);
 
         program = Level("Alabama6");
         program.gm.gameData.global["CreekSweptBack"] = "true";
@@ -224,10 +230,22 @@ public class ScriptTests
         ChrisModel chris = level.chris;
         RunTo(program, "GlowChrisModel");
         Assert.Equal(-9.95f, chris.position.y, 2);
+        System.IO.StringWriter saved = new System.IO.StringWriter();
+        using (System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(saved))
+        {
+            level.currentHotspot.scripts[level.currentScript].toXML(writer);
+        }
+        System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+        document.LoadXml(saved.ToString());
+        Assert.IsType<GlowChrisModel>(LevelLoader.getScriptModel(document.DocumentElement, level));
         Assert.True(chris.FacingRight);
         RunTo(program, "WalkChrisModel");
         program.Run("wait 51");
         Assert.True(chris.position.x > 8f);
+        RunTo(program, "LetChrisFallModel");
+        Assert.Equal(-7f, chris.position.y, 1);
+        RunTo(program, "MessageModel");
+        Assert.Equal(-9.95f, chris.position.y, 2);
         RunTo(program, "MagicallyImprisonChrisModel");
         Assert.Equal(8f, chris.position.x, 0);
         Assert.Equal(-7f, chris.position.y, 0);
@@ -244,14 +262,19 @@ public class ScriptTests
         RunTo(program, "WaitModel");
         Assert.True(chris.hidden);
         Assert.False(chris.tethered);
-        RunTo(program, "SetInstructionTextModel");
-        program.Run("wait 2");
-        Assert.Null(level.currentHotspot);
+        RunTo(program, null);
         Assert.False(chris.hidden);
         Assert.True(chris.hangingStoryMode);
-        Assert.Equal(16f, chris.position.x, 1);
+        Assert.Equal(22.3f, chris.position.x, 1);
         Assert.Equal(0, level.monsters.FindAll(monster => monster.type == "purple_spell").Count);
-        Assert.Contains("text InstructionText: Hang from the ledge and press Z to pull yourself up.", program.Look());
+        Assert.Contains("text InstructionText: Jump at the ledge to grab it, then press Z to pull yourself up.", program.Look());
+        program.Run("hold Move Horizontal 1 4");
+        Assert.True(chris.Hanging);
+        for (int i = 0; i < 30 && !Flag(program, "WindyFieldClimbed"); i++)
+        {
+            program.Run("press Jump");
+        }
+        Assert.True(Flag(program, "WindyFieldClimbed"));
     }
 
     [Fact]
@@ -262,6 +285,8 @@ public class ScriptTests
         LevelModel level = program.gm.level;
         MonsterModel countJr = level.monsterMap["CountJr"];
         RunTo(program, "MessageModel");
+        Assert.Same(countJr, level.bossHealthBarTarget);
+        Assert.Equal(countJr.maxHp, countJr.hp);
         Assert.Equal(12f, countJr.position.x, 1);
         Assert.Contains(level.monsterMap["Josh"], level.monsters);
         RunTo(program, "ShootCountJrSpellAtModel");
@@ -281,7 +306,74 @@ public class ScriptTests
         Assert.Contains(level.monstersToRemove, monster => monster.type == "penguin_slider");
         Assert.Contains(level.monsters, monster => monster.type == "random_object");
         RunTo(program, "StartLevelModel");
+        Assert.Null(level.bossHealthBarTarget);
         Assert.DoesNotContain(countJr, level.monsters);
         Assert.DoesNotContain(level.monsterMap["Josh"], level.monsters);
+    }
+
+    [Fact]
+    public void MenuScriptsOpenMenusAndCinematicsEndOnTheWorldMap()
+    {
+        Program program = Level("Alabama11");
+        program.Run("wait 20");
+        Say(program);
+        Assert.IsType<InventoryMenuModel>(program.gm.pauseMenu);
+        Assert.Equal("SUPER BOUNCE", ((InventoryMenuModel)program.gm.pauseMenu).animationSelection);
+        program.Run("wait 220");
+        Assert.Null(program.gm.pauseMenu);
+        System.Type[] menus = { typeof(LibraryMenuModel), typeof(MusicianMenuModel), typeof(LevelYesNoQueryModel), typeof(LibraryReaderMenuModel), typeof(GeographyTriviaMenuModel) };
+        foreach (System.Type menu in menus)
+        {
+            program.Run("hold Move Horizontal 1 40");
+            Assert.IsType(menu, program.gm.level.levelMenu);
+            program.Run("press Cancel");
+            program.Run("wait 20");
+        }
+        for (int i = 0; i < 14 && program.gm.level.levelMenu != null; i++)
+        {
+            program.Run("press Confirm");
+            program.Run("wait 40");
+        }
+        Assert.True(Flag(program, "FairTriviaPlayed"));
+        program.Run("hold Move Horizontal 1 60");
+        program.Run("wait 40");
+        Assert.Contains("monster: end_title_card", program.Look());
+        program.Run("press Jump");
+        program.Run("wait 40");
+        Assert.Contains("monster: demo_reel", program.Look());
+        program.Run("press Jump");
+        program.Run("wait 60");
+        Assert.StartsWith("mode: world map", program.Look());
+    }
+
+    [Fact]
+    public void CameraEffectsAndGeometryScriptsChangeTheLevel()
+    {
+        Program program = Level("Alabama10");
+        program.Run("wait 5");
+        LevelModel level = program.gm.level;
+        MonsterModel kim = level.monsterMap["Kim"];
+        RunTo(program, "MessageModel");
+        Assert.Same(kim.view.monsterPrefab, level.cameraTarget);
+        Assert.True(program.gm.GetCameraRect().center.x > 20f);
+        Say(program);
+        program.Run("wait 1");
+        Assert.True(level.view.shakeCameraAmount > 0);
+        Assert.Contains(level.particles, particle => particle.type == "Explosion");
+        Assert.Empty(level.decorations);
+        Assert.Equal("", level.tiles.tiles[15][9]);
+        Assert.False(level.tiles.obstacles[15][9]);
+        Assert.Equal("Alabama/RockTile", level.tiles.tiles[16][9]);
+        Assert.False(level.tiles.obstacles[16][9]);
+        Assert.True(level.view.IsCollisionPhysicsActive());
+        Assert.Single(level.collectables);
+        Assert.Equal(10f, level.collectables[0].x);
+        Assert.True(level.dark && program.gm.darknessPunchOutEffect.enabled);
+        Assert.True(level.animationsFrozen);
+        Say(program);
+        Assert.False(level.dark || program.gm.darknessPunchOutEffect.enabled);
+        Assert.Equal(new Color(0, 0.5f, 0, 0.5f), program.gm.faderController.fadeColor);
+        RunTo(program, "StartLevelModel");
+        Assert.Equal(new Color(0, 0, 0, 1), program.gm.faderController.fadeColor);
     }
 }
