@@ -279,7 +279,10 @@ public class Program
                 {
                     parts.Add(string.Format(CultureInfo.InvariantCulture, "magic {0}/{1}", gm.gameData.mp, gm.gameData.maxMp));
                 }
-                lines.Add("hud: " + string.Join(", ", parts));
+                if (parts.Count > 0)
+                {
+                    lines.Add("hud: " + string.Join(", ", parts));
+                }
             }
             MonsterModel boss = gm.level != null ? gm.level.bossHealthBarTarget : null;
             if (boss != null && gm.uiManager.bossHealthMeter.activeSelf)

@@ -1,37 +1,11 @@
 // Stand-in for Unity's UnityEngine.Camera (an orthographic camera at its transform's position; no rendering).
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        private static readonly List<Camera> allCameras = new List<Camera>();
-
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
-
-        public Camera()
-        {
-            allCameras.Add(this);
-        }
-
-        public static Camera main
-        {
-            get
-            {
-                allCameras.RemoveAll(c => c == null);
-                foreach (Camera camera in allCameras)
-                {
-                    if (camera.isActiveAndEnabled && camera.CompareTag("MainCamera"))
-                    {
-                        return camera;
-                    }
-                }
-                return null;
-            }
-        }
 
         private Rect PixelRect
         {
@@ -84,22 +58,6 @@ namespace UnityEngine
                 (position.y - pixels.y) / pixels.height,
                 position.z);
             return ViewportToWorldPoint(viewport);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Rect pixels = PixelRect;
-            Vector3 viewport = WorldToViewportPoint(position);
-            return new Vector3(
-                pixels.x + viewport.x * pixels.width,
-                pixels.y + viewport.y * pixels.height,
-                viewport.z);
-        }
-
-        protected internal override void OnCloned(Component original)
-        {
-            base.OnCloned(original);
-            allCameras.Add(this);
         }
     }
 }

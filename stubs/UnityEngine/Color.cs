@@ -57,11 +57,6 @@ namespace UnityEngine
             get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); }
         }
 
-        public static Color cyan
-        {
-            get { return new Color(0f, 1f, 1f, 1f); }
-        }
-
         public static Color magenta
         {
             get { return new Color(1f, 0f, 1f, 1f); }
@@ -70,16 +65,6 @@ namespace UnityEngine
         public static Color gray
         {
             get { return new Color(0.5f, 0.5f, 0.5f, 1f); }
-        }
-
-        public static Color grey
-        {
-            get { return new Color(0.5f, 0.5f, 0.5f, 1f); }
-        }
-
-        public static Color clear
-        {
-            get { return new Color(0f, 0f, 0f, 0f); }
         }
 
         public static Color Lerp(Color a, Color b, float t)
@@ -93,22 +78,12 @@ namespace UnityEngine
             return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
         }
 
-        public static Color operator -(Color a, Color b)
-        {
-            return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
-        }
-
         public static Color operator *(Color a, Color b)
         {
             return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
         }
 
         public static Color operator *(Color a, float b)
-        {
-            return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-        }
-
-        public static Color operator *(float b, Color a)
         {
             return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
         }
@@ -131,11 +106,6 @@ namespace UnityEngine
         public static implicit operator Vector4(Color c)
         {
             return new Vector4(c.r, c.g, c.b, c.a);
-        }
-
-        public static implicit operator Color(Vector4 v)
-        {
-            return new Color(v.x, v.y, v.z, v.w);
         }
 
         public override bool Equals(object other)

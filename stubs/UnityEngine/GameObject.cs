@@ -12,8 +12,6 @@ namespace UnityEngine
         internal bool isPlaceholderValue;
         internal int sceneIndex;
 
-        public string tag = "Untagged";
-
         public GameObject() : this("New Game Object")
         {
         }
@@ -74,11 +72,6 @@ namespace UnityEngine
             get { return isPlaceholderValue; }
         }
 
-        public bool isPrefab
-        {
-            get { return isPrefabValue; }
-        }
-
         public Transform transform
         {
             get { return (Transform)components[0]; }
@@ -115,11 +108,6 @@ namespace UnityEngine
             {
                 PlayerLoop.HierarchyActivationChanged(this, now);
             }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
         }
 
         public T AddComponent<T>() where T : Component
@@ -171,32 +159,6 @@ namespace UnityEngine
                 }
             }
             return list.ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            List<T> list = new List<T>();
-            CollectInChildren(list, includeInactive);
-            return list.ToArray();
-        }
-
-        private void CollectInChildren<T>(List<T> list, bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy)
-            {
-                return;
-            }
-            list.AddRange(GetComponents<T>());
-            foreach (Transform child in transform.children)
-            {
-                child.gameObject.CollectInChildren(list, includeInactive);
-            }
         }
 
         public static GameObject Find(string name)

@@ -145,11 +145,6 @@ namespace UnityEngine
             SetHeld(KeyCode.Mouse0 + button, down);
         }
 
-        public static void ReleaseAll()
-        {
-            held.Clear();
-        }
-
         public static bool GetKey(KeyCode key)
         {
             return thisFrame.Contains(key);

@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public int positionCount
         {
-            get { return positions.Length; }
             set
             {
                 Vector3[] resized = new Vector3[Mathf.Max(0, value)];
@@ -33,11 +32,6 @@ namespace UnityEngine
                 return;
             }
             positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return positions[index];
         }
 
         public void SetPositions(Vector3[] newPositions)

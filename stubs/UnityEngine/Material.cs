@@ -27,22 +27,9 @@ namespace UnityEngine
             textures = new Dictionary<string, Texture>(source.textures);
         }
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
         public void SetFloat(string name, float value)
         {
             floats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            float value;
-            floats.TryGetValue(name, out value);
-            return value;
         }
 
         public void SetColor(string name, Color value)
@@ -50,35 +37,14 @@ namespace UnityEngine
             colors[name] = value;
         }
 
-        public Color GetColor(string name)
-        {
-            Color value;
-            colors.TryGetValue(name, out value);
-            return value;
-        }
-
         public void SetVector(string name, Vector4 value)
         {
             vectors[name] = value;
         }
 
-        public Vector4 GetVector(string name)
-        {
-            Vector4 value;
-            vectors.TryGetValue(name, out value);
-            return value;
-        }
-
         public void SetTexture(string name, Texture value)
         {
             textures[name] = value;
-        }
-
-        public Texture GetTexture(string name)
-        {
-            Texture value;
-            textures.TryGetValue(name, out value);
-            return value;
         }
     }
 }
