@@ -42,10 +42,5 @@ namespace Rewired
             invert = assignment.invert;
             keyCode = assignment.keyboardKey;
         }
-
-        internal ElementAssignment ToAssignment()
-        {
-            return new ElementAssignment(elementType, elementIdentifierId, axisRange, keyCode, actionId, axisContribution, invert);
-        }
     }
 }

@@ -10,14 +10,12 @@ namespace Rewired
     {
         public int id { get; }
         public ControllerType type { get; }
-        public string name { get; }
         public string hardwareIdentifier { get; }
 
-        protected Controller(int id, ControllerType type, string name, string hardwareIdentifier)
+        protected Controller(int id, ControllerType type, string hardwareIdentifier)
         {
             this.id = id;
             this.type = type;
-            this.name = name;
             this.hardwareIdentifier = hardwareIdentifier;
         }
 
@@ -32,7 +30,7 @@ namespace Rewired
     {
         private static KeyCode[] keys;
 
-        internal Keyboard() : base(0, ControllerType.Keyboard, "Keyboard", "Keyboard")
+        internal Keyboard() : base(0, ControllerType.Keyboard, "Keyboard")
         {
         }
 
@@ -127,7 +125,7 @@ namespace Rewired
             "Mouse Horizontal", "Mouse Vertical", "Mouse Wheel", "Left Mouse Button", "Right Mouse Button", "Middle Mouse Button"
         };
 
-        internal Mouse() : base(0, ControllerType.Mouse, "Mouse", "Mouse")
+        internal Mouse() : base(0, ControllerType.Mouse, "Mouse")
         {
         }
 
@@ -176,7 +174,7 @@ namespace Rewired
     {
         public Guid hardwareTypeGuid { get; }
 
-        internal Joystick(int id, string name, string hardwareIdentifier, Guid hardwareTypeGuid) : base(id, ControllerType.Joystick, name, hardwareIdentifier)
+        internal Joystick(int id, string hardwareIdentifier, Guid hardwareTypeGuid) : base(id, ControllerType.Joystick, hardwareIdentifier)
         {
             this.hardwareTypeGuid = hardwareTypeGuid;
         }

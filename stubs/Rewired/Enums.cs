@@ -27,10 +27,4 @@ namespace Rewired
         Axis,
         Button
     }
-
-    public enum InputActionType
-    {
-        Axis,
-        Button
-    }
 }

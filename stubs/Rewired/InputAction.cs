@@ -5,13 +5,11 @@ namespace Rewired
     {
         public int id { get; }
         public string name { get; }
-        public InputActionType type { get; }
 
-        public InputAction(int id, string name, InputActionType type)
+        public InputAction(int id, string name)
         {
             this.id = id;
             this.name = name;
-            this.type = type;
         }
     }
 }

@@ -4,12 +4,10 @@ namespace Rewired
     public class InputLayout
     {
         public int id { get; }
-        public string name { get; }
 
-        public InputLayout(int id, string name)
+        public InputLayout(int id)
         {
             this.id = id;
-            this.name = name;
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for Rewired's Player (actions read from the player's keyboard and mouse maps, rebinding, polling and save data).
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,16 +11,8 @@ namespace Rewired
 
         private class ActionState
         {
-            public float overrideValue;
-            public float overrideBefore;
-            public int overrideSetFrame = int.MinValue;
             public readonly float[] lastPressTime = { float.NegativeInfinity, float.NegativeInfinity };
             public readonly bool[] doublePressed = new bool[2];
-
-            public float OverrideValue(bool previousFrame)
-            {
-                return previousFrame && overrideSetFrame == Time.frameCount - 1 ? overrideBefore : overrideValue;
-            }
         }
 
         private readonly Dictionary<int, ActionState> states = new Dictionary<int, ActionState>();
@@ -34,13 +25,11 @@ namespace Rewired
         internal readonly List<InputBehavior> behaviors = new List<InputBehavior>();
 
         public int id { get; }
-        public string name { get; }
         public ControllerHelper controllers { get; }
 
-        internal Player(int id, string name)
+        internal Player(int id)
         {
             this.id = id;
-            this.name = name;
             behaviors.Add(new InputBehavior(0, "Default"));
             foreach (InputAction action in ReInput.mapping.Actions)
             {
@@ -108,23 +97,6 @@ namespace Rewired
         {
         }
 
-        // Host-facing: adds value (-1..1) to what the bound keys give the action from the next frame on; 1 holds a button action, 0 releases.
-        public void SetAxisOverride(string actionName, float value)
-        {
-            InputAction action = ReInput.mapping.GetAction(actionName);
-            if (action == null)
-            {
-                throw new ArgumentException("No Rewired action named " + actionName);
-            }
-            ActionState state = states[action.id];
-            if (state.overrideSetFrame != Time.frameCount)
-            {
-                state.overrideBefore = state.overrideValue;
-                state.overrideSetFrame = Time.frameCount;
-            }
-            state.overrideValue = Mathf.Clamp(value, -1f, 1f);
-        }
-
         public PlayerSaveData GetSaveData(bool userAssignableMapsOnly)
         {
             List<ControllerMapSaveData> mapSaveData = new List<ControllerMapSaveData>();
@@ -160,7 +132,7 @@ namespace Rewired
 
         private float ReadValue(InputAction action, bool previousFrame)
         {
-            float value = states[action.id].OverrideValue(previousFrame);
+            float value = 0f;
             foreach (ControllerMap map in controllers.maps.AllMaps)
             {
                 if (!map.enabled)
@@ -186,13 +158,11 @@ namespace Rewired
             }
             observedFrame = Time.frameCount;
             float now = Time.unscaledTime;
-            bool overridden = false;
             foreach (InputAction action in ReInput.mapping.Actions)
             {
                 ActionState state = states[action.id];
                 float value = ReadValue(action, false);
                 float previousValue = ReadValue(action, true);
-                overridden |= state.overrideValue != 0f;
                 for (int pole = PositiveIndex; pole <= NegativeIndex; pole++)
                 {
                     state.doublePressed[pole] = false;
@@ -210,17 +180,17 @@ namespace Rewired
                     }
                 }
             }
-            UpdateLastActiveController(overridden);
+            UpdateLastActiveController();
         }
 
-        private void UpdateLastActiveController(bool overridden)
+        private void UpdateLastActiveController()
         {
             Vector3 mousePosition = Input.mousePosition;
             bool mouseMoved = hasMousePosition && (mousePosition.x != lastMouseX || mousePosition.y != lastMouseY);
             hasMousePosition = true;
             lastMouseX = mousePosition.x;
             lastMouseY = mousePosition.y;
-            if (overridden || ReInput.controllers.Keyboard.IsAnyElementActive())
+            if (ReInput.controllers.Keyboard.IsAnyElementActive())
             {
                 controllers.lastActiveController = ReInput.controllers.Keyboard;
             }

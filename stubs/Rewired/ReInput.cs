@@ -31,7 +31,7 @@ namespace Rewired
                 }
                 if (player == null)
                 {
-                    player = new Player(0, "Player0");
+                    player = new Player(0);
                 }
                 return player;
             }
@@ -51,25 +51,25 @@ namespace Rewired
         {
             private readonly List<InputAction> actions = new List<InputAction>
             {
-                new InputAction(0, "Move Horizontal", InputActionType.Axis),
-                new InputAction(1, "Move Vertical", InputActionType.Axis),
-                new InputAction(2, "Jump", InputActionType.Button),
-                new InputAction(3, "Punch", InputActionType.Button),
-                new InputAction(4, "Inflate", InputActionType.Button),
-                new InputAction(5, "Menu", InputActionType.Button),
-                new InputAction(6, "Confirm", InputActionType.Button),
-                new InputAction(7, "Switch Spell Left", InputActionType.Button),
-                new InputAction(8, "Switch Spell Right", InputActionType.Button),
-                new InputAction(9, "Move Horizontal Menu", InputActionType.Axis),
-                new InputAction(10, "Move Vertical Menu", InputActionType.Axis),
-                new InputAction(11, "Cancel", InputActionType.Button),
-                new InputAction(15, "Camera Up", InputActionType.Button),
-                new InputAction(16, "Camera Down", InputActionType.Button),
-                new InputAction(17, "Super Bounce", InputActionType.Button),
-                new InputAction(18, "Sonic Burst Punch", InputActionType.Button)
+                new InputAction(0, "Move Horizontal"),
+                new InputAction(1, "Move Vertical"),
+                new InputAction(2, "Jump"),
+                new InputAction(3, "Punch"),
+                new InputAction(4, "Inflate"),
+                new InputAction(5, "Menu"),
+                new InputAction(6, "Confirm"),
+                new InputAction(7, "Switch Spell Left"),
+                new InputAction(8, "Switch Spell Right"),
+                new InputAction(9, "Move Horizontal Menu"),
+                new InputAction(10, "Move Vertical Menu"),
+                new InputAction(11, "Cancel"),
+                new InputAction(15, "Camera Up"),
+                new InputAction(16, "Camera Down"),
+                new InputAction(17, "Super Bounce"),
+                new InputAction(18, "Sonic Burst Punch")
             };
 
-            private readonly InputLayout defaultLayout = new InputLayout(0, "Default");
+            private readonly InputLayout defaultLayout = new InputLayout(0);
 
             private readonly (string action, Pole pole, KeyCode key)[] defaultKeyboardBindings =
             {

@@ -84,15 +84,6 @@ namespace UnityEngine
                 }
                 return position < length ? position : 0f;
             }
-            set
-            {
-                if (paused)
-                {
-                    pausedPosition = value;
-                }
-                startPosition = value;
-                startClock = Clock;
-            }
         }
 
         public bool isPlaying

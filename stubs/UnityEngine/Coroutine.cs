@@ -1,20 +1,10 @@
-// Stand-in for Unity's coroutine types: YieldInstruction, Coroutine and WaitForSeconds (run by PlayerLoop).
+// Stand-in for Unity's coroutine types: YieldInstruction and Coroutine (run by PlayerLoop).
 using System.Collections;
 
 namespace UnityEngine
 {
     public class YieldInstruction
     {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -24,7 +14,6 @@ namespace UnityEngine
         internal object waitingOn;
         internal Coroutine waiter;
         internal int resumeFrame;
-        internal double resumeTime;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -48,10 +37,6 @@ namespace UnityEngine
             if (waitingOn == null)
             {
                 return Time.frameCount >= resumeFrame;
-            }
-            if (waitingOn is WaitForSeconds)
-            {
-                return Time.timeAsDouble >= resumeTime - 1e-6;
             }
             if (waitingOn is Coroutine)
             {
@@ -95,10 +80,6 @@ namespace UnityEngine
                         continue;
                     }
                     other.waiter = this;
-                }
-                else if (yielded is WaitForSeconds)
-                {
-                    resumeTime = Time.timeAsDouble + ((WaitForSeconds)yielded).seconds;
                 }
                 return;
             }

@@ -38,11 +38,6 @@ namespace UnityEngine
             set { nameValue = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return instanceId;
-        }
-
         internal Object CloneObject()
         {
             Object copy = (Object)MemberwiseClone();
@@ -72,11 +67,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return !IsNull(o);
-        }
-
         public override bool Equals(object other)
         {
             if (other == null)
@@ -97,24 +87,9 @@ namespace UnityEngine
             return name + " (" + GetType().FullName + ")";
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)PlayerLoop.Clone(original, null, false, Vector3.zero, Quaternion.identity);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)PlayerLoop.Clone(original, null, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)PlayerLoop.Clone(original, parent, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)PlayerLoop.Clone(original, parent, false, Vector3.zero, Quaternion.identity);
         }
 
         public static void Destroy(Object obj, float t = 0f)
@@ -141,16 +116,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object
         {
             return (T)PlayerLoop.FindObjectOfType(typeof(T));
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            return PlayerLoop.FindObjectOfType(type);
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return PlayerLoop.FindObjectsOfType(typeof(T)).ConvertAll(o => (T)o).ToArray();
         }
     }
 }

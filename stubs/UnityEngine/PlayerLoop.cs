@@ -87,19 +87,6 @@ namespace UnityEngine
             Rewired.ReInput.players.Reset();
         }
 
-        public static void Broadcast(string message, params object[] args)
-        {
-            int count = behaviours.Count;
-            for (int i = 0; i < count; i++)
-            {
-                MonoBehaviour mb = behaviours[i];
-                if (!mb.destroyed && mb.awoken && mb.gameObject.activeInHierarchy)
-                {
-                    Send(mb, message, args);
-                }
-            }
-        }
-
         internal static void Report(Exception e)
         {
             errors.Add(e);

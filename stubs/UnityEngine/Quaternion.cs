@@ -28,7 +28,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles
         {
-            get { return ToEuler(this); }
             set { this = Euler(value); }
         }
 
@@ -124,27 +123,6 @@ namespace UnityEngine
             return (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
         }
 
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            return LerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            float sign = Dot(a, b) < 0f ? -1f : 1f;
-            Quaternion mixed = new Quaternion(
-                a.x + (sign * b.x - a.x) * t,
-                a.y + (sign * b.y - a.y) * t,
-                a.z + (sign * b.z - a.z) * t,
-                a.w + (sign * b.w - a.w) * t);
-            return Normalize(mixed);
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             double cos = (double)a.x * b.x + (double)a.y * b.y + (double)a.z * b.z + (double)a.w * b.w;
@@ -206,16 +184,6 @@ namespace UnityEngine
                 point.z + rotation.w * tz + (rotation.x * ty - rotation.y * tx));
         }
 
-        public static bool operator ==(Quaternion lhs, Quaternion rhs)
-        {
-            return Dot(lhs, rhs) > 1f - kEpsilon;
-        }
-
-        public static bool operator !=(Quaternion lhs, Quaternion rhs)
-        {
-            return !(lhs == rhs);
-        }
-
         private static Quaternion FromTo(Vector3 from, Vector3 to)
         {
             Vector3 axis = Vector3.Cross(from, to);
@@ -268,47 +236,6 @@ namespace UnityEngine
                 qz = 0.25 * s;
             }
             return Normalize(new Quaternion((float)qx, (float)qy, (float)qz, (float)qw));
-        }
-
-        private static Vector3 ToEuler(Quaternion q)
-        {
-            double qx = q.x, qy = q.y, qz = q.z, qw = q.w;
-            double m02 = 2.0 * (qx * qz + qw * qy);
-            double m00 = 1.0 - 2.0 * (qy * qy + qz * qz);
-            double m10 = 2.0 * (qx * qy + qw * qz);
-            double m11 = 1.0 - 2.0 * (qx * qx + qz * qz);
-            double m12 = 2.0 * (qy * qz - qw * qx);
-            double m20 = 2.0 * (qx * qz - qw * qy);
-            double m22 = 1.0 - 2.0 * (qx * qx + qy * qy);
-            double ex, ey, ez;
-            if (m12 < 0.999999 && m12 > -0.999999)
-            {
-                ex = Math.Asin(-m12);
-                ey = Math.Atan2(m02, m22);
-                ez = Math.Atan2(m10, m11);
-            }
-            else
-            {
-                ex = m12 <= -0.999999 ? Math.PI / 2.0 : -Math.PI / 2.0;
-                ey = Math.Atan2(-m20, m00);
-                ez = 0.0;
-            }
-            return new Vector3(MakePositive(ex), MakePositive(ey), MakePositive(ez));
-        }
-
-        private static float MakePositive(double radians)
-        {
-            double degrees = radians * (180.0 / Math.PI);
-            double flip = -0.0001 * (180.0 / Math.PI);
-            if (degrees < flip)
-            {
-                degrees += 360.0;
-            }
-            else if (degrees > 360.0 + flip)
-            {
-                degrees -= 360.0;
-            }
-            return (float)(degrees + 0.0);
         }
 
         public override bool Equals(object other)

@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public Material sharedMaterial
         {
-            get { return sharedMaterialValue; }
             set
             {
                 sharedMaterialValue = value;

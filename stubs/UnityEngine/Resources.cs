@@ -1,7 +1,6 @@
 // Stand-in for Unity's Resources and TextAsset (text files from the Resources folder beside the program).
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -21,11 +20,6 @@ namespace UnityEngine
         public string text
         {
             get { return textValue; }
-        }
-
-        public byte[] bytes
-        {
-            get { return Encoding.UTF8.GetBytes(textValue); }
         }
 
         public override string ToString()

@@ -11,9 +11,6 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public float progress { get; private set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed;
 
         internal AsyncOperation(Action activate)
         {
@@ -36,10 +33,6 @@ namespace UnityEngine
             }
             progress = 1f;
             isDone = true;
-            if (completed != null)
-            {
-                completed(this);
-            }
         }
     }
 }

@@ -46,16 +46,6 @@ namespace UnityEngine
             get { return Vector2.zero; }
         }
 
-        public Vector2 pivot
-        {
-            get { return pivotInPixels; }
-        }
-
-        public float pixelsPerUnit
-        {
-            get { return pixelsPerUnitValue; }
-        }
-
         public Bounds bounds
         {
             get

@@ -39,11 +39,6 @@ namespace UnityEngine
             get { return (float)unscaledTimeValue; }
         }
 
-        public static float realtimeSinceStartup
-        {
-            get { return (float)unscaledTimeValue; }
-        }
-
         internal static void Reset()
         {
             timeValue = 0;

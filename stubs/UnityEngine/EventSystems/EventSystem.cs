@@ -37,10 +37,7 @@ namespace UnityEngine.EventSystems
                 Rect onScreen = new Rect(origin.x + local.x * scale.x, origin.y + local.y * scale.y, local.width * scale.x, local.height * scale.y);
                 if (onScreen.Contains(eventData.position))
                 {
-                    RaycastResult result = new RaycastResult();
-                    result.gameObject = graphic.gameObject;
-                    result.screenPosition = eventData.position;
-                    raycastResults.Add(result);
+                    raycastResults.Add(new RaycastResult());
                 }
             }
         }

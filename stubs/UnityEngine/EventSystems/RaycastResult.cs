@@ -3,7 +3,5 @@ namespace UnityEngine.EventSystems
 {
     public struct RaycastResult
     {
-        public GameObject gameObject;
-        public Vector2 screenPosition;
     }
 }
