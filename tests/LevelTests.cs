@@ -246,6 +246,30 @@ public class LevelTests
     }
 
     [Fact]
+    public void AtZeroHealthWithoutOnDeathChrisFallsTheLevelFadesAndOnFinalDeathRuns()
+    {
+        Program program = Session.Start();
+        GameMaster gm = program.gm;
+        program.Run("level Game1/NormalMode/Alabama/Alabama9 QuickStart");
+        LevelModel level = gm.level;
+        gm.gameData.health = 1;
+        Down("Move Horizontal");
+        Assert.True(FramesUntil(program, 200, () => level.chris.DeathState != ChrisModel.DeathStateEnum.ALIVE));
+        Up("Move Horizontal");
+        Assert.True(FramesUntil(program, 400, () => gm.gameData.IsFlagSet("MonsterMeadowFinalDeath")));
+        Assert.Same(level.onFinalDeathScript, level.currentHotspot);
+        program.Run("wait 60");
+        Assert.Contains("dialog: Those critters got me.", program.Look());
+        program.Run("press Jump");
+        program.Run("wait 30");
+        program.Run("press Jump");
+        Assert.True(FramesUntil(program, 200, () => gm.level != level && gm.level != null));
+        Assert.Equal(3f, gm.gameData.health);
+        Assert.Equal(ChrisModel.DeathStateEnum.ALIVE, gm.level.chris.DeathState);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void MenuPausesIntoTheInventoryResumeReturnsAndSaveAndQuitGoesToTheTitle()
     {
         Program program = StartAlabama1(SaveLoadManager.CreateNewQuickStartGameData);
