@@ -117,8 +117,11 @@ public class WorldMapTests
         GameMaster gm = program.gm;
         program.Run("press Jump");
         program.Frames(60);
-        program.Run("hold Move Horizontal 1 150");
-        program.Frames(60);
+        program.Run("hold Move Horizontal 1 80");
+        program.Run("hold Inflate 1 300");
+        program.Run("hold Move Horizontal -1 1");
+        program.Run("press Confirm");
+        program.Frames(100);
         Assert.NotNull(gm.worldMap);
         Assert.Contains("Mexico (fire) [checkpoint]", program.Look());
 
@@ -132,8 +135,10 @@ public class WorldMapTests
         Assert.Equal("Game1/NormalMode/Mexico/Jungle1", gm.levelName);
         Assert.Equal(12f, gm.level.chris.position.x, 3);
 
-        program.Run("hold Move Horizontal 1 90");
-        program.Frames(60);
+        program.Run("hold Inflate 1 300");
+        program.Run("hold Move Horizontal -1 1");
+        program.Run("press Confirm");
+        program.Frames(100);
         program.Run("press Jump");
         program.Frames(10);
         program.Run("hold Move Horizontal 1 1");
