@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class WorldMapArrowMonsterModel : MonsterModel
+public class WorldMapArrowMonsterModel : WorldMapMonsterModel
 {
     private class WorldMapArrowMonsterView : MonsterView
     {
@@ -28,20 +28,13 @@ public class WorldMapArrowMonsterModel : MonsterModel
 
     public WorldMapArrowMonsterModel(LevelModel level, float startX, float startY, bool isStatic) : base(level, startX, startY)
     {
-        this.dead = false;
         this.type = "world_map_arrow";
-        this.shadowScale = 0f;
         this.infront = true;
         this.isStatic = isStatic;
         if (isStatic)
         {
             this.tag = "static";
         }
-    }
-
-    public override void Damage(Pow pow)
-    {
-        // No action needed
     }
 
     public override void Draw()
@@ -68,40 +61,5 @@ public class WorldMapArrowMonsterModel : MonsterModel
             position.y += hoverYAdjust;
         }
         this.FixedUpdateMovement();
-    }
-
-    public override void OnDamageChris()
-    {
-        // No action needed
-    }
-
-    public override bool CanHurtChris()
-    {
-        return false;
-    }
-
-    public override bool CanBeLightninged()
-    {
-        return false;
-    }
-
-    public override void PlayAnimation(string animationName)
-    {
-        // No action needed
-    }
-
-    public override void Deactivate()
-    {
-        // No action needed
-    }
-
-    public override Sharpness GetSharpness()
-    {
-        return Sharpness.BOUNCY;
-    }
-
-    public override bool BlocksSpells()
-    {
-        return false;
     }
 }

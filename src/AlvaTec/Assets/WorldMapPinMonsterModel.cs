@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class WorldMapPinMonsterModel : MonsterModel
+public class WorldMapPinMonsterModel : WorldMapMonsterModel
 {
     private class WorldMapPinMonsterView : MonsterView
     {
@@ -32,15 +32,8 @@ public class WorldMapPinMonsterModel : MonsterModel
 
     public WorldMapPinMonsterModel(LevelModel level, float startX, float startY) : base(level, startX, startY)
     {
-        this.dead = false;
         this.type = "world_map_pin";
-        this.shadowScale = 0f;
         this.infront = true;
-    }
-
-    public override void Damage(Pow pow)
-    {
-        // No action needed
     }
 
     public override void Draw()
@@ -52,45 +45,5 @@ public class WorldMapPinMonsterModel : MonsterModel
     {
         Rect rect = new Rect(this.position.x - PIN_WIDTH * 0.5f, this.position.y - PIN_HEIGHT * 0.5f, PIN_WIDTH, PIN_HEIGHT);
         return rect;
-    }
-
-    public override void Move(bool blockControls)
-    {
-        this.FixedUpdateMovement();
-    }
-
-    public override void OnDamageChris()
-    {
-        // No action needed
-    }
-
-    public override bool CanHurtChris()
-    {
-        return false;
-    }
-
-    public override bool CanBeLightninged()
-    {
-        return false;
-    }
-
-    public override void PlayAnimation(string animationName)
-    {
-        // No action needed
-    }
-
-    public override void Deactivate()
-    {
-        // No action needed
-    }
-
-    public override Sharpness GetSharpness()
-    {
-        return Sharpness.BOUNCY;
-    }
-
-    public override bool BlocksSpells()
-    {
-        return false;
     }
 }
