@@ -116,9 +116,11 @@ public class MenuTests
         Assert.Equal(1, PlayerPrefs.GetInt("UnitySelectMonitor"));
         Assert.True(gm.changedMonitor);
 
-        Program again = Restart();
+        Program again = Restart("--monitors", "2");
         Assert.False(again.gm.bloomEffect.enabled);
         Assert.Equal(1, QualitySettings.vSyncCount);
+        Run(again, Right, "press Confirm", "wait 2", Down, "press Confirm", "wait 2");
+        Assert.Contains("displayValue: Monitor 2", again.Look());
     }
     static Program TitleControls()
     {

@@ -79,7 +79,7 @@ namespace UnityEngine
             buildingScene = 0;
             Time.Reset();
             Input.Reset();
-            PlayerPrefs.DeleteAll();
+            PlayerPrefs.Reset();
             Application.Reset();
             Screen.Reset();
             Cursor.visible = true;
