@@ -58,6 +58,10 @@ public class Program
                 Frames(words.Length > 1 ? int.Parse(words[1]) : 1);
                 return "";
             case "level":
+                if (gm.DEMO_MODE || gm.STEAM_DEMO_MODE)
+                {
+                    return "level is not available in the demo: start it from the game mode menu\n";
+                }
                 MethodInfo newGameData = typeof(SaveLoadManager).GetMethod("CreateNew" + (words.Length > 2 ? words[2] : "Normal") + "GameData");
                 if (newGameData == null)
                 {

@@ -320,6 +320,7 @@ public class MonsterTests
         program.Run("press Jump");
         Run(program, 5);
         Assert.Equal("Thanks for playing!", level.instructionMessage);
+        Assert.True(LockData.LoadLockData().MeanModeUnlocked && LockData.LoadLockData().DevCommentaryUnlocked);
         Assert.Empty(PlayerLoop.errors);
     }
 }

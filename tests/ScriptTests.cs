@@ -41,7 +41,9 @@ public class ScriptTests
     [Fact]
     public void FlowTakesBothBranchesOfEveryConditionAndAnswersQueries()
     {
-        Program program = Level("Alabama2");
+        Program program = Session.Start();
+        program.gm.lockData.MeanModeUnlocked = true;
+        program.Run("level Game1/NormalMode/Alabama/Alabama2");
         program.Run("wait 120");
         program.Run("press Jump");
         program.Run("wait 15");
@@ -52,16 +54,15 @@ public class ScriptTests
         program.Run("wait 2");
         string[] conditions = { "flagNotSet", "flagSet", "cookiesLessThan", "monsterInLevel", "currentSongIsNot", "counterEquals",
             "completionEquals", "counterGreaterThan", "counterLessThan", "shirtColorIsNot", "shirtColorIs", "chrisHigherThan",
-            "magicMeterOn", "spellNotSelected", "allReceptaclesFilled", "checkpointSetFor", "or", "and", "locked" };
+            "magicMeterOn", "spellNotSelected", "allReceptaclesFilled", "checkpointSetFor", "or", "and" };
         foreach (string condition in conditions)
         {
             Assert.True(Flag(program, "A." + condition + ".yes") != Flag(program, "B." + condition + ".yes"), condition);
             Assert.True(Flag(program, "A." + condition + ".no") != Flag(program, "B." + condition + ".no"), condition);
         }
-        Assert.True(Flag(program, "A.unlocksAllowed.yes") && Flag(program, "B.isSteamDemo.no"));
-        Program demo = Session.Start("--steam-demo");
-        demo.Run("level Game1/NormalMode/Alabama/Alabama2");
-        demo.gm.gameData.unlocksBlocked = true;
+        Assert.True(Flag(program, "A.unlocksAllowed.yes") && Flag(program, "B.isSteamDemo.no") && Flag(program, "A.locked.no"));
+        Program demo = TitleTests.StoryInAlabama1(2, "--steam-demo");
+        TitleTests.CrossAlabama1(demo);
         demo.Run("wait 5");
         Assert.True(Flag(demo, "A.unlocksAllowed.no") && Flag(demo, "B.isSteamDemo.yes"));
         Assert.True(Flag(demo, "B.locked.yes"));
@@ -149,15 +150,18 @@ public class ScriptTests
         Assert.Equal(-3.8f, data.worldMapX, 3);
         Assert.Equal(1.5f, data.worldMapY, 3);
         Assert.True(program.gm.level.floatToWorldMap);
-        Assert.True(LockData.LoadLockData().MeanModeUnlocked);
         Assert.Contains("Galaxy: achievement ACH_HILLTOP unlocked", log.ToString());
         Assert.Contains("text Credits1Text", program.Look());
 
         Program blocked = Session.Start();
-        blocked.Run("level Game1/NormalMode/Alabama/Alabama5");
+        blocked.Run("level Game1/NormalMode/TheVortex/Ending");
         blocked.gm.gameData.unlocksBlocked = true;
-        blocked.Run("wait 10");
-        Assert.False(blocked.gm.lockData.MeanModeUnlocked);
+        foreach (string line in new[] { "wait 40", "press Jump", "wait 40", "press Jump", "wait 5" })
+        {
+            blocked.Run(line);
+        }
+        Assert.Equal("Thanks for playing!", blocked.gm.level.instructionMessage);
+        Assert.False(blocked.gm.lockData.MeanModeUnlocked || blocked.gm.lockData.DevCommentaryUnlocked);
     }
 
     [Fact]

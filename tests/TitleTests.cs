@@ -33,6 +33,34 @@ public class TitleTests
         }
     }
 
+    public static Program StoryInAlabama1(int difficulty, params string[] args)
+    {
+        Program program = AtGameModeMenu(args);
+        program.Run("press Confirm");
+        program.Run("wait 15");
+        for (int i = 0; i < difficulty; i++)
+        {
+            program.Run(Down);
+        }
+        program.Run("press Confirm");
+        RunUntilLevel(program);
+        program.Run("wait 100");
+        program.Run("press Jump");
+        program.Run("hold Move Horizontal 1 150");
+        program.Run("wait 60");
+        Assert.Equal("Game1/NormalMode/Alabama/Alabama1", program.gm.levelName);
+        return program;
+    }
+
+    public static void CrossAlabama1(Program program)
+    {
+        foreach (string line in new[] { "hold Move Horizontal 1 190", "key RightArrow+Z 25", "hold Move Horizontal 1 10", "key RightArrow+Z 25", "wait 30",
+            "hold Move Vertical -1 30", "key DownArrow+X 10", "wait 30", "hold Move Horizontal 1 200" })
+        {
+            program.Run(line);
+        }
+    }
+
     [Fact]
     public void BootLoadsDataAndStartsTitleMusic()
     {
@@ -173,6 +201,17 @@ public class TitleTests
         Assert.Null(gm.level.currentMessage);
         Assert.DoesNotContain("dialog:", program.Look());
         Assert.Empty(PlayerLoop.errors);
+    }
+
+    [Fact]
+    public void NewStoryGameCrossesAlabama1OnFootIntoAlabama2()
+    {
+        Program program = StoryInAlabama1(0);
+        Assert.Equal(GameData.FloatAbilitiesEnum.NO_FLOAT, program.gm.gameData.floatAbility);
+        Assert.Equal(0, program.gm.gameData.maxBalloons);
+        CrossAlabama1(program);
+        Assert.Equal("Game1/NormalMode/Alabama/Alabama2", program.gm.levelName);
+        Assert.Equal(3f, program.gm.gameData.health);
     }
 
     [Fact]
