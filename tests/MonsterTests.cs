@@ -154,6 +154,10 @@ public class MonsterTests
         Assert.Equal(boss.maxHp, boss.hp);
         float fullBar = BarFill(gm);
         Assert.True(Hurts(program, boss), boss.type + " does not hurt Chris");
+        if (boss is BalloonVillagerModel)
+        {
+            level.chris.position = new Vector3(3f, -10.95f, 0f);
+        }
         List<string> fought = new List<string> { boss.type };
         bool barFollowed = false, inflate = false;
         for (int frame = 0; frame < 4000 && level.instructionMessage != victoryText; frame++)
@@ -215,6 +219,10 @@ public class MonsterTests
     {
         Program program = StartLevel("KingdomOfLostBalloons/Villagers");
         Expect(program, "balloon_villager/pm balloon_puppy/pm", "");
+        program.gm.level.chris.position = new Vector3(16.5f, -10.95f, 0f);
+        Run(program, 120);
+        program.Run("press Jump");
+        Beat(program, "Dave is beaten!", "balloon_villager");
         program = StartLevel("CloudWastelands/Cloud2");
         Expect(program, "red_balloon/km", "");
         MonsterModel knight = program.gm.level.monsters.First(m => m.type == "red_balloon_knight");

@@ -286,6 +286,7 @@ public class ScriptTests
     {
         Program program = Level("Alabama8");
         program.Run("wait 5");
+        Assert.Equal(GameData.FloatAbilitiesEnum.CAN_SWITCH, program.gm.gameData.floatAbility);
         LevelModel level = program.gm.level;
         MonsterModel countJr = level.monsterMap["CountJr"];
         RunTo(program, "MessageModel");
