@@ -18,7 +18,7 @@ public class FadeOutModel : ScriptModel
 	public override void toXML(XmlWriter writer)
 	{
 		writer.WriteStartElement("fadeOut");
-		if(allowMovement) {
+		if(!allowMovement) {
 			writer.WriteAttributeString("allowMovement", "false");
 		}
 		writer.WriteEndElement();
