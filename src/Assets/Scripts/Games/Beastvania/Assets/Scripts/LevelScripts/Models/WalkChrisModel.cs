@@ -25,7 +25,7 @@ public class WalkChrisModel : ScriptModel {
 
         writer.WriteAttributeString("seconds", seconds.ToString());
         writer.WriteAttributeString("velocityX", velocityX.ToString());
-        if (ignoreCollisions) {
+        if (!ignoreCollisions) {
             writer.WriteAttributeString("ignoreCollisions", ignoreCollisions.ToString());
         }
 
