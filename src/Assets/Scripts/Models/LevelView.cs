@@ -112,6 +112,7 @@ public class LevelView  {
 					renderer = view.GetComponent<SpriteRenderer>();
 
 					renderer.sprite = backdropSprite;
+					renderer.color = renderers[0].color;
 					renderer.sortingOrder = order;
 					if(backdrop.isForeground) {
 						renderer.sortingLayerName = "ForegroundAtmosphere";
@@ -1324,6 +1325,8 @@ public class LevelView  {
 		Component decal = DrawDecal(tileX + 0.575f,tileY - 1.16f + drawY,hasEdge,sprite,"Default",isBack ? -6 : 3,1,true);
 		decalViews.Add(decal);
 
+		if(y >= level.tiles.tileRows - 1) return;
+
 		if(level.tiles.tiles[x][y+1] == "Japan/GrayBrickTile" || level.tiles.tiles[x][y+1] == "Japan/GrayBrickBackTile") {
 			sprite = level.spriteManager.spritesByName["RoofShadow"];
 			decal = DrawDecal(tileX,tileY - 0.8f + drawY,false,sprite,"Default",isBack ? -7 : 2,1,true);
@@ -2185,7 +2188,7 @@ public class LevelView  {
 		if(brightness.r > 1 || brightness.g > 1 || brightness.b > 1) {
 			Vector3 br = new Vector3(brightness.r,brightness.g,brightness.b);
 			br.Normalize();
-			float origMax = Mathf.Max(brightness.r,Mathf.Max(brightness.g,brightness.b));
+			float origMax = Mathf.Max(br.x,Mathf.Max(br.y,br.z));
 			br *= 1 / origMax;
 
 			brightness.r = br.x;
