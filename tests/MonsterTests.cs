@@ -267,7 +267,9 @@ public class MonsterTests
     {
         Program program = StartLevel("Siberia/Railway2");
         Expect(program, "snowman/hk powerboard_generator/p", "powerboard");
-        Beat(StartLevel("Siberia/RailwayBoss"), "The ice creature is beaten!", "ice_creature");
+        program = StartLevel("Siberia/RailwayBoss");
+        Beat(program, "The ice creature is beaten!", "ice_creature");
+        Assert.DoesNotContain(program.gm.level.monsters, m => m.type == "ice_spike" || m.type == "ice_spike_shooter");
     }
 
     [Fact]

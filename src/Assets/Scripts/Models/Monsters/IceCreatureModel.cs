@@ -59,7 +59,7 @@ public class IceCreatureModel : MonsterModel {
         if (hp <= 0)
         {
             BlinkingInvulnerableTimer = 0;
-            for (int i = 0; i < level.monsters.Count - 1; i++)
+            for (int i = level.monsters.Count - 1; i >= 0; i--)
             {
                 MonsterModel monster = level.monsters[i];
                 if (monster.type == "ice_spike" || monster.type == "ice_spike_shooter")
