@@ -46,6 +46,8 @@ public class MoveToChrisModel : ScriptModel
 			level.moveMonstersDuringScriptCounter--;
 
 			nextScriptable.nextScript (this);
+		} else {
+			monster.velocity = (targetCenter - monster.position) / Vector2.Distance (targetCenter, monster.position) * 2;
 		}
 	}
 
