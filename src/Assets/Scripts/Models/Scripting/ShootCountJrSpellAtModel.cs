@@ -36,7 +36,12 @@ public class ShootCountJrSpellAtModel : ScriptModel
 	{
 		writer.WriteStartElement ("shootCountJrSpellAt");
 		writer.WriteAttributeString ("id", id);
-		writer.WriteAttributeString ("target", target);
+		if (target != null) {
+			writer.WriteAttributeString ("target", target);
+		} else {
+			writer.WriteAttributeString ("targetX", targetX.ToString());
+			writer.WriteAttributeString ("targetY", targetY.ToString());
+		}
 		if (noSnap) {
 			writer.WriteAttributeString ("noSnap", noSnap.ToString());
 		}
