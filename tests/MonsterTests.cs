@@ -308,6 +308,14 @@ public class MonsterTests
     {
         Program program = StartLevel("Egypt/Desert2");
         Expect(program, "mummy/hk spike_wall/h sandstorm_generator/p", "flying_rock bat");
+        MonsterModel rock = null;
+        for (int i = 0; i < 300 && rock == null; i++)
+        {
+            rock = program.gm.level.monsters.FirstOrDefault(m => m.type == "flying_rock");
+            Run(program, rock == null ? 1 : 0);
+        }
+        Assert.True(Hurts(program, rock), "flying_rock does not hurt Chris");
+        Assert.DoesNotContain(rock, program.gm.level.monsters);
         Beat(StartLevel("Egypt/DesertBoss"), "Susan and Selqet are beaten!", "susan", "selqet");
     }
 

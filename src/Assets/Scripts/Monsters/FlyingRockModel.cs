@@ -83,6 +83,9 @@ public class FlyingRockModel : MonsterModel
 
     public override void OnDamageChris()
     {
+        this.dead = true;
+        base.Deactivate();
+        this.level.RemoveMonster((MonsterModel)this);
         this.Splat();
     }
 
