@@ -28,7 +28,7 @@ public class CountJuniorCurseLevelModel : ScriptModel
 
     public override void start(LevelModel level)
     {
-        for (int i = 0; i < level.monsters.Count - 1; i++)
+        for (int i = 0; i < level.monsters.Count; i++)
         {
             MonsterModel monster = level.monsters[i];
 
