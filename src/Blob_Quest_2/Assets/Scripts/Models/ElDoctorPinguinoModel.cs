@@ -144,6 +144,7 @@ public class ElDoctorPinguinoModel : MonsterModel {
                 this.ExplodingTimer = 0;
                 if (!weakMode) {
                     level.StartVictoryScript();
+                    behaviorState = BehaviorStates.DEFEATED;
                 } else {
                     level.StartCustomScript2();
                     behaviorState = BehaviorStates.DEFEATED;
