@@ -32,6 +32,8 @@ public partial class LevelBuilder : MonoBehaviour {
 
 	public enum BuilderModeEnum { COLLECTABLES, TILES, DECALS, HOTSPOTS, MONSTERS }
 
+	private Vector2 drawingHotspotAnchor;
+
 	private void UpdateCategoriesDropDown() {
         var validCats = new HashSet<string>();
         for (int i = 0; i < builderSelections.Count; i++)
@@ -174,18 +176,10 @@ public partial class LevelBuilder : MonoBehaviour {
     private void HandleMouseMove(Vector3 worldPos)
 	{
 		if (drawingHotspot != null) {
-			if(worldPos.x > drawingHotspot.rect.x)
-				drawingHotspot.rect.width = worldPos.x - drawingHotspot.rect.x;
-			else { 
-				drawingHotspot.rect.width = drawingHotspot.rect.x - worldPos.x;
-				drawingHotspot.rect.x = worldPos.x;
-			}
-			if(worldPos.y > drawingHotspot.rect.y)
-				drawingHotspot.rect.height = worldPos.y - drawingHotspot.rect.y;
-			else { 
-				drawingHotspot.rect.height = drawingHotspot.rect.y - worldPos.y;
-				drawingHotspot.rect.y = worldPos.y;
-			}
+			drawingHotspot.rect.x = Mathf.Min(drawingHotspotAnchor.x, worldPos.x);
+			drawingHotspot.rect.width = Mathf.Abs(worldPos.x - drawingHotspotAnchor.x);
+			drawingHotspot.rect.y = Mathf.Min(drawingHotspotAnchor.y, worldPos.y);
+			drawingHotspot.rect.height = Mathf.Abs(worldPos.y - drawingHotspotAnchor.y);
 		}
 	}
 
@@ -232,6 +226,11 @@ public partial class LevelBuilder : MonoBehaviour {
 			gm.level.view.UndrawTiles();
 			int x = (int)(worldPos.x / gm.level.tiles.tileWidth);
 			int y = (int)(-worldPos.y / gm.level.tiles.tileHeight);
+			if (x < 0 || y < 0 || x >= gm.level.tiles.tileCols || y >= gm.level.tiles.tileRows)
+			{
+				gm.level.view.DrawTiles();
+				return;
+			}
 					
 			if (deleteMode || shift)
 			{
@@ -327,6 +326,7 @@ public partial class LevelBuilder : MonoBehaviour {
 			{
 				if (drawingHotspot == null) { 
 					drawingHotspot = new HotspotModel(new List<ScriptModel>(), new Rect(worldPos.x, worldPos.y, 1, 1), true, false);
+					drawingHotspotAnchor = new Vector2(worldPos.x, worldPos.y);
 					gm.level.hotspots.Add(drawingHotspot);
 				} else { 
 					drawingHotspot = null;
@@ -367,20 +367,28 @@ public partial class LevelBuilder : MonoBehaviour {
 	
 	private void FillTile(int x, int y)
 	{
-		gm.level.tiles.tiles[x][y] = builderSelectionsByName[builderCategory][selectionToAdd].type;
-		gm.level.tiles.obstacles[x][y] = builderSelectionsByName[builderCategory][selectionToAdd].obstacle;
-		gm.level.tiles.flatPlatforms[x][y] = builderSelectionsByName[builderCategory][selectionToAdd].flatPlatform;
-		gm.level.tiles.shortPlatforms[x][y] = builderSelectionsByName[builderCategory][selectionToAdd].shortPlatform;
-		gm.level.tiles.traps[x][y] = builderSelectionsByName[builderCategory][selectionToAdd].trap;
+		var pending = new Stack<KeyValuePair<int, int>>();
+		pending.Push(new KeyValuePair<int, int>(x, y));
+		while (pending.Count > 0)
+		{
+			var cell = pending.Pop();
+			x = cell.Key;
+			y = cell.Value;
+			gm.level.tiles.tiles[x][y] = builderSelectionsByName[builderCategory][selectionToAdd].type;
+			gm.level.tiles.obstacles[x][y] = builderSelectionsByName[builderCategory][selectionToAdd].obstacle;
+			gm.level.tiles.flatPlatforms[x][y] = builderSelectionsByName[builderCategory][selectionToAdd].flatPlatform;
+			gm.level.tiles.shortPlatforms[x][y] = builderSelectionsByName[builderCategory][selectionToAdd].shortPlatform;
+			gm.level.tiles.traps[x][y] = builderSelectionsByName[builderCategory][selectionToAdd].trap;
 
-		if (x > 0 && gm.level.tiles.tiles[x - 1][y] == string.Empty)
-			FillTile(x - 1, y);
-		if (y > 0 && gm.level.tiles.tiles[x][y - 1] == string.Empty)
-			FillTile(x, y - 1);
-		if (x < gm.level.tiles.tileCols - 1 && gm.level.tiles.tiles[x + 1][y] == string.Empty)
-			FillTile(x + 1, y);
-		if (y < gm.level.tiles.tileRows - 1 && gm.level.tiles.tiles[x][y + 1] == string.Empty)
-			FillTile(x, y + 1);
+			if (x > 0 && gm.level.tiles.tiles[x - 1][y] == string.Empty)
+				pending.Push(new KeyValuePair<int, int>(x - 1, y));
+			if (y > 0 && gm.level.tiles.tiles[x][y - 1] == string.Empty)
+				pending.Push(new KeyValuePair<int, int>(x, y - 1));
+			if (x < gm.level.tiles.tileCols - 1 && gm.level.tiles.tiles[x + 1][y] == string.Empty)
+				pending.Push(new KeyValuePair<int, int>(x + 1, y));
+			if (y < gm.level.tiles.tileRows - 1 && gm.level.tiles.tiles[x][y + 1] == string.Empty)
+				pending.Push(new KeyValuePair<int, int>(x, y + 1));
+		}
 	}
 
 	public void WriteOutXMLFile()

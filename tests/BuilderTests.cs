@@ -116,6 +116,7 @@ public class BuilderTests
 
         program.Run("dropdown mode HOTSPOTS");
         program.Run("rightclick 300 300");
+        program.Run("mouse 100 200");
         program.Run("mouse 500 600");
         AssertRect(3f, -7.8f, 2f, 3f, gm.level.hotspots.Single().rect);
         program.Run("rightclick");
