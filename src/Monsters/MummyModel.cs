@@ -272,6 +272,7 @@ public class MummyModel : MonsterModel
 		{
 			JustShotTimer = 8f;
 			IsShooting = false;
+			view.audioSource2.Stop();
 		}
 		if (!IsShooting)
 		{
@@ -297,6 +298,7 @@ public class MummyModel : MonsterModel
 			facingRight = !facingRight;
 			JustShotTimer = 8f;
 			IsShooting = false;
+			view.audioSource2.Stop();
 		}
 	}
 
@@ -316,6 +318,10 @@ public class MummyModel : MonsterModel
 	public override void Deactivate()
 	{
 		IsShooting = false;
+		if (view != null)
+		{
+			view.audioSource2.Stop();
+		}
 		base.Deactivate();
 		if (dead)
 		{
