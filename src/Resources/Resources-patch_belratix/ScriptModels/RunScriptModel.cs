@@ -42,6 +42,10 @@ public class RunScriptModel : ScriptModel, NextScriptable {
 		for (int i = 0; i < this.scriptBlock.Count; i++) {
 			this.scriptBlock[i].nextScriptable = this;
 		}
+		if (this.scriptBlock.Count == 0) {
+			this.nextScriptable.nextScript(this);
+			return;
+		}
 		this.scriptBlock[this.currentScript].start(level);
 	}
 
