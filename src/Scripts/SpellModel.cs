@@ -368,7 +368,7 @@ public class SpellModel : MovingModel
 
     public void Collide(Rect hitbox, bool isEnemy)
     {
-        if (type == TYPE_FIREBALL || type == TYPE_SUPER_FIREBALL)
+        if (type == TYPE_FIREBALL || type == TYPE_SUPER_FIREBALL || type == TYPE_SUPER_FIREBALL2)
         {
             gone = true;
 
