@@ -167,7 +167,7 @@ public class TilesModel
         else
         {
             posInTile = (-y / tileHeight) - row;
-            if (flat && posInTile < shortPlatformHeight)
+            if (flat2 && posInTile < shortPlatformHeight)
             {
                 return new Rect(0, 0, 0, 0);
             }
@@ -346,7 +346,7 @@ public class TilesModel
         bool unobstructed = true;
         int safetyCounter = 10000;
 
-        while (Mathf.Abs(currentX - start.x) < Mathf.Abs(lengthX))
+        while (Vector2.Distance(start, new Vector2(currentX, currentY)) < distance)
         {
             if (getObstacle(currentX, currentY))
             {
@@ -384,7 +384,7 @@ public class TilesModel
         bool unobstructed = true;
         int safetyCounter = 10000;
 
-        while (Mathf.Abs(currentX - start.x) < Mathf.Abs(lengthX))
+        while (Vector2.Distance(start, new Vector2(currentX, currentY)) < distance)
         {
             if (!getAllowsLight(currentX, currentY))
             {
