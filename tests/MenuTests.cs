@@ -80,6 +80,10 @@ public class MenuTests
         Assert.Equal(0.3f, gm.settingsData.fxVolume, 3);
         Assert.Contains("musicValue: 40%", program.Look());
         Assert.Contains("musicVolume=\"0.4\"", SettingsFile());
+        float playing = gm.soundManager.GetSongVolume();
+        gm.soundManager.FadeOutSong();
+        program.Run("wait 1");
+        Assert.InRange(gm.soundManager.GetSongVolume(), playing * 0.9f, playing);
 
         Program again = Restart();
         Assert.Equal(0.4f, again.gm.settingsData.musicVolume, 3);
