@@ -67,6 +67,7 @@ public class WorldMapLightsView
         {
             UnityEngine.Object.Destroy(this.flickers[i].prefab.gameObject);
         }
+        this.flickers.Clear();
     }
 
     public void Update()
