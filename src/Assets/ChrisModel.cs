@@ -2222,92 +2222,92 @@ public class ChrisModel : MovingModel {
     public void CreatePoppedPieces() {
         Util.Rumble(0.5f, 1f);
 
-        ParticleModel pieces2 = new ParticleModel("Popped Chris Piece", gm.level, position.x + 0.95f, position.y + (CHRIS_HEIGHT / 2) + 0.475f);
-        pieces2.checkCollisions = true;
-        pieces2.velocity.x = UnityEngine.Random.Range(5, 15);
-        pieces2.velocity.y = UnityEngine.Random.Range(8, 20);
+        ParticleModel chrisPiece1 = new ParticleModel("Popped Chris Piece", gm.level, position.x + 0.95f, position.y + (CHRIS_HEIGHT / 2) + 0.475f);
+        chrisPiece1.checkCollisions = true;
+        chrisPiece1.velocity.x = UnityEngine.Random.Range(5, 15);
+        chrisPiece1.velocity.y = UnityEngine.Random.Range(8, 20);
 
         if (gm.level.underwater) {
-            pieces2.velocity = new Vector2(0, 0.3f);
-            pieces2.ay = 0;
+            chrisPiece1.velocity = new Vector2(0, 0.3f);
+            chrisPiece1.ay = 0;
         }
 
         // ReSharper disable once MergeSequentialChecks
         if (ShockedColor != Color.white) {
-            pieces2.shockedColor = ShockedColor;
+            chrisPiece1.shockedColor = ShockedColor;
         }
 
-        gm.level.AddParticle(pieces2);
+        gm.level.AddParticle(chrisPiece1);
 
-        ParticleModel pieces3 = new ParticleModel("Popped Chris Piece2", gm.level, position.x - 0.95f, position.y + (CHRIS_HEIGHT / 2) + 0.19f);
-        pieces3.checkCollisions = true;
-        pieces3.velocity.x = -UnityEngine.Random.Range(5, 15);
-        pieces3.velocity.y = UnityEngine.Random.Range(8, 20);
+        ParticleModel chrisPiece2 = new ParticleModel("Popped Chris Piece2", gm.level, position.x - 0.95f, position.y + (CHRIS_HEIGHT / 2) + 0.19f);
+        chrisPiece2.checkCollisions = true;
+        chrisPiece2.velocity.x = -UnityEngine.Random.Range(5, 15);
+        chrisPiece2.velocity.y = UnityEngine.Random.Range(8, 20);
 
         if (gm.level.underwater) {
-            pieces3.velocity = new Vector2(0, 0.2f);
-            pieces3.ay = 0;
+            chrisPiece2.velocity = new Vector2(0, 0.2f);
+            chrisPiece2.ay = 0;
         }
 
         // ReSharper disable once MergeSequentialChecks
         if (ShockedColor != Color.white) {
-            pieces3.shockedColor = ShockedColor;
+            chrisPiece2.shockedColor = ShockedColor;
         }
 
-        gm.level.AddParticle(pieces3);
+        gm.level.AddParticle(chrisPiece2);
 
         if (gm.gameData.floatAbility != GameData.FloatAbilitiesEnum.TOTAL_BALLOON) {
-            ParticleModel pieces4 = new ParticleModel("Popped Chris Piece3", gm.level, position.x, position.y + 0.57f);
-            pieces4.checkCollisions = true;
-            pieces4.velocity.x = UnityEngine.Random.Range(-3, 3);
-            pieces4.velocity.y = 0;
+            ParticleModel chrisPiece3 = new ParticleModel("Popped Chris Piece3", gm.level, position.x, position.y + 0.57f);
+            chrisPiece3.checkCollisions = true;
+            chrisPiece3.velocity.x = UnityEngine.Random.Range(-3, 3);
+            chrisPiece3.velocity.y = 0;
 
             if (gm.level.underwater) {
-                pieces4.velocity = new Vector2(0, 0.4f);
-                pieces4.ay = 0;
+                chrisPiece3.velocity = new Vector2(0, 0.4f);
+                chrisPiece3.ay = 0;
             }
 
             // ReSharper disable once MergeSequentialChecks
             if (ShockedColor != Color.white) {
-                pieces4.shockedColor = ShockedColor;
+                chrisPiece3.shockedColor = ShockedColor;
             }
 
-            gm.level.AddParticle(pieces4);
+            gm.level.AddParticle(chrisPiece3);
         }
 
-        ParticleModel pieces5 = new ParticleModel("Popped Chris Piece4", gm.level, position.x + 0.57f, position.y + (CHRIS_HEIGHT / 2) + 0.57f);
-        pieces5.checkCollisions = true;
-        pieces5.velocity.x = UnityEngine.Random.Range(1, 10);
-        pieces5.velocity.y = UnityEngine.Random.Range(5, 15);
+        ParticleModel chrisPiece4 = new ParticleModel("Popped Chris Piece4", gm.level, position.x + 0.57f, position.y + (CHRIS_HEIGHT / 2) + 0.57f);
+        chrisPiece4.checkCollisions = true;
+        chrisPiece4.velocity.x = UnityEngine.Random.Range(1, 10);
+        chrisPiece4.velocity.y = UnityEngine.Random.Range(5, 15);
 
         if (gm.level.underwater) {
-            pieces5.velocity = new Vector2(0, 0.25f);
-            pieces5.ay = 0;
+            chrisPiece4.velocity = new Vector2(0, 0.25f);
+            chrisPiece4.ay = 0;
         }
 
         // ReSharper disable once MergeSequentialChecks
         if (ShockedColor != Color.white) {
-            pieces5.shockedColor = ShockedColor;
+            chrisPiece4.shockedColor = ShockedColor;
         }
 
-        gm.level.AddParticle(pieces5);
+        gm.level.AddParticle(chrisPiece4);
 
-        ParticleModel pieces9 = new ParticleModel("Popped Chris Piece5", gm.level, position.x - 0.57f, position.y + (CHRIS_HEIGHT / 2) + 0.76f);
-        pieces9.checkCollisions = true;
-        pieces9.velocity.x = UnityEngine.Random.Range(-10, -1);
-        pieces9.velocity.y = UnityEngine.Random.Range(5, 15);
+        ParticleModel chrisPiece5 = new ParticleModel("Popped Chris Piece5", gm.level, position.x - 0.57f, position.y + (CHRIS_HEIGHT / 2) + 0.76f);
+        chrisPiece5.checkCollisions = true;
+        chrisPiece5.velocity.x = UnityEngine.Random.Range(-10, -1);
+        chrisPiece5.velocity.y = UnityEngine.Random.Range(5, 15);
 
         if (gm.level.underwater) {
-            pieces9.velocity = new Vector2(0, 0.5f);
-            pieces9.ay = 0;
+            chrisPiece5.velocity = new Vector2(0, 0.5f);
+            chrisPiece5.ay = 0;
         }
 
         // ReSharper disable once MergeSequentialChecks
         if (ShockedColor != Color.white) {
-            pieces9.shockedColor = ShockedColor;
+            chrisPiece5.shockedColor = ShockedColor;
         }
 
-        gm.level.AddParticle(pieces9);
+        gm.level.AddParticle(chrisPiece5);
 
         if (gm.gameData.floatAbility != GameData.FloatAbilitiesEnum.TOTAL_BALLOON) {
             ParticleModel glasses = new ParticleModel("Glasses", gm.level, position.x, position.y + CHRIS_HEIGHT);
@@ -2970,34 +2970,34 @@ public class ChrisModel : MovingModel {
         }
 
         // ReSharper disable once InconsistentNaming
-        ParticleModel sonicBoom2 = new ParticleModel("Sonic Boom", gm.level, position.x + xOffset, position.y + (CHRIS_HEIGHT / 2));
-        sonicBoom2.velocity.x = apparentVelocity.x / 4;
-        sonicBoom2.velocity.y = 0;
-        sonicBoom2.fadeOut = true;
-        sonicBoom2.ay = 0;
-        sonicBoom2.alpha = 0.5f;
-        sonicBoom2.timeToLive = 18;
-        gm.level.AddParticle(sonicBoom2);
+        ParticleModel sonicBoom = new ParticleModel("Sonic Boom", gm.level, position.x + xOffset, position.y + (CHRIS_HEIGHT / 2));
+        sonicBoom.velocity.x = apparentVelocity.x / 4;
+        sonicBoom.velocity.y = 0;
+        sonicBoom.fadeOut = true;
+        sonicBoom.ay = 0;
+        sonicBoom.alpha = 0.5f;
+        sonicBoom.timeToLive = 18;
+        gm.level.AddParticle(sonicBoom);
     }
 
     private void CreateSonicBurstParticle() {
-        ParticleModel sonicBoom = new ParticleModel("Sonic Burst", gm.level, position.x, position.y);
-        sonicBoom.velocity.x = apparentVelocity.x;
-        sonicBoom.velocity.y = apparentVelocity.y;
+        ParticleModel sonicBurst = new ParticleModel("Sonic Burst", gm.level, position.x, position.y);
+        sonicBurst.velocity.x = apparentVelocity.x;
+        sonicBurst.velocity.y = apparentVelocity.y;
 
         if (PropulsionKickDirectionRight) {
-            sonicBoom.forceRight = true;
+            sonicBurst.forceRight = true;
         } else {
-            sonicBoom.forceLeft = true;
+            sonicBurst.forceLeft = true;
         }
 
-        sonicBoom.lockVelocityToChris = true;
-        sonicBoom.fadeOut = true;
-        sonicBoom.ay = 0;
-        sonicBoom.scale = 0.9f;
-        sonicBoom.alpha = 1f;
-        sonicBoom.timeToLive = 13f;
-        gm.level.AddParticle(sonicBoom);
+        sonicBurst.lockVelocityToChris = true;
+        sonicBurst.fadeOut = true;
+        sonicBurst.ay = 0;
+        sonicBurst.scale = 0.9f;
+        sonicBurst.alpha = 1f;
+        sonicBurst.timeToLive = 13f;
+        gm.level.AddParticle(sonicBurst);
     }
 
     #pragma warning disable 162

@@ -458,8 +458,8 @@ public class GameData {
         XmlNodeList global_elements = gameDataElement.GetElementsByTagName("globalElement");
         foreach (XmlNode global_element in global_elements) {
             string key = global_element.Attributes["key"].Value;
-            string index = global_element.Attributes["value"].Value;
-            global[key] = index;
+            string value = global_element.Attributes["value"].Value;
+            global[key] = value;
         }
 
         worldMapLocations = new Dictionary<string, WorldLocationData>();

@@ -112,18 +112,18 @@ public class TilesModel
 
         if (fromBelow)
         {
-            bool flat = this.flatPlatforms[col][row];
+            bool isFlatPlatform = this.flatPlatforms[col][row];
             float posInTile = (-y / tileHeight) - row;
-            if (flat && posInTile > flatPlatformHeight)
+            if (isFlatPlatform && posInTile > flatPlatformHeight)
             {
                 return false;
             }
         }
         if (fromAbove)
         {
-            bool flat = this.shortPlatforms[col][row];
+            bool isShortPlatform = this.shortPlatforms[col][row];
             float posInTile = (-y / tileHeight) - row;
-            if (flat && posInTile < shortPlatformHeight)
+            if (isShortPlatform && posInTile < shortPlatformHeight)
             {
                 return false;
             }
@@ -137,25 +137,25 @@ public class TilesModel
         int col = (int)System.Math.Floor(x / tileWidth);
         int row = (int)System.Math.Floor(-y / tileHeight);
 
-        bool flat = false;
+        bool isFlatPlatform = false;
         if (col < this.tileCols && col >= 0 && row < this.tileRows && row >= 0)
         {
-            flat = this.flatPlatforms[col][row];
+            isFlatPlatform = this.flatPlatforms[col][row];
         }
-        bool flat2 = false;
+        bool isShortPlatform = false;
         if (col < this.tileCols && col >= 0 && row < this.tileRows && row >= 0)
         {
-            flat2 = this.shortPlatforms[col][row];
+            isShortPlatform = this.shortPlatforms[col][row];
         }
         float posInTile;
-        if (!flat && !flat2)
+        if (!isFlatPlatform && !isShortPlatform)
         {
             return new Rect(col * this.tileWidth, (-row * this.tileHeight) - 1, this.tileWidth, this.tileHeight);
         }
-        else if (flat)
+        else if (isFlatPlatform)
         {
             posInTile = (-y / tileHeight) - row;
-            if (flat && posInTile > flatPlatformHeight)
+            if (isFlatPlatform && posInTile > flatPlatformHeight)
             {
                 return new Rect(0, 0, 0, 0);
             }
@@ -167,7 +167,7 @@ public class TilesModel
         else
         {
             posInTile = (-y / tileHeight) - row;
-            if (flat2 && posInTile < shortPlatformHeight)
+            if (isShortPlatform && posInTile < shortPlatformHeight)
             {
                 return new Rect(0, 0, 0, 0);
             }

@@ -49,13 +49,13 @@ public class CollectableView{
 	void UpdateAnimation() {
         SpriteManager spriteManager = collectableModel.gm.spriteManager;
 
-		float target = Time.deltaTime/Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime/Time.fixedDeltaTime;
 
 		Sprite sprite = spriteManager.cookie[0];
 		float floatOffset = 0f;
 
-		frame += target;
-		floatFrame += target;
+		frame += deltaTimeRate;
+		floatFrame += deltaTimeRate;
 
 		if(collectableModel.type == "chocolate shake" ) {
 			if(frame > 128f) {

@@ -573,8 +573,8 @@ public class GameMaster : Singleton<GameMaster>
     // Also, if oldSpriteSet == string.Empty, this will be our first time loading a scene.
     if (oldSpriteSet != newSpriteSet || oldSpriteSet == string.Empty)
     {
-      IEnumerator ao = this.AsynchronousLoad(level.GetSceneIndex());
-      StartCoroutine(ao);
+      IEnumerator loadRoutine = this.AsynchronousLoad(level.GetSceneIndex());
+      StartCoroutine(loadRoutine);
     }
     else
     {
