@@ -68,8 +68,8 @@ public class SlotMachineModel : MenuModel
         if (this.state == SlotMachineModel.State.AskToPay)
         {
             this.gm.soundManager.PlayGlobalSound(this.gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
-            string text = Util.Localize("INSERT.COOKIES");
-            this.gm.level.levelMenu = new LevelYesNoQueryModel(this.gm, text.Replace("{COOKIES}", 7.ToString()), new Action(this.StartPlay), this.onCancel)
+            string insertCookiesPrompt = Util.Localize("INSERT.COOKIES");
+            this.gm.level.levelMenu = new LevelYesNoQueryModel(this.gm, insertCookiesPrompt.Replace("{COOKIES}", 7.ToString()), new Action(this.StartPlay), this.onCancel)
             {
                 showSlots = true
             };
@@ -77,33 +77,33 @@ public class SlotMachineModel : MenuModel
         this.prevReel1 = this.reel1;
         this.prevReel2 = this.reel2;
         this.prevReel3 = this.reel3;
-        int num = (int)Math.Round((double)this.reel1);
-        if ((double)Math.Abs((float)num - this.reel1) < 0.05f && this.reel1Speed > 0.65f && !this.reel1Click)
+        int roundedReel1 = (int)Math.Round((double)this.reel1);
+        if ((double)Math.Abs((float)roundedReel1 - this.reel1) < 0.05f && this.reel1Speed > 0.65f && !this.reel1Click)
         {
             this.reel1Click = true;
             this.gm.soundManager.PlayGlobalSound2(this.gm.soundManager.clickSound, 0.6f, 0.6f, 1.3f, 1.5f);
         }
-        int num2 = (int)Math.Round((double)this.reel2);
-        if ((double)Math.Abs((float)num2 - this.reel2) < 0.05f && this.reel2Speed > 0.65f && !this.reel2Click)
+        int roundedReel2 = (int)Math.Round((double)this.reel2);
+        if ((double)Math.Abs((float)roundedReel2 - this.reel2) < 0.05f && this.reel2Speed > 0.65f && !this.reel2Click)
         {
             this.reel2Click = true;
             this.gm.soundManager.PlayGlobalSound2(this.gm.soundManager.clickSound, 0.6f, 0.6f, 1.3f, 1.5f);
         }
-        int num3 = (int)Math.Round((double)this.reel3);
-        if ((double)Math.Abs((float)num3 - this.reel3) < 0.05f && this.reel3Speed > 0.65f && !this.reel3Click)
+        int roundedReel3 = (int)Math.Round((double)this.reel3);
+        if ((double)Math.Abs((float)roundedReel3 - this.reel3) < 0.05f && this.reel3Speed > 0.65f && !this.reel3Click)
         {
             this.reel3Click = true;
             this.gm.soundManager.PlayGlobalSound2(this.gm.soundManager.clickSound, 0.6f, 0.6f, 1.3f, 1.5f);
         }
-        if ((double)Math.Abs((float)num - this.reel1) >= 0.05f)
+        if ((double)Math.Abs((float)roundedReel1 - this.reel1) >= 0.05f)
         {
             this.reel1Click = false;
         }
-        if ((double)Math.Abs((float)num2 - this.reel2) >= 0.05f)
+        if ((double)Math.Abs((float)roundedReel2 - this.reel2) >= 0.05f)
         {
             this.reel2Click = false;
         }
-        if ((double)Math.Abs((float)num3 - this.reel3) >= 0.05f)
+        if ((double)Math.Abs((float)roundedReel3 - this.reel3) >= 0.05f)
         {
             this.reel3Click = false;
         }
@@ -266,30 +266,30 @@ public class SlotMachineModel : MenuModel
                 {
                     this.AnimationTimer = 60f;
                     this.gm.soundManager.PlayGlobalSound(this.gm.soundManager.fanfareSound, 1f, 1f, 1f, 1f, true);
-                    int num4 = 0;
+                    int payout = 0;
                     if (this.reel1 == 1f)
                     {
-                        num4 = 300;
+                        payout = 300;
                     }
                     if (this.reel1 == 2f)
                     {
-                        num4 = 400;
+                        payout = 400;
                     }
                     if (this.reel1 == 3f)
                     {
-                        num4 = 500;
+                        payout = 500;
                     }
                     if (this.reel1 == 4f)
                     {
-                        num4 = 100;
+                        payout = 100;
                     }
                     if (this.reel1 == 5f || this.reel1 == 0f)
                     {
-                        num4 = 200;
+                        payout = 200;
                     }
-                    this.gm.level.instructionMessage = Util.Localize("WON.COOKIES").Replace("{COOKIES}", num4.ToString());
+                    this.gm.level.instructionMessage = Util.Localize("WON.COOKIES").Replace("{COOKIES}", payout.ToString());
                     GameMaster gm = this.gm;
-                    gm.gameData.cookies += num4;
+                    gm.gameData.cookies += payout;
                     if (this.gm.gameData.cookies > 1999)
                     {
                         this.gm.gameData.cookies = 1999;
@@ -416,90 +416,90 @@ public class SlotMachineModel : MenuModel
         public override void Update()
         {
             this.model.gm.uiManager.slotMachine.SetActive(true);
-            float num = Time.time - Time.fixedTime;
-            float num2 = Mathf.Lerp(this.model.prevReel1, this.model.reel1, num / Time.fixedDeltaTime);
-            float num3 = Mathf.Lerp(this.model.prevReel2, this.model.reel2, num / Time.fixedDeltaTime);
-            float num4 = Mathf.Lerp(this.model.prevReel3, this.model.reel3, num / Time.fixedDeltaTime);
-            float x = (num2 - 2f) * 900f - 2700f;
-            if (num2 - 2f < 0f)
+            float timeSinceFixedStep = Time.time - Time.fixedTime;
+            float reel1Position = Mathf.Lerp(this.model.prevReel1, this.model.reel1, timeSinceFixedStep / Time.fixedDeltaTime);
+            float reel2Position = Mathf.Lerp(this.model.prevReel2, this.model.reel2, timeSinceFixedStep / Time.fixedDeltaTime);
+            float reel3Position = Mathf.Lerp(this.model.prevReel3, this.model.reel3, timeSinceFixedStep / Time.fixedDeltaTime);
+            float shakeTopX = (reel1Position - 2f) * 900f - 2700f;
+            if (reel1Position - 2f < 0f)
             {
-                x = (num2 + 3f) * 900f - 2700f;
+                shakeTopX = (reel1Position + 3f) * 900f - 2700f;
             }
-            this.shakeTop.rectTransform.anchoredPosition = new Vector2(x, this.shakeTop.rectTransform.anchoredPosition.y);
-            float x2 = (num3 - 2f) * 900f - 2700f;
-            if (num3 - 2f < 0f)
+            this.shakeTop.rectTransform.anchoredPosition = new Vector2(shakeTopX, this.shakeTop.rectTransform.anchoredPosition.y);
+            float shakeMiddleX = (reel2Position - 2f) * 900f - 2700f;
+            if (reel2Position - 2f < 0f)
             {
-                x2 = (num3 + 3f) * 900f - 2700f;
+                shakeMiddleX = (reel2Position + 3f) * 900f - 2700f;
             }
-            this.shakeMiddle.rectTransform.anchoredPosition = new Vector2(x2, this.shakeMiddle.rectTransform.anchoredPosition.y);
-            float x3 = (num4 - 2f) * 900f - 2700f;
-            if (num4 - 2f < 0f)
+            this.shakeMiddle.rectTransform.anchoredPosition = new Vector2(shakeMiddleX, this.shakeMiddle.rectTransform.anchoredPosition.y);
+            float shakeBottomX = (reel3Position - 2f) * 900f - 2700f;
+            if (reel3Position - 2f < 0f)
             {
-                x3 = (num4 + 3f) * 900f - 2700f;
+                shakeBottomX = (reel3Position + 3f) * 900f - 2700f;
             }
-            this.shakeBottom.rectTransform.anchoredPosition = new Vector2(x3, this.shakeBottom.rectTransform.anchoredPosition.y);
-            float x4 = (num2 - 1f) * 900f - 2700f;
-            if (num2 - 1f < 0f)
+            this.shakeBottom.rectTransform.anchoredPosition = new Vector2(shakeBottomX, this.shakeBottom.rectTransform.anchoredPosition.y);
+            float balloonTopX = (reel1Position - 1f) * 900f - 2700f;
+            if (reel1Position - 1f < 0f)
             {
-                x4 = (num2 + 4f) * 900f - 2700f;
+                balloonTopX = (reel1Position + 4f) * 900f - 2700f;
             }
-            this.balloonTop.rectTransform.anchoredPosition = new Vector2(x4, this.balloonTop.rectTransform.anchoredPosition.y);
-            float x5 = (num3 - 1f) * 900f - 2700f;
-            if (num3 - 1f < 0f)
+            this.balloonTop.rectTransform.anchoredPosition = new Vector2(balloonTopX, this.balloonTop.rectTransform.anchoredPosition.y);
+            float balloonMiddleX = (reel2Position - 1f) * 900f - 2700f;
+            if (reel2Position - 1f < 0f)
             {
-                x5 = (num3 + 4f) * 900f - 2700f;
+                balloonMiddleX = (reel2Position + 4f) * 900f - 2700f;
             }
-            this.balloonMiddle.rectTransform.anchoredPosition = new Vector2(x5, this.balloonMiddle.rectTransform.anchoredPosition.y);
-            float x6 = (num4 - 1f) * 900f - 2700f;
-            if (num4 - 1f < 0f)
+            this.balloonMiddle.rectTransform.anchoredPosition = new Vector2(balloonMiddleX, this.balloonMiddle.rectTransform.anchoredPosition.y);
+            float balloonBottomX = (reel3Position - 1f) * 900f - 2700f;
+            if (reel3Position - 1f < 0f)
             {
-                x6 = (num4 + 4f) * 900f - 2700f;
+                balloonBottomX = (reel3Position + 4f) * 900f - 2700f;
             }
-            this.balloonBottom.rectTransform.anchoredPosition = new Vector2(x6, this.balloonBottom.rectTransform.anchoredPosition.y);
-            float x7 = num2 * 900f - 2700f;
-            this.shortCakeTop.rectTransform.anchoredPosition = new Vector2(x7, this.shortCakeTop.rectTransform.anchoredPosition.y);
-            float x8 = num3 * 900f - 2700f;
-            this.shortCakeMiddle.rectTransform.anchoredPosition = new Vector2(x8, this.shortCakeMiddle.rectTransform.anchoredPosition.y);
-            float x9 = num4 * 900f - 2700f;
-            this.shortCakeBottom.rectTransform.anchoredPosition = new Vector2(x9, this.shortCakeBottom.rectTransform.anchoredPosition.y);
-            float x10 = (num2 + 1f) * 900f - 2700f;
-            if (num2 + 1f > 5f)
+            this.balloonBottom.rectTransform.anchoredPosition = new Vector2(balloonBottomX, this.balloonBottom.rectTransform.anchoredPosition.y);
+            float shortCakeTopX = reel1Position * 900f - 2700f;
+            this.shortCakeTop.rectTransform.anchoredPosition = new Vector2(shortCakeTopX, this.shortCakeTop.rectTransform.anchoredPosition.y);
+            float shortCakeMiddleX = reel2Position * 900f - 2700f;
+            this.shortCakeMiddle.rectTransform.anchoredPosition = new Vector2(shortCakeMiddleX, this.shortCakeMiddle.rectTransform.anchoredPosition.y);
+            float shortCakeBottomX = reel3Position * 900f - 2700f;
+            this.shortCakeBottom.rectTransform.anchoredPosition = new Vector2(shortCakeBottomX, this.shortCakeBottom.rectTransform.anchoredPosition.y);
+            float keyLimeTopX = (reel1Position + 1f) * 900f - 2700f;
+            if (reel1Position + 1f > 5f)
             {
-                x10 = (num2 - 4f) * 900f - 2700f;
+                keyLimeTopX = (reel1Position - 4f) * 900f - 2700f;
             }
-            this.keyLimeTop.rectTransform.anchoredPosition = new Vector2(x10, this.keyLimeTop.rectTransform.anchoredPosition.y);
-            float x11 = (num3 + 1f) * 900f - 2700f;
-            if (num3 + 1f > 5f)
+            this.keyLimeTop.rectTransform.anchoredPosition = new Vector2(keyLimeTopX, this.keyLimeTop.rectTransform.anchoredPosition.y);
+            float keyLimeMiddleX = (reel2Position + 1f) * 900f - 2700f;
+            if (reel2Position + 1f > 5f)
             {
-                x11 = (num3 - 4f) * 900f - 2700f;
+                keyLimeMiddleX = (reel2Position - 4f) * 900f - 2700f;
             }
-            this.keyLimeMiddle.rectTransform.anchoredPosition = new Vector2(x11, this.keyLimeMiddle.rectTransform.anchoredPosition.y);
-            float x12 = (num4 + 1f) * 900f - 2700f;
-            if (num4 + 1f > 5f)
+            this.keyLimeMiddle.rectTransform.anchoredPosition = new Vector2(keyLimeMiddleX, this.keyLimeMiddle.rectTransform.anchoredPosition.y);
+            float keyLimeBottomX = (reel3Position + 1f) * 900f - 2700f;
+            if (reel3Position + 1f > 5f)
             {
-                x12 = (num4 - 4f) * 900f - 2700f;
+                keyLimeBottomX = (reel3Position - 4f) * 900f - 2700f;
             }
-            this.keyLimeBottom.rectTransform.anchoredPosition = new Vector2(x12, this.keyLimeBottom.rectTransform.anchoredPosition.y);
-            float x13 = (num2 + 2f) * 900f - 2700f;
-            if (num2 + 2f > 5f)
+            this.keyLimeBottom.rectTransform.anchoredPosition = new Vector2(keyLimeBottomX, this.keyLimeBottom.rectTransform.anchoredPosition.y);
+            float floatTopX = (reel1Position + 2f) * 900f - 2700f;
+            if (reel1Position + 2f > 5f)
             {
-                x13 = (num2 - 3f) * 900f - 2700f;
+                floatTopX = (reel1Position - 3f) * 900f - 2700f;
             }
-            this.floatTop.rectTransform.anchoredPosition = new Vector2(x13, this.floatTop.rectTransform.anchoredPosition.y);
-            float x14 = (num3 + 2f) * 900f - 2700f;
-            if (num3 + 2f > 5f)
+            this.floatTop.rectTransform.anchoredPosition = new Vector2(floatTopX, this.floatTop.rectTransform.anchoredPosition.y);
+            float floatMiddleX = (reel2Position + 2f) * 900f - 2700f;
+            if (reel2Position + 2f > 5f)
             {
-                x14 = (num3 - 3f) * 900f - 2700f;
+                floatMiddleX = (reel2Position - 3f) * 900f - 2700f;
             }
-            this.floatMiddle.rectTransform.anchoredPosition = new Vector2(x14, this.floatMiddle.rectTransform.anchoredPosition.y);
-            float x15 = (num4 + 2f) * 900f - 2700f;
-            if (num4 + 2f > 5f)
+            this.floatMiddle.rectTransform.anchoredPosition = new Vector2(floatMiddleX, this.floatMiddle.rectTransform.anchoredPosition.y);
+            float floatBottomX = (reel3Position + 2f) * 900f - 2700f;
+            if (reel3Position + 2f > 5f)
             {
-                x15 = (num4 - 3f) * 900f - 2700f;
+                floatBottomX = (reel3Position - 3f) * 900f - 2700f;
             }
-            this.floatBottom.rectTransform.anchoredPosition = new Vector2(x15, this.floatBottom.rectTransform.anchoredPosition.y);
-            int num5 = this.model.gm.gameData.cookies + this.model.gm.gameData.provisionalCookies;
-            this.cookieCounterText.text = num5.ToString() + " x";
+            this.floatBottom.rectTransform.anchoredPosition = new Vector2(floatBottomX, this.floatBottom.rectTransform.anchoredPosition.y);
+            int cookieCount = this.model.gm.gameData.cookies + this.model.gm.gameData.provisionalCookies;
+            this.cookieCounterText.text = cookieCount.ToString() + " x";
         }
 
         private SlotMachineModel model;
