@@ -446,37 +446,37 @@ public class MusicianMenuModel : MenuModel
         public override void Update()
         {
             model.gm.uiManager.musicianMenu.SetActive(true);
-            int num = 4 * model.pageIndex;
-            int num2 = 4 * model.pageIndex + 1;
-            int num3 = 4 * model.pageIndex + 2;
-            int num4 = 4 * model.pageIndex + 3;
-            if (num < model.GetSongList().Count)
+            int song1Index = 4 * model.pageIndex;
+            int song2Index = 4 * model.pageIndex + 1;
+            int song3Index = 4 * model.pageIndex + 2;
+            int song4Index = 4 * model.pageIndex + 3;
+            if (song1Index < model.GetSongList().Count)
             {
-                this.song1Text.text = Util.Localize(model.GetSongList()[num][0]);
+                this.song1Text.text = Util.Localize(model.GetSongList()[song1Index][0]);
             }
             else
             {
                 this.song1Text.text = string.Empty;
             }
-            if (num2 < model.GetSongList().Count)
+            if (song2Index < model.GetSongList().Count)
             {
-                this.song2Text.text = Util.Localize(model.GetSongList()[num2][0]);
+                this.song2Text.text = Util.Localize(model.GetSongList()[song2Index][0]);
             }
             else
             {
                 this.song2Text.text = string.Empty;
             }
-            if (num3 < model.GetSongList().Count)
+            if (song3Index < model.GetSongList().Count)
             {
-                this.song3Text.text = Util.Localize(model.GetSongList()[num3][0]);
+                this.song3Text.text = Util.Localize(model.GetSongList()[song3Index][0]);
             }
             else
             {
                 this.song3Text.text = string.Empty;
             }
-            if (num4 < model.GetSongList().Count)
+            if (song4Index < model.GetSongList().Count)
             {
-                this.song4Text.text = Util.Localize(model.GetSongList()[num4][0]);
+                this.song4Text.text = Util.Localize(model.GetSongList()[song4Index][0]);
             }
             else
             {

@@ -267,8 +267,8 @@ public class UIManager : Singleton<UIManager>
 
     private void UpdateCookieCount(GameMaster gm)
     {
-        int num = gm.gameData.cookies + gm.gameData.provisionalCookies;
-        cookieCounterText.text = num.ToString() + " x";
+        int cookieCount = gm.gameData.cookies + gm.gameData.provisionalCookies;
+        cookieCounterText.text = cookieCount.ToString() + " x";
     }
 
     private void UpdateBalloonCount(GameMaster gm)
@@ -1983,16 +1983,16 @@ public class UIManager : Singleton<UIManager>
                 instructionText.text = string.Empty;
             }
 
-            Color c2 = instructionText.color;
+            Color instructionColor = instructionText.color;
             if (InstructionTimer < 0.2f)
             {
-                c2.a = 0.5f + (InstructionTimer / 0.20f) / 2;
+                instructionColor.a = 0.5f + (InstructionTimer / 0.20f) / 2;
             }
             else
             {
-                c2.a = 1.0f - ((InstructionTimer - 0.2f) / 0.2f) / 2;
+                instructionColor.a = 1.0f - ((InstructionTimer - 0.2f) / 0.2f) / 2;
             }
-            instructionText.color = c2;
+            instructionText.color = instructionColor;
         }
     }
 
@@ -2028,16 +2028,16 @@ public class UIManager : Singleton<UIManager>
             LocationNameTimer -= Time.deltaTime * 0.5f;
 
             locationNameText.text = gm.level.locationNameMessage;
-            Color c2 = locationNameText.color;
+            Color locationNameColor = locationNameText.color;
             if (LocationNameTimer > 0)
             {
-                c2.a = 1.0f - LocationNameTimer;
+                locationNameColor.a = 1.0f - LocationNameTimer;
             }
             else
             {
-                c2.a = 1.0f;
+                locationNameColor.a = 1.0f;
             }
-            locationNameText.color = c2;
+            locationNameText.color = locationNameColor;
         }
     }
 

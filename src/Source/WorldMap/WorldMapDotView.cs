@@ -90,8 +90,8 @@ public class WorldMapDotView
             {
                 this.bounceFrame -= 50f;
             }
-            float num = Mathf.SmoothStep(1f, 1.2f, (this.bounceFrame >= 25f) ? (1f - (this.bounceFrame - 25f) / 25f) : (this.bounceFrame / 25f));
-            this.iconPrefab.transform.localScale = new Vector3(num, num, 1f);
+            float bounceScale = Mathf.SmoothStep(1f, 1.2f, (this.bounceFrame >= 25f) ? (1f - (this.bounceFrame - 25f) / 25f) : (this.bounceFrame / 25f));
+            this.iconPrefab.transform.localScale = new Vector3(bounceScale, bounceScale, 1f);
         }
         else
         {

@@ -84,12 +84,12 @@ public class WorldMapLightsView
         }
         if (this.FlickerWaveX != -999f)
         {
-            float num = (1f-Mathf.Abs(this.FlickerWaveX)/5f)*0.24f;
-            if (num < 0.01f)
+            float waveSpeed = (1f-Mathf.Abs(this.FlickerWaveX)/5f)*0.24f;
+            if (waveSpeed < 0.01f)
             {
-                num = 0.01f;
+                waveSpeed = 0.01f;
             }
-            this.FlickerWaveX += (num+0.12f) * Time.deltaTime / Time.fixedDeltaTime;
+            this.FlickerWaveX += (waveSpeed+0.12f) * Time.deltaTime / Time.fixedDeltaTime;
             for (int i = 0; i < this.flickers.Count; i++)
             {
                 WorldMapLightsView.Flicker flicker = this.flickers[i];

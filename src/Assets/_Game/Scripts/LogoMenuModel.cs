@@ -153,25 +153,25 @@ public class LogoMenuModel : MenuModel {
             quitText.enabled = !model.creditsMode;
             cursor.enabled = !model.creditsMode;
             creditsBox.enabled = model.creditsMode;
-            Vector3 anchoredPosition = creditsBox.rectTransform.anchoredPosition;
-            float num = UnityEngine.Time.time - UnityEngine.Time.fixedTime;
-            anchoredPosition = Vector2.Lerp(new Vector2(anchoredPosition.x, model.preCreditsY), new Vector2(anchoredPosition.x, model.creditsY), num / Time.fixedDeltaTime);
-            creditsBox.rectTransform.anchoredPosition = anchoredPosition;
-            Vector2 anchoredPosition2 = cursor.rectTransform.anchoredPosition;
+            Vector3 creditsPosition = creditsBox.rectTransform.anchoredPosition;
+            float timeSinceFixedStep = UnityEngine.Time.time - UnityEngine.Time.fixedTime;
+            creditsPosition = Vector2.Lerp(new Vector2(creditsPosition.x, model.preCreditsY), new Vector2(creditsPosition.x, model.creditsY), timeSinceFixedStep / Time.fixedDeltaTime);
+            creditsBox.rectTransform.anchoredPosition = creditsPosition;
+            Vector2 cursorPosition = cursor.rectTransform.anchoredPosition;
             if (model.selection == LogoMenuModel.Selection.PLAY) {
-                anchoredPosition2.x = -636f;
-                anchoredPosition2.y = -379f;
+                cursorPosition.x = -636f;
+                cursorPosition.y = -379f;
             } else if (model.selection == LogoMenuModel.Selection.OPTIONS) {
-                anchoredPosition2.x = -316f;
-                anchoredPosition2.y = -379f;
+                cursorPosition.x = -316f;
+                cursorPosition.y = -379f;
             } else if (model.selection == LogoMenuModel.Selection.CREDITS) {
-                anchoredPosition2.x = 57f;
-                anchoredPosition2.y = -379f;
+                cursorPosition.x = 57f;
+                cursorPosition.y = -379f;
             } else {
-                anchoredPosition2.x = 460f;
-                anchoredPosition2.y = -379f;
+                cursorPosition.x = 460f;
+                cursorPosition.y = -379f;
             }
-            cursor.rectTransform.anchoredPosition = anchoredPosition2;
+            cursor.rectTransform.anchoredPosition = cursorPosition;
         }
     }
 }

@@ -135,36 +135,36 @@ public class OptionsMenuModel : MenuModel {
         if (gm.STEAM_DEMO_MODE) {
             return;
         }
-        int num = 0;
+        int languageIndex = 0;
         for (int i = 0; i < languageCodes.Length; i++) {
             if (languageCodes[i] == gm.settingsData.languageCode) {
-                num = i;
+                languageIndex = i;
             }
         }
         if (next) {
-            num++;
-            if (num >= languageCodes.Length) {
-                num = 0;
+            languageIndex++;
+            if (languageIndex >= languageCodes.Length) {
+                languageIndex = 0;
             }
         } else {
-            num--;
-            if (num < 0) {
-                num = languageCodes.Length - 1;
+            languageIndex--;
+            if (languageIndex < 0) {
+                languageIndex = languageCodes.Length - 1;
             }
         }
-        gm.settingsData.languageCode = languageCodes[num];
+        gm.settingsData.languageCode = languageCodes[languageIndex];
         LocalizationManager.CurrentLanguageCode = gm.settingsData.languageCode;
         SettingsData.SaveSettingsData(gm.settingsData);
     }
 
     public string GetLanguageName() {
-        int num = 0;
+        int languageIndex = 0;
         for (int i = 0; i < languageCodes.Length; i++) {
             if (languageCodes[i] == gm.settingsData.languageCode) {
-                num = i;
+                languageIndex = i;
             }
         }
-        return languageNames[num];
+        return languageNames[languageIndex];
     }
 
     public enum Selection {
