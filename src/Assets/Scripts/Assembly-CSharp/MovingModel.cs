@@ -41,8 +41,8 @@ public class MovingModel
 
 	public Vector3 GetInterpolatedUpdatePosition()
 	{
-		float d = Time.time - Time.fixedTime;
-		return Vector3.Lerp(this.prePosition, this.position, d / Time.fixedDeltaTime);
+		float timeSinceFixedStep = Time.time - Time.fixedTime;
+		return Vector3.Lerp(this.prePosition, this.position, timeSinceFixedStep / Time.fixedDeltaTime);
 	}
 
 	public void SetX(float x)

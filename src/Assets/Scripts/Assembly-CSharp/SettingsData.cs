@@ -146,10 +146,10 @@ public class SettingsData {
             continue;
           if (controllerHardwareIdentifier != ReInput.controllers.Keyboard.hardwareIdentifier)
             continue;
-          List<string> list2 = new List<string>();
-          list2.Add(xml);
+          List<string> keyboardMaps = new List<string>();
+          keyboardMaps.Add(xml);
           IList<string> keyboardMapXml;
-          keyboardMapXml = list2;
+          keyboardMapXml = keyboardMaps;
           player.controllers.maps.AddMapsFromXml(ControllerType.Keyboard, 0, keyboardMapXml);
           
         }

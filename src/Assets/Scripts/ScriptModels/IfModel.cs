@@ -142,15 +142,15 @@ public class IfModel : ScriptModel, NextScriptable {
 
 	public override void start(LevelModel level) {
 		this.level = level;
-		bool flag = true;
+		bool allConditionsMet = true;
 		for (int i = 0; i < this.conditions.Count; i++) {
 			ConditionModel conditionModel = this.conditions[i];
 			if (!conditionModel.check(level)) {
-				flag = false;
+				allConditionsMet = false;
 				break;
 			}
 		}
-		if (!flag) {
+		if (!allConditionsMet) {
 			this.failed = true;
 			if (this.elseBlock.Count == 0) {
 				this.nextScriptable.nextScript(this);

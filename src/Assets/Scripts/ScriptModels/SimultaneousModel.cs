@@ -81,13 +81,13 @@ public class SimultaneousModel : ScriptModel, NextScriptable {
 					this.parts[i][this.currentScripts[i]].start(this.level);
 				} else {
 					this.finished[i] = true;
-					int num = 0;
+					int finishedCount = 0;
 					for (int j = 0; j < this.finished.Count; j++) {
 						if (this.finished[j]) {
-							num++;
+							finishedCount++;
 						}
 					}
-					if (num == this.finished.Count) {
+					if (finishedCount == this.finished.Count) {
 						this.nextScriptable.nextScript(this);
 					}
 				}
