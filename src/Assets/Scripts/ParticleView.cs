@@ -15,7 +15,7 @@ public class ParticleView {
 		this.particleModel = particleModel;
 		GameMaster gm = particleModel.level.gm;
 		
-		particlePrefab = (Component)Component.Instantiate(gm.particlePrefab, new Vector3(startX, startY), Quaternion.identity);
+		particlePrefab = Component.Instantiate(gm.particlePrefab, new Vector3(startX, startY), Quaternion.identity);
 		spriteRenderer = particlePrefab.GetComponent<SpriteRenderer>();
 
 		if (particleModel.inFront) {

@@ -10,7 +10,7 @@ public class AndModel : ConditionModel {
 
 public bool check (LevelModel level) {
   for (int i=0; i<conditions.Count; i++) {
-    ConditionModel condition = (ConditionModel)conditions[i];
+    ConditionModel condition = conditions[i];
     if (!condition.check(level))
       return false;
   }

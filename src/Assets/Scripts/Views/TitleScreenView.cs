@@ -23,10 +23,10 @@ public class OldTitleScreenView
 
     public void Draw()
     {
-        presentsPrefab = (Component)GameObject.Instantiate(model.gm.decalPrefab, new Vector3(4, -3.8f), Quaternion.identity);
-        publisherPrefab = (Component)GameObject.Instantiate(model.gm.decalPrefab, new Vector3(4, -3.8f), Quaternion.identity);
-        mapPrefab = (Component)GameObject.Instantiate(model.gm.decalPrefab, new Vector3(0, 0), Quaternion.identity);
-        logoPrefab = (Component)GameObject.Instantiate(model.gm.decalPrefab, new Vector3(0, 1), Quaternion.identity);
+        presentsPrefab = GameObject.Instantiate(model.gm.decalPrefab, new Vector3(4, -3.8f), Quaternion.identity);
+        publisherPrefab = GameObject.Instantiate(model.gm.decalPrefab, new Vector3(4, -3.8f), Quaternion.identity);
+        mapPrefab = GameObject.Instantiate(model.gm.decalPrefab, new Vector3(0, 0), Quaternion.identity);
+        logoPrefab = GameObject.Instantiate(model.gm.decalPrefab, new Vector3(0, 1), Quaternion.identity);
 
         presentsSpriteRenderer = (SpriteRenderer)presentsPrefab.GetComponent<SpriteRenderer>();
         presentsSpriteRenderer.sprite = model.gm.spriteManager.titleScreen[0];
@@ -128,11 +128,11 @@ public class TitleScreenView
 
     public void Draw()
     {
-        presentsPrefab = (Component)GameObject.Instantiate(model.gm.decalPrefab, new Vector3(5.75f, -3.2f), Quaternion.identity);
-        publisherPrefab = (Component)GameObject.Instantiate(model.gm.decalPrefab, new Vector3(5.55f, -3.2f), Quaternion.identity);
-        mapPrefab = (Component)GameObject.Instantiate(model.gm.decalPrefab, new Vector3(0, 0), Quaternion.identity);
-        mapPrefab2 = (Component)GameObject.Instantiate(model.gm.decalPrefab, new Vector3(0, 0), Quaternion.identity);
-        logoPrefab = (Component)GameObject.Instantiate(model.gm.decalPrefab, new Vector3(0, 1), Quaternion.identity);
+        presentsPrefab = GameObject.Instantiate(model.gm.decalPrefab, new Vector3(5.75f, -3.2f), Quaternion.identity);
+        publisherPrefab = GameObject.Instantiate(model.gm.decalPrefab, new Vector3(5.55f, -3.2f), Quaternion.identity);
+        mapPrefab = GameObject.Instantiate(model.gm.decalPrefab, new Vector3(0, 0), Quaternion.identity);
+        mapPrefab2 = GameObject.Instantiate(model.gm.decalPrefab, new Vector3(0, 0), Quaternion.identity);
+        logoPrefab = GameObject.Instantiate(model.gm.decalPrefab, new Vector3(0, 1), Quaternion.identity);
 
         presentsSpriteRenderer = (SpriteRenderer)presentsPrefab.GetComponent<SpriteRenderer>();
         presentsSpriteRenderer.sprite = model.gm.spriteManager.titleScreen[0];
