@@ -46,7 +46,7 @@ public class AudioMenuModel : MenuModel
 		gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
 		if (ValuesChanged())
 		{
-			YesNoQueryModel yesNoQueryModel = new YesNoQueryModel(gm, Util.Localize("APPLY.CHANGES"), new Action(ApplyChangesOnCancel), onBack);
+			YesNoQueryModel yesNoQueryModel = new YesNoQueryModel(gm, Util.Localize("APPLY.CHANGES"), ApplyChangesOnCancel, onBack);
 			if (gm.pauseMenu != null)
 			{
 				gm.pauseMenu = yesNoQueryModel;

@@ -69,7 +69,7 @@ public class SlotMachineModel : MenuModel
         {
             this.gm.soundManager.PlayGlobalSound(this.gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
             string insertCookiesPrompt = Util.Localize("INSERT.COOKIES");
-            this.gm.level.levelMenu = new LevelYesNoQueryModel(this.gm, insertCookiesPrompt.Replace("{COOKIES}", 7.ToString()), new Action(this.StartPlay), this.onCancel)
+            this.gm.level.levelMenu = new LevelYesNoQueryModel(this.gm, insertCookiesPrompt.Replace("{COOKIES}", 7.ToString()), this.StartPlay, this.onCancel)
             {
                 showSlots = true
             };

@@ -67,7 +67,7 @@ public class GameSlotMenuModel : MenuModel {
                 return;
             }
             gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
-            gm.titleScreen.menu = new YesNoQueryModel(gm, Util.Localize("ARE.YOU.SURE.YOU.WANT.TO.DELETE.THIS.GAME"), new Action(DeleteGame), new Action(ReturnToGameSlotMenu));
+            gm.titleScreen.menu = new YesNoQueryModel(gm, Util.Localize("ARE.YOU.SURE.YOU.WANT.TO.DELETE.THIS.GAME"), DeleteGame, ReturnToGameSlotMenu);
         }
     }
 
@@ -90,12 +90,12 @@ public class GameSlotMenuModel : MenuModel {
     }
 
     private void LaunchNewGame(int slot) {
-        gm.titleScreen.menu = new GameModeMenuModel(gm, new Action(ReturnToGameSlotMenu));
+        gm.titleScreen.menu = new GameModeMenuModel(gm, ReturnToGameSlotMenu);
     }
 
     private void LaunchSavedGame(int slot) {
         gm.gameData = SaveLoadManager.saveGame[slot];
-        gm.titleScreen.startGameAction = new Action(LaunchSavedGameAction);
+        gm.titleScreen.startGameAction = LaunchSavedGameAction;
         gm.faderController.StartFadeOut();
         gm.soundManager.FadeOutSong();
         gm.titleScreen.state = TitleScreenModel.TitleScreenState.LOGO_FADE_OUT;

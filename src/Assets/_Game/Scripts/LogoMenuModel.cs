@@ -33,13 +33,13 @@ public class LogoMenuModel : MenuModel {
         }
         if (selection == LogoMenuModel.Selection.QUIT) {
             gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
-            gm.titleScreen.menu = new YesNoQueryModel(gm, Util.Localize("ARE.YOU.SURE.YOU.WANT.TO.QUIT"), new Action(QuitGame), new Action(ReturnToLogoMenu));
+            gm.titleScreen.menu = new YesNoQueryModel(gm, Util.Localize("ARE.YOU.SURE.YOU.WANT.TO.QUIT"), QuitGame, ReturnToLogoMenu);
         } else if (selection == LogoMenuModel.Selection.PLAY) {
             gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
             gm.titleScreen.menu = new GameSlotMenuModel(gm);
         } else if (selection == LogoMenuModel.Selection.OPTIONS) {
             gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
-            gm.titleScreen.menu = new OptionsMenuModel(gm, new Action(ReturnToLogoMenu), (MenuModel m) => {
+            gm.titleScreen.menu = new OptionsMenuModel(gm, ReturnToLogoMenu, (MenuModel m) => {
                 gm.titleScreen.menu = m;
             }, false);
         } else if (selection == LogoMenuModel.Selection.CREDITS) {

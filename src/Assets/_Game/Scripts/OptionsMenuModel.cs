@@ -41,23 +41,23 @@ public class OptionsMenuModel : MenuModel {
             onCancel();
         } else if (selection == OptionsMenuModel.Selection.VIDEO_OPTIONS) {
             gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
-            VideoMenuModel videoMenuModel = new VideoMenuModel(gm, new Action(ReturnToOptionsMenu));
+            VideoMenuModel videoMenuModel = new VideoMenuModel(gm, ReturnToOptionsMenu);
             videoMenuModel.InitializeValues();
             setMenu(videoMenuModel);
         } else if (selection == OptionsMenuModel.Selection.AUDIO_OPTIONS) {
             gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
-            AudioMenuModel audioMenuModel = new AudioMenuModel(gm, new Action(ReturnToOptionsMenu));
+            AudioMenuModel audioMenuModel = new AudioMenuModel(gm, ReturnToOptionsMenu);
             audioMenuModel.InitializeValues();
             setMenu(audioMenuModel);
         } else if (selection == OptionsMenuModel.Selection.CONTROLS) {
             LocalizationHelper.LoadLocalizationKey();
             gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
-            ControlsMenuModel controlsMenuModel = new ControlsMenuModel(gm, new Action(ReturnToOptionsMenu));
+            ControlsMenuModel controlsMenuModel = new ControlsMenuModel(gm, ReturnToOptionsMenu);
             controlsMenuModel.InitializeValues();
             setMenu(controlsMenuModel);
         } else if (selection == OptionsMenuModel.Selection.DIFFICULTY && showDifficulty) {
             gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
-            DifficultyMenuModel difficultMenuModel = new DifficultyMenuModel(gm, new Action(ReturnToOptionsMenu), new Action<GameData.DifficultyEnum>(StartSetDifficulty));
+            DifficultyMenuModel difficultMenuModel = new DifficultyMenuModel(gm, ReturnToOptionsMenu, new Action<GameData.DifficultyEnum>(StartSetDifficulty));
             setMenu(difficultMenuModel);
         } else if (selection == OptionsMenuModel.Selection.DIFFICULTY && !showDifficulty) {
             gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
@@ -74,7 +74,7 @@ public class OptionsMenuModel : MenuModel {
         }
         YesNoQueryModel yesNoQueryModel = new YesNoQueryModel(gm, query, delegate () {
             FinishSetDifficulty(difficulty);
-        }, new Action(ReturnToDifficultyMenu));
+        }, ReturnToDifficultyMenu);
         gm.pauseMenu = yesNoQueryModel;
     }
 
@@ -89,7 +89,7 @@ public class OptionsMenuModel : MenuModel {
 
     public void ReturnToDifficultyMenu() {
         gm.soundManager.PlayGlobalSound(gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
-        DifficultyMenuModel difficultyMenuModel = new DifficultyMenuModel(gm, new Action(ReturnToOptionsMenu), new Action<GameData.DifficultyEnum>(StartSetDifficulty));
+        DifficultyMenuModel difficultyMenuModel = new DifficultyMenuModel(gm, ReturnToOptionsMenu, new Action<GameData.DifficultyEnum>(StartSetDifficulty));
         setMenu(difficultyMenuModel);
     }
 
