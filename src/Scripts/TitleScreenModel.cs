@@ -84,7 +84,6 @@ public class TitleScreenModel {
 
 	public void FixedUpdate() {
 		frame++;
-		float framerateControl = Time.deltaTime/Time.fixedDeltaTime;
 		if (gm.player.GetAnyButtonUp()|| Input.GetMouseButtonUp(0)) {
 			if(frame > 10){
 				if (state == TitleScreenState.PRESENTS || state == TitleScreenState.PRESENTS_FADE_OUT || state == TitleScreenState.PUBLISHER || state == TitleScreenState.PUBLISHER_FADE_OUT) {
