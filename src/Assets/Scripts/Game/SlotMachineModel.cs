@@ -288,8 +288,7 @@ public class SlotMachineModel : MenuModel
                         payout = 200;
                     }
                     this.gm.level.instructionMessage = Util.Localize("WON.COOKIES").Replace("{COOKIES}", payout.ToString());
-                    GameMaster gm = this.gm;
-                    gm.gameData.cookies += payout;
+                    this.gm.gameData.cookies += payout;
                     if (this.gm.gameData.cookies > 1999)
                     {
                         this.gm.gameData.cookies = 1999;
@@ -353,8 +352,7 @@ public class SlotMachineModel : MenuModel
         this.reel1Speed = UnityEngine.Random.Range(3.5f, 5f);
         this.reel2Speed = UnityEngine.Random.Range(3.5f, 5f);
         this.reel3Speed = UnityEngine.Random.Range(3.5f, 5f);
-        GameMaster gm = this.gm;
-        gm.gameData.cookies -= 7;
+        this.gm.gameData.cookies -= 7;
     }
 
     private const int COOKIE_COST = 7;
