@@ -415,22 +415,22 @@ public class ChrisModel : MovingModel {
                     }
 
                     if (!Crouched && !Blocking) {
-                        if (newVelocityX > -6f && dh < 0 || newVelocityX < 6 && dh > 0) {
+                        if (newVelocityX > -CHRIS_MAX_WALK_SPEED && dh < 0 || newVelocityX < CHRIS_MAX_WALK_SPEED && dh > 0) {
                             newVelocityX = velocity.x + dh * deltaTimeRate;
                         }
                     }
 
-                    if (newVelocityX > 6) {
+                    if (newVelocityX > CHRIS_MAX_WALK_SPEED) {
                         newVelocityX -= 0.75f * deltaTimeRate;
-                        if (newVelocityX < 6) {
-                            newVelocityX = 6;
+                        if (newVelocityX < CHRIS_MAX_WALK_SPEED) {
+                            newVelocityX = CHRIS_MAX_WALK_SPEED;
                         }
                     }
 
-                    if (newVelocityX < -6) {
+                    if (newVelocityX < -CHRIS_MAX_WALK_SPEED) {
                         newVelocityX += 0.75f * deltaTimeRate;
-                        if (newVelocityX > -6) {
-                            newVelocityX = -6;
+                        if (newVelocityX > -CHRIS_MAX_WALK_SPEED) {
+                            newVelocityX = -CHRIS_MAX_WALK_SPEED;
                         }
                     }
                 }
@@ -921,7 +921,7 @@ public class ChrisModel : MovingModel {
                 position.x = ((float)Math.Floor(position.x / level.tiles.tileWidth)) * level.tiles.tileWidth + 0.45f;
 
                 if (position.x < 0) {
-                    position.x = (0.85f / 2);
+                    position.x = (CHRIS_WIDTH / 2);
                 }
 
                 if (SonicBurstPunchDurationTimer > 0f && SonicBurstPunchCooldownTimer < CHRIS_PUNCH_FRAMES) {
@@ -939,7 +939,7 @@ public class ChrisModel : MovingModel {
                 apparentVelocity.x = 0f;
                 position.x = (((float)Math.Floor(position.x / level.tiles.tileWidth)) + 1) * level.tiles.tileWidth - 0.45f;
                 if (position.x > level.tiles.tileWidth * level.tiles.tileCols) {
-                    position.x = level.tiles.tileWidth * level.tiles.tileCols - (0.85f / 2);
+                    position.x = level.tiles.tileWidth * level.tiles.tileCols - (CHRIS_WIDTH / 2);
                 }
 
                 if (SonicBurstPunchDurationTimer > 0 && SonicBurstPunchCooldownTimer < CHRIS_PUNCH_FRAMES) {
@@ -1351,14 +1351,14 @@ public class ChrisModel : MovingModel {
             if (ChargeAttackTimer > 5) {
                 float pitch = 0.5f;
                 float volume = 1f;
-                if (ChargeAttackTimer > 80) {
+                if (ChargeAttackTimer > LEVEL2_CHARGE_FRAMES) {
                     volume = 0.7f;
                     pitch = 0.5f;
-                } else if (ChargeAttackTimer > 20) {
+                } else if (ChargeAttackTimer > LEVEL1_CHARGE_FRAMES) {
                     volume = 0.6f;
                     pitch = 0.4f;
                 } else {
-                    float percent = (ChargeAttackTimer - 5) / (20 - 5);
+                    float percent = (ChargeAttackTimer - 5) / (LEVEL1_CHARGE_FRAMES - 5);
                     volume = .25f + .25f * percent;
                     pitch = .15f + .15f * percent;
                 }
@@ -1393,7 +1393,7 @@ public class ChrisModel : MovingModel {
 
         if ((!IsFloatingInAttackContext() && PunchTimer > 0 && PunchTimer <= CHRIS_PUNCH_FRAMES - CHRIS_PUNCH_READY_FRAMES) || (IsFloatingInAttackContext() && PunchTimer > CHRIS_FLIP_ATTACK_RESET_FRAMES && PunchTimer <= CHRIS_FLIP_ATTACK_FRAMES - CHRIS_FLIP_ATTACK_READY_FRAMES)) {
             float damage = 25f;
-            if (PunchChargeLevel > 20) {
+            if (PunchChargeLevel > LEVEL1_CHARGE_FRAMES) {
                 damage = 30f;
             }
 
@@ -1563,7 +1563,7 @@ public class ChrisModel : MovingModel {
     }
 
     public void ReleasePunch() {
-        if (ChargeAttackTimer > 20) {
+        if (ChargeAttackTimer > LEVEL1_CHARGE_FRAMES) {
             PunchChargeLevel = ChargeAttackTimer;
         } else {
             PunchChargeLevel = 0;
@@ -1574,7 +1574,7 @@ public class ChrisModel : MovingModel {
             if (gm.gameData.currentAction != GameData.ActionEnum.DEFENSE && gm.gameData.currentAction != GameData.ActionEnum.FIST && !SwordEquipped()) {
                 BeginPunch();
 
-                if (ChargeAttackTimer > 20) {
+                if (ChargeAttackTimer > LEVEL1_CHARGE_FRAMES) {
                     SoundManager.PlaySound(gm.soundManager.releaseSound, chrisView.effectAudioSource, 1f, 1f, 1f, 1f, true, position);
                 }
             }
@@ -2655,7 +2655,7 @@ public class ChrisModel : MovingModel {
                 return;
             }
 
-            if (PunchChargeLevel > 20f) {
+            if (PunchChargeLevel > LEVEL1_CHARGE_FRAMES) {
                 SoundManager.PlaySound(gm.soundManager.releaseSound, chrisView.effectAudioSource, 1f, 1f, 1f, 1f, true, position);
             }
 
@@ -2674,7 +2674,7 @@ public class ChrisModel : MovingModel {
             }
 
             SpellModel fireball;
-            if (gm.gameData.KnowsChargeMagic() && PunchChargeLevel > 80) {
+            if (gm.gameData.KnowsChargeMagic() && PunchChargeLevel > LEVEL2_CHARGE_FRAMES) {
                 if (IsFloatingInAttackContext()) {
                     fistLocation.y -= .3f;
                 } else {
@@ -2683,7 +2683,7 @@ public class ChrisModel : MovingModel {
 
                 fireball = new SpellModel("SuperFireball2", gm.level, fistLocation.x, fistLocation.y);
             } else {
-                if (gm.gameData.KnowsChargeMagic() && PunchChargeLevel > 20f) {
+                if (gm.gameData.KnowsChargeMagic() && PunchChargeLevel > LEVEL1_CHARGE_FRAMES) {
                     fireball = new SpellModel("SuperFireball", gm.level, fistLocation.x, fistLocation.y);
                 } else {
                     fireball = new SpellModel("Fireball", gm.level, fistLocation.x, fistLocation.y);
@@ -2691,13 +2691,13 @@ public class ChrisModel : MovingModel {
             }
 
             if (ShootingRight) {
-                if (PunchChargeLevel > 20f) {
+                if (PunchChargeLevel > LEVEL1_CHARGE_FRAMES) {
                     fireball.velocity.x = 20;
                 } else {
                     fireball.velocity.x = 15;
                 }
             } else {
-                if (PunchChargeLevel > 20f) {
+                if (PunchChargeLevel > LEVEL1_CHARGE_FRAMES) {
                     fireball.velocity.x = -20;
                 } else {
                     fireball.velocity.x = -15;
@@ -2734,7 +2734,7 @@ public class ChrisModel : MovingModel {
                 return;
             }
 
-            if (PunchChargeLevel > 20f) {
+            if (PunchChargeLevel > LEVEL1_CHARGE_FRAMES) {
                 SoundManager.PlaySound(gm.soundManager.releaseSound, chrisView.effectAudioSource, 1f, 1f, 1f, 1f, true, position);
             }
 
@@ -2756,12 +2756,12 @@ public class ChrisModel : MovingModel {
             CreateCrystal(fistLocation, new Vector2(Root2, Root2), 15, false);
             CreateCrystal(fistLocation, new Vector2(Root2, -Root2), 15, false);
 
-            if (gm.gameData.KnowsChargeMagic() && PunchChargeLevel > 20) {
+            if (gm.gameData.KnowsChargeMagic() && PunchChargeLevel > LEVEL1_CHARGE_FRAMES) {
                 CreateCrystal(fistLocation, new Vector2(0, 1), 20, false);
                 CreateCrystal(fistLocation, new Vector2(0, -1), 20, false);
             }
 
-            if (gm.gameData.KnowsChargeMagic() && PunchChargeLevel > 80) {
+            if (gm.gameData.KnowsChargeMagic() && PunchChargeLevel > LEVEL2_CHARGE_FRAMES) {
                 CreateCrystal(fistLocation, new Vector2(-1, 0), 15, false);
                 CreateCrystal(fistLocation, new Vector2(-Root2, Root2), 15, false);
                 CreateCrystal(fistLocation, new Vector2(-Root2, -Root2), 15, false);
@@ -3099,7 +3099,7 @@ public class ChrisModel : MovingModel {
     private void HandleChargeMagic() {
         Vector2 fistLocation = GetFistCenter();
 
-        if (chargeMagicParticle == null && ChargeAttackTimer > 5 && ChargeAttackTimer < 80) {
+        if (chargeMagicParticle == null && ChargeAttackTimer > 5 && ChargeAttackTimer < LEVEL2_CHARGE_FRAMES) {
             if (fistLocation.x != 0 || fistLocation.y != 0) {
                 string variant = "Charge Magic Fireball";
                 if (gm.gameData.currentAction == GameData.ActionEnum.CRYSTAL) {
@@ -3135,14 +3135,14 @@ public class ChrisModel : MovingModel {
                     }
                 }
 
-                if (ChargeAttackTimer <= 5 || ChargeAttackTimer >= 80) {
+                if (ChargeAttackTimer <= 5 || ChargeAttackTimer >= LEVEL2_CHARGE_FRAMES) {
                     chargeMagicParticle.timeToLive = 0;
                     chargeMagicParticle = null;
                 }
             }
         }
 
-        if (ChargeAttackTimer >= 80) {
+        if (ChargeAttackTimer >= LEVEL2_CHARGE_FRAMES) {
             switch (gm.gameData.currentAction) {
                 case GameData.ActionEnum.FIREBALL:
                     Util.ThrowOffSpark(fistLocation, gm.level);
@@ -3162,7 +3162,7 @@ public class ChrisModel : MovingModel {
             }
         }
 
-        if (ChargeAttackTimer >= 20) {
+        if (ChargeAttackTimer >= LEVEL1_CHARGE_FRAMES) {
             if (chargedMagicParticle == null) {
                 if (fistLocation.x != 0 || fistLocation.y != 0) {
                     string variant = "Charged Magic Fireball";
@@ -3207,7 +3207,7 @@ public class ChrisModel : MovingModel {
                     chargedMagicParticle.forceRight = particleFaceRightIfChrisFloating;
                 }
 
-                if (ChargeAttackTimer >= 80) {
+                if (ChargeAttackTimer >= LEVEL2_CHARGE_FRAMES) {
                     chargedMagicParticle.scale = 1f;
                 } else {
                     chargedMagicParticle.scale = 0.5f;
@@ -3216,7 +3216,7 @@ public class ChrisModel : MovingModel {
         }
 
         if (chargedMagicParticle != null) {
-            if (ChargeAttackTimer < 20 || gm.gameData.currentAction != chargedAction) {
+            if (ChargeAttackTimer < LEVEL1_CHARGE_FRAMES || gm.gameData.currentAction != chargedAction) {
                 chargedMagicParticle.timeToLive = 0;
                 chargedMagicParticle = null;
             }
@@ -3424,16 +3424,16 @@ public class ChrisModel : MovingModel {
                 return;
             }
 
-            if (PunchChargeLevel > 20f) {
+            if (PunchChargeLevel > LEVEL1_CHARGE_FRAMES) {
                 SoundManager.PlaySound(gm.soundManager.releaseSound, chrisView.effectAudioSource, 1f, 1f, 1f, 1f, true, position);
             }
 
             int iterations = 1;
-            if (PunchChargeLevel > 20) {
+            if (PunchChargeLevel > LEVEL1_CHARGE_FRAMES) {
                 iterations = 3;
             }
 
-            if (PunchChargeLevel > 80) {
+            if (PunchChargeLevel > LEVEL2_CHARGE_FRAMES) {
                 iterations = 10;
             }
 
@@ -3562,7 +3562,7 @@ public class ChrisModel : MovingModel {
     }
 
     private bool InRangeOfLightning(MonsterModel monster, Vector2 fistLocation) {
-        if (PunchChargeLevel < 20) {
+        if (PunchChargeLevel < LEVEL1_CHARGE_FRAMES) {
             if (FacingRight && !(monster.position.x > fistLocation.x)) {
                 return false;
             }
@@ -3579,7 +3579,7 @@ public class ChrisModel : MovingModel {
 
         Vector2 fistLocationLower = new Vector2(fistLocation.x, fistLocation.y - 0.5f);
         Vector2 monsterCenter = new Vector2(hitbox.x + hitbox.width / 2, hitbox.y + hitbox.height / 2);
-        if (PunchChargeLevel < 20) {
+        if (PunchChargeLevel < LEVEL1_CHARGE_FRAMES) {
             if (gm.level.tiles.IsLineObstructed(fistLocation, monsterCenter) && gm.level.tiles.IsLineObstructed(fistLocationLower, monsterCenter)) {
                 return false;
             }
