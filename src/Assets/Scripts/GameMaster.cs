@@ -411,9 +411,9 @@ public class GameMaster : Singleton<GameMaster>
     
       if (Input.GetKeyDown(KeyCode.F11) && gameData != null)
       {
-        if (gameData.cookies < 1999)
+        if (gameData.cookies < GameData.MAX_COOKIES)
         {
-          gameData.cookies = 1999;
+          gameData.cookies = GameData.MAX_COOKIES;
         }
         else
         {

@@ -464,7 +464,7 @@ public static class SaveLoadManager {
 		gameData.upgradeSuperBounce = true;
 		gameData.upgradePropulsionKick = true;
 		gameData.upgradeFloatFall = true;
-		gameData.cookies = 1999;
+		gameData.cookies = GameData.MAX_COOKIES;
 		gameData.knowsCrystal = true;
 
 		gameData.global["SawMainStreetIntro1"] = "true";

@@ -69,7 +69,7 @@ public class SlotMachineModel : MenuModel
         {
             this.gm.soundManager.PlayGlobalSound(this.gm.soundManager.confirmSound, 1f, 1f, 1f, 1f, true);
             string insertCookiesPrompt = Util.Localize("INSERT.COOKIES");
-            this.gm.level.levelMenu = new LevelYesNoQueryModel(this.gm, insertCookiesPrompt.Replace("{COOKIES}", 7.ToString()), this.StartPlay, this.onCancel)
+            this.gm.level.levelMenu = new LevelYesNoQueryModel(this.gm, insertCookiesPrompt.Replace("{COOKIES}", COOKIE_COST.ToString()), this.StartPlay, this.onCancel)
             {
                 showSlots = true
             };
@@ -289,9 +289,9 @@ public class SlotMachineModel : MenuModel
                     }
                     this.gm.level.instructionMessage = Util.Localize("WON.COOKIES").Replace("{COOKIES}", payout.ToString());
                     this.gm.gameData.cookies += payout;
-                    if (this.gm.gameData.cookies > 1999)
+                    if (this.gm.gameData.cookies > GameData.MAX_COOKIES)
                     {
-                        this.gm.gameData.cookies = 1999;
+                        this.gm.gameData.cookies = GameData.MAX_COOKIES;
                         if (GogGalaxyManager.IsInitialized())
                         {
                             try
@@ -331,7 +331,7 @@ public class SlotMachineModel : MenuModel
             {
                 this.gm.level.instructionMessage = null;
                 this.state = SlotMachineModel.State.AskToPay;
-                if (this.gm.gameData.cookies < 7)
+                if (this.gm.gameData.cookies < COOKIE_COST)
                 {
                     this.onCancel();
                 }
@@ -341,7 +341,7 @@ public class SlotMachineModel : MenuModel
 
     public void StartPlay()
     {
-        if (this.gm.gameData.cookies < 7)
+        if (this.gm.gameData.cookies < COOKIE_COST)
         {
             this.onCancel();
             return;
@@ -352,7 +352,7 @@ public class SlotMachineModel : MenuModel
         this.reel1Speed = UnityEngine.Random.Range(3.5f, 5f);
         this.reel2Speed = UnityEngine.Random.Range(3.5f, 5f);
         this.reel3Speed = UnityEngine.Random.Range(3.5f, 5f);
-        this.gm.gameData.cookies -= 7;
+        this.gm.gameData.cookies -= COOKIE_COST;
     }
 
     private const int COOKIE_COST = 7;

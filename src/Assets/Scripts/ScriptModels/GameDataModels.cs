@@ -22,8 +22,8 @@ public class AddCookiesModel : ScriptModel {
         level.gm.gameData.cookies += count;
         level.gm.gameData.showCookiesCount = true;
 
-        if (level.gm.gameData.cookies >= 1999) {
-            level.gm.gameData.cookies = 1999;
+        if (level.gm.gameData.cookies >= GameData.MAX_COOKIES) {
+            level.gm.gameData.cookies = GameData.MAX_COOKIES;
             if (GogGalaxyManager.IsInitialized()) {
                 try {
                     Galaxy.Api.GalaxyInstance.Stats().SetAchievement("ACH_COOKIE_COLLECTOR");

@@ -109,8 +109,8 @@ public class CollectableModel {
 			}
 			gm.gameData.showCookiesCount = true;
 			gm.gameData.provisionalCookies++;
-			if (gm.gameData.provisionalCookies + gm.gameData.cookies > 1999) {
-				gm.gameData.provisionalCookies = 1999 - gm.gameData.cookies;
+			if (gm.gameData.provisionalCookies + gm.gameData.cookies > GameData.MAX_COOKIES) {
+				gm.gameData.provisionalCookies = GameData.MAX_COOKIES - gm.gameData.cookies;
 				if (GogGalaxyManager.IsInitialized()) {
 					try {
 						GalaxyInstance.Stats().SetAchievement("ACH_COOKIE_COLLECTOR");
