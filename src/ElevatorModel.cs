@@ -34,7 +34,6 @@ public class ElevatorModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
 		if (this.direction == ElevatorModel.Directions.Down)
 		{
 			this.isLocked = false;

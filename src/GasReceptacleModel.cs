@@ -34,7 +34,6 @@ public class GasReceptacleModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
 		if (this.level.chris.FloatState == ChrisModel.FloatStateEnum.MORPH_OUT && this.GetHitbox().Overlaps(this.level.chris.GetHitbox(false)) && this.level.chris.NonHeliumGas && ((this.level.chris.NonHeliumGasColor == Color.red && this.color == GasReceptacleModel.Colors.Red) || (this.level.chris.NonHeliumGasColor == Color.green && this.color == GasReceptacleModel.Colors.Green) || (this.level.chris.NonHeliumGasColor == Color.blue && this.color == GasReceptacleModel.Colors.Blue)))
 		{
 			this.isFilled = true;
@@ -90,7 +89,6 @@ public class GasReceptacleModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			GasReceptacleModel.Colors color = ((GasReceptacleModel)this.monsterModel).color;
 			if (!((GasReceptacleModel)this.monsterModel).isFilled)

@@ -16,7 +16,6 @@ public class MummyModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
 			monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 			if (monsterModel.IsDead())
 			{

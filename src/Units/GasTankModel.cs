@@ -40,7 +40,6 @@ public class GasTankModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float num = Time.deltaTime / Time.fixedDeltaTime;
         if (level.IsInCamera(this, 0f))
         {
             if (!stopped)
@@ -182,7 +181,6 @@ public class GasTankModel : MonsterModel
 
         public override void Update()
         {
-            float num = Time.deltaTime / Time.fixedDeltaTime;
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
             GasTankModel.Colors color = ((GasTankModel)monsterModel).color;
             if (color == GasTankModel.Colors.Red)

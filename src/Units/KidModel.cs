@@ -42,7 +42,6 @@ public class KidModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float num = Time.deltaTime / Time.fixedDeltaTime;
         if (watchingChris)
         {
             if (level.chris.position.x < position.x)

@@ -73,7 +73,6 @@ public class LichSwordModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float multiplier = Time.deltaTime / Time.fixedDeltaTime;
 
         if (isPurple)
         {
@@ -159,7 +158,6 @@ public class LichSwordModel : MonsterModel
 
 		public override void Update()
 		{
-			float multiplier = Time.deltaTime / Time.fixedDeltaTime;
 			monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition ();
 
 			spriteRenderer.sprite = monsterModel.level.gm.spriteManager.lich[17];

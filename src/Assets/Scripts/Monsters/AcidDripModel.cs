@@ -13,7 +13,6 @@ public class AcidDripModel : MonsterModel
 
         public override void Update()
         {
-            float frameFactor = Time.deltaTime / Time.fixedDeltaTime;
             this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
             this.monsterPrefab.transform.localScale = new Vector3(1.2f, 1.2f);
             if (acidDripModel.frame > 8)

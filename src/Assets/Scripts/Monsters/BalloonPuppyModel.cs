@@ -120,7 +120,6 @@ public class BalloonPuppyModel : MonsterModel{
 		}
 		
 		public override void Update(){
-			float num=Time.deltaTime/Time.fixedDeltaTime;
 			if(this.balloonPuppyModel.tetherInfo==null){
 				this.monsterPrefab.transform.position=monsterModel.GetInterpolatedUpdatePosition();
 			}

@@ -11,7 +11,6 @@ public class BloodDropModel : MonsterModel
 
         public override void Update()
         {
-            float frameFactor = Time.deltaTime / Time.fixedDeltaTime;
             this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
             if (((BloodDropModel)this.monsterModel).isThin)
                 spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.mayanIdol[19];

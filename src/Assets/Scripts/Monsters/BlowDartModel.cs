@@ -40,7 +40,6 @@ public class BlowDartModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float num = Time.deltaTime / Time.fixedDeltaTime;
 
         if ((double)this.TimeToSparkle > 0.0)
         {

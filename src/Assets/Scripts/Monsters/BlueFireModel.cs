@@ -31,7 +31,6 @@ public class BlueFireModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float dt = (Time.deltaTime/Time.fixedDeltaTime);
 
         this.FixedUpdateMovement();
     }

@@ -96,7 +96,6 @@ public class BoulderGeneratorModel : MonsterModel
 
         public override void Update()
         {
-            float dt = (Time.deltaTime/Time.fixedDeltaTime);
             this.monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 
             spriteRenderer.enabled = false;

@@ -95,7 +95,6 @@ public class CollectableGeneratorModel : MonsterModel
 
         public override void Update()
         {
-            float dt = (Time.deltaTime/Time.fixedDeltaTime);
             this.monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 
             spriteRenderer.enabled = false;

@@ -40,7 +40,6 @@ public class DartModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float num = Time.deltaTime / Time.fixedDeltaTime;
 
         if ((double)this.TimeToSparkle > 0.0)
         {
@@ -104,7 +103,6 @@ public class DartModel : MonsterModel
 
         public override void Update()
         {
-            float num = Time.deltaTime / Time.fixedDeltaTime;
             
             if ((double)this.monsterModel.velocity.x > 0.0)
                 this.spriteRenderer.flipX = true;

@@ -138,7 +138,6 @@ public class EggGrenadeModel : MonsterModel
 
         public override void Update()
         {
-            float num = Time.deltaTime / Time.fixedDeltaTime;
             this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
             this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.penguin[28];
             this.showHighlights = false;

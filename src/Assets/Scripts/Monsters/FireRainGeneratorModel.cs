@@ -116,7 +116,6 @@ public class FireRainGeneratorModel : MonsterModel
 
         public override void Update()
         {
-            float timeFactor = Time.deltaTime / Time.fixedDeltaTime;
             monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 
             spriteRenderer.enabled = false;

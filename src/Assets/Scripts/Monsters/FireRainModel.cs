@@ -44,7 +44,6 @@ public class FireRainModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float index = Time.deltaTime / Time.fixedDeltaTime;
 
         if(!this.playedSound)
         {

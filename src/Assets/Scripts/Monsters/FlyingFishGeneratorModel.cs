@@ -99,7 +99,6 @@ public class FlyingFishGeneratorModel : MonsterModel
 
         public override void Update()
         {
-            float framesPassing = Time.deltaTime / Time.fixedDeltaTime;
 
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 

@@ -110,7 +110,6 @@ public class FlyingFishModel : MonsterModel
 
         public override void Update()
         {
-            float framesPassing = Time.deltaTime / Time.fixedDeltaTime;
 
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
             if (monsterModel.IsDead()) {

@@ -44,7 +44,6 @@ public class FlyingRockModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float num = Time.deltaTime / Time.fixedDeltaTime;
         
         if (this.FramesTilDead == 1)
         {

@@ -42,7 +42,6 @@ public class HomingLaserModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float num = Time.deltaTime / Time.fixedDeltaTime;
         
         Vector2 dir = (level.chris.GetHitbox(false).center - (Vector2)this.position);
         Quaternion rot = Quaternion.LookRotation(dir);

@@ -59,7 +59,6 @@ public class LaserModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float timeFactor = Time.deltaTime / Time.fixedDeltaTime;
 
         frame = (level.globalFrame + frameOffset) % FRAME_STOP_ATTACK;
         if (frame > FRAME_START_ATTACK)
@@ -167,7 +166,6 @@ public class LaserModel : MonsterModel
 
         public override void Update()
         {
-            float timeFactor = Time.deltaTime / Time.fixedDeltaTime;
             monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 
             LaserModel laserModel = (LaserModel)monsterModel;

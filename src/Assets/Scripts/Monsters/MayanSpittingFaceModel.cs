@@ -115,7 +115,6 @@ public class MayanSpittingFaceModel : MonsterModel
 
         public override void Update()
         {
-            float timeFactor = Time.deltaTime / Time.fixedDeltaTime;
 
             if (mayanSpittingFaceModel.SpitTimer > mayanSpittingFaceModel.GetSpitFrameCount() - 6)
                 spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.templeTraps[9];

@@ -126,7 +126,6 @@ public class BalloonVillagerModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float deltaTimeProportion = Time.deltaTime / Time.fixedDeltaTime;
 
         if (isDaveFighting)
         {

@@ -504,7 +504,6 @@ public class IceCreatureModel : MonsterModel {
 
         public override void Update()
         {
-            float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
             string sound = null;
             string shading = null;
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();

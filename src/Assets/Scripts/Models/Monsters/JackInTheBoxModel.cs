@@ -47,7 +47,6 @@ public class JackInTheBoxModel : MonsterModel {
 	}
 
 	public override void Move(bool blockControls) {
-		float frameRate = Time.deltaTime / Time.fixedDeltaTime;
 		int frame = (int) level.globalFrame % 180;
 
 		if (!poppedOut && frame <= 60) {
@@ -146,7 +145,6 @@ public class JackInTheBoxModel : MonsterModel {
 		
 		// Update() is called at a consistent, yet variable rate calculated to maintain realtime animations
 		public override void Update() {
-			float frameRate = Time.deltaTime / Time.fixedDeltaTime;
 
 			Vector2 interpolatedPosition = base.monsterModel.GetInterpolatedUpdatePosition();
 

@@ -120,7 +120,6 @@ public class JellyfishModel : MonsterModel {
 		
 		// Update() method is called at a consistent, yet variable rate calculated to maintain realtime animations
 		public override void Update() {
-			float frameRate = Time.deltaTime / Time.fixedDeltaTime;
 			
 			// Use smoothly interpolated positions if supported
 			monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();

@@ -144,7 +144,6 @@ public class LargeUrchinSpineModel : MonsterModel {
 		}
 
 		public override void Update() {
-			float frames = Time.deltaTime/Time.fixedDeltaTime;
 
 			monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 

@@ -41,7 +41,6 @@ public class LaserStreamModel : MonsterModel {
 	}
 
 	public override void Move(bool blockControls) {
-		float frames = Time.deltaTime/Time.fixedDeltaTime;
 
 		FixedUpdateMovement();
 	}
@@ -125,7 +124,6 @@ public class LaserStreamModel : MonsterModel {
 		}
 
 		public override void Update() {
-			float frames = Time.deltaTime/Time.fixedDeltaTime;
 
 			monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 

@@ -50,7 +50,6 @@ public class LaserBoltModel : MonsterModel {
 	}
 
 	public override void Move(bool blockControls) {
-		float frames = Time.deltaTime/Time.fixedDeltaTime;
 
 		if (FramesTilDead == 1) {
 			dead = true;

@@ -36,7 +36,6 @@ public class LichCrystalModel : MonsterModel {
 	}
 
 	public override void Move(bool blockControls) {
-		float frames = Time.deltaTime/Time.fixedDeltaTime;
 
 		if (JustBouncedTimer > 0) {
 			JustBouncedTimer -= Time.deltaTime/Time.fixedDeltaTime;
@@ -200,7 +199,6 @@ public class LichCrystalModel : MonsterModel {
 		}
 
 		public override void Update() {
-			float frames = Time.deltaTime/Time.fixedDeltaTime;
 
 			monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 
