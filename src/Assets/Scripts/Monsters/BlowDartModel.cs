@@ -24,13 +24,13 @@ public class BlowDartModel : MonsterModel
         {
             this.dead = true;
             base.Deactivate();
-            this.level.RemoveMonster((MonsterModel)this);
+            this.level.RemoveMonster(this);
         }
     }
 
     public override void Draw()
     {
-        this.view = (MonsterView)new BlowDartModel.BlowDartView(this, this.position.x, this.position.y);
+        this.view = new BlowDartModel.BlowDartView(this, this.position.x, this.position.y);
     }
 
     public override Rect GetHitbox()
@@ -83,7 +83,7 @@ public class BlowDartModel : MonsterModel
     public override void Deactivate()
     {
         base.Deactivate();
-        this.level.RemoveMonster((MonsterModel)this);
+        this.level.RemoveMonster(this);
     }
 
     public override MonsterModel.Sharpness GetSharpness()
@@ -100,7 +100,7 @@ public class BlowDartModel : MonsterModel
     {
         private float frame;
 
-        public BlowDartView(BlowDartModel monsterModel, float startX, float startY) : base((MonsterModel)monsterModel, startX, startY)
+        public BlowDartView(BlowDartModel monsterModel, float startX, float startY) : base(monsterModel, startX, startY)
         {
             this.spriteRenderer.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
             this.spriteRenderer.transform.Rotate(new Vector3(0f, 0f, 90f));

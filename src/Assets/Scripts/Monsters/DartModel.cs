@@ -24,13 +24,13 @@ public class DartModel : MonsterModel
         {
             this.dead = true;
             base.Deactivate();
-            this.level.RemoveMonster((MonsterModel)this);
+            this.level.RemoveMonster(this);
         }
     }
 
     public override void Draw()
     {
-        this.view = (MonsterView)new DartModel.DartView(this, this.position.x, this.position.y);
+        this.view = new DartModel.DartView(this, this.position.x, this.position.y);
     }
 
     public override Rect GetHitbox()
@@ -82,7 +82,7 @@ public class DartModel : MonsterModel
     public override void Deactivate()
     {
         base.Deactivate();
-        this.level.RemoveMonster((MonsterModel)this);
+        this.level.RemoveMonster(this);
     }
 
     public override MonsterModel.Sharpness GetSharpness()
@@ -97,7 +97,7 @@ public class DartModel : MonsterModel
 
     private class DartView : MonsterView
     {
-        public DartView(DartModel monsterModel, float startX, float startY) : base((MonsterModel) monsterModel, startX, startY)
+        public DartView(DartModel monsterModel, float startX, float startY) : base(monsterModel, startX, startY)
         {
         }
 

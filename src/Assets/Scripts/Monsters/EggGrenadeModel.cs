@@ -27,7 +27,7 @@ public class EggGrenadeModel : MonsterModel
         {
             this.dead = true;
             base.Deactivate();
-            this.level.RemoveMonster((MonsterModel)this);
+            this.level.RemoveMonster(this);
         }
         else
             this.FramesTilDead = 1;
@@ -35,7 +35,7 @@ public class EggGrenadeModel : MonsterModel
 
     public override void Draw()
     {
-        this.view = (MonsterView)new EggGrenadeModel.EggGrenadeView(this, this.position.x, this.position.y);
+        this.view = new EggGrenadeModel.EggGrenadeView(this, this.position.x, this.position.y);
     }
 
     public override Rect GetHitbox()
@@ -55,7 +55,7 @@ public class EggGrenadeModel : MonsterModel
         {
             this.dead = true;
             base.Deactivate();
-            this.level.RemoveMonster((MonsterModel) this);
+            this.level.RemoveMonster(this);
         }
         if (this.level.tiles.getObstacle(this.position.x, this.position.y, true, true, false))
             this.Splat();
@@ -116,7 +116,7 @@ public class EggGrenadeModel : MonsterModel
     public override void Deactivate()
     {
         base.Deactivate();
-        this.level.RemoveMonster((MonsterModel)this);
+        this.level.RemoveMonster(this);
     }
 
     public override MonsterModel.Sharpness GetSharpness()
@@ -131,7 +131,7 @@ public class EggGrenadeModel : MonsterModel
 
     private class EggGrenadeView : MonsterView
     {
-        public EggGrenadeView(EggGrenadeModel monsterModel, float startX, float startY) : base((MonsterModel)monsterModel, startX, startY)
+        public EggGrenadeView(EggGrenadeModel monsterModel, float startX, float startY) : base(monsterModel, startX, startY)
         {
             this.spriteRenderer.transform.localScale = (Vector3)new Vector2(1.5f, 1.5f);
         }

@@ -26,7 +26,7 @@ public class FireRainModel : MonsterModel
         {
             this.dead = true;
             base.Deactivate();
-            this.level.RemoveMonster((MonsterModel) this);
+            this.level.RemoveMonster(this);
         }
         else
             this.FramesTilDead = 1;
@@ -34,7 +34,7 @@ public class FireRainModel : MonsterModel
 
     public override void Draw()
     {
-        this.view = (MonsterView) new FireRainModel.FireRainView(this, this.position.x, this.position.y);
+        this.view = new FireRainModel.FireRainView(this, this.position.x, this.position.y);
     }
 
     public override Rect GetHitbox()
@@ -55,7 +55,7 @@ public class FireRainModel : MonsterModel
         {
             this.dead = true;
             base.Deactivate();
-            this.level.RemoveMonster((MonsterModel) this);
+            this.level.RemoveMonster(this);
         }
         this.velocity.x = -5.5f;
         this.velocity.y = -12f;
@@ -71,7 +71,7 @@ public class FireRainModel : MonsterModel
             this.ThrowOffFirespark(true);
         this.dead = true;
         base.Deactivate();
-        this.level.RemoveMonster((MonsterModel) this);
+        this.level.RemoveMonster(this);
     }
 
     public void ThrowOffFirespark(bool anyDirection)
@@ -163,7 +163,7 @@ public class FireRainModel : MonsterModel
     {
         private float frame;
 
-        public FireRainView(FireRainModel monsterModel, float startX, float startY) : base((MonsterModel)monsterModel, startX, startY)
+        public FireRainView(FireRainModel monsterModel, float startX, float startY) : base(monsterModel, startX, startY)
         {
             float num = UnityEngine.Random.Range(0.7f, 1f);
             this.spriteRenderer.transform.localScale = new Vector3(num, num, num);

@@ -28,12 +28,12 @@ public class FireballModel : MonsterModel
         
         this.dead = true;
         base.Deactivate();
-        this.level.RemoveMonster((MonsterModel) this);
+        this.level.RemoveMonster(this);
     }
 
     public override void Draw()
     {
-        this.view = (MonsterView) new FireballModel.FireballView(this, this.position.x, this.position.y);
+        this.view = new FireballModel.FireballView(this, this.position.x, this.position.y);
     }
 
     public override Rect GetHitbox()
@@ -120,7 +120,7 @@ public class FireballModel : MonsterModel
     public override void Deactivate()
     {
         base.Deactivate();
-        this.level.RemoveMonster((MonsterModel) this);
+        this.level.RemoveMonster(this);
     }
 
     public override MonsterModel.Sharpness GetSharpness()
@@ -158,7 +158,7 @@ public class FireballModel : MonsterModel
         private float frame;
         private bool rotated;
 
-        public FireballView(FireballModel monsterModel, float startX, float startY) : base((MonsterModel) monsterModel, startX, startY)
+        public FireballView(FireballModel monsterModel, float startX, float startY) : base(monsterModel, startX, startY)
         {
         }
 

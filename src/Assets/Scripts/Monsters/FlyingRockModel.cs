@@ -25,7 +25,7 @@ public class FlyingRockModel : MonsterModel
         {
             this.dead = true;
             base.Deactivate();
-            this.level.RemoveMonster((MonsterModel) this);
+            this.level.RemoveMonster(this);
             this.Splat();
         }
         else
@@ -34,7 +34,7 @@ public class FlyingRockModel : MonsterModel
 
     public override void Draw()
     {
-        this.view = (MonsterView)new FlyingRockModel.FlyingRockView(this, this.position.x, this.position.y);
+        this.view = new FlyingRockModel.FlyingRockView(this, this.position.x, this.position.y);
     }
 
     public override Rect GetHitbox()
@@ -50,7 +50,7 @@ public class FlyingRockModel : MonsterModel
             this.dead = true;
             base.Deactivate();
             this.Splat();
-            this.level.RemoveMonster((MonsterModel)this);
+            this.level.RemoveMonster(this);
         }
 
         this.FixedUpdateMovement();
@@ -84,7 +84,7 @@ public class FlyingRockModel : MonsterModel
     {
         this.dead = true;
         base.Deactivate();
-        this.level.RemoveMonster((MonsterModel)this);
+        this.level.RemoveMonster(this);
         this.Splat();
     }
 
@@ -95,7 +95,7 @@ public class FlyingRockModel : MonsterModel
     public override void Deactivate()
     {
         base.Deactivate();
-        this.level.RemoveMonster((MonsterModel)this);
+        this.level.RemoveMonster(this);
     }
 
     public override MonsterModel.Sharpness GetSharpness()
@@ -113,7 +113,7 @@ public class FlyingRockModel : MonsterModel
         private float frame;
         private int version;
 
-        public FlyingRockView(FlyingRockModel monsterModel, float startX, float startY) : base((MonsterModel)monsterModel, startX, startY)
+        public FlyingRockView(FlyingRockModel monsterModel, float startX, float startY) : base(monsterModel, startX, startY)
         {
             version = UnityEngine.Random.Range(0, 4);
         }

@@ -27,12 +27,12 @@ public class HomingLaserModel : MonsterModel
         this.Explode();
         this.dead = true;
         base.Deactivate();
-        this.level.RemoveMonster((MonsterModel)this);
+        this.level.RemoveMonster(this);
     }
 
     public override void Draw()
     {
-        this.view = (MonsterView)new HomingLaserModel.HomingLaserView(this, this.position.x, this.position.y);
+        this.view = new HomingLaserModel.HomingLaserView(this, this.position.x, this.position.y);
     }
 
     public override Rect GetHitbox()
@@ -88,7 +88,7 @@ public class HomingLaserModel : MonsterModel
     public override void Deactivate()
     {
         base.Deactivate();
-        this.level.RemoveMonster((MonsterModel)this);
+        this.level.RemoveMonster(this);
     }
 
     public override MonsterModel.Sharpness GetSharpness()
@@ -117,7 +117,7 @@ public class HomingLaserModel : MonsterModel
     {
         private float frame;
 
-        public HomingLaserView(HomingLaserModel monsterModel, float startX, float startY) : base((MonsterModel)monsterModel, startX, startY)
+        public HomingLaserView(HomingLaserModel monsterModel, float startX, float startY) : base(monsterModel, startX, startY)
         {
         }
 
