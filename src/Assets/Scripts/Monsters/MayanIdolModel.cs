@@ -504,7 +504,7 @@ public class MayanIdolModel : MonsterModel
 			mayanIdolModel = monsterModel;
 			
 			//--Spawn the monster prefab
-			bloodOnFacePrefab = (Component) Object.Instantiate( monsterModel.level.gm.monsterPrefab, new Vector3(startX, startY), Quaternion.identity);
+			bloodOnFacePrefab = Object.Instantiate( monsterModel.level.gm.monsterPrefab, new Vector3(startX, startY), Quaternion.identity);
 			
 			//--Alter the idol face
 			this.bloodOnFaceRenderer = bloodOnFacePrefab.GetComponent<SpriteRenderer>();
