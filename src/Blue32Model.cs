@@ -45,11 +45,11 @@ public class Blue32Model : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		if (this.controllable && !blockControls)
 		{
-			this.HandleMovement(num);
-			this.HandleAttacking(num);
+			this.HandleMovement(deltaTimeRate);
+			this.HandleAttacking(deltaTimeRate);
 			this.HandleSound();
 		}
 		if (!this.level.fadingOut && this.level.currentHotspot == null)
@@ -363,13 +363,13 @@ public class Blue32Model : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
+			float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			if (this.blue32Model.facingRight)
 			{
 				if (this.directionTimer > -25f)
 				{
-					this.directionTimer -= num * 2f;
+					this.directionTimer -= deltaTimeRate * 2f;
 				}
 				if (this.directionTimer < -25f)
 				{
@@ -380,7 +380,7 @@ public class Blue32Model : MonsterModel
 			{
 				if (this.directionTimer < 25f)
 				{
-					this.directionTimer += num * 2f;
+					this.directionTimer += deltaTimeRate * 2f;
 				}
 				if (this.directionTimer > 25f)
 				{

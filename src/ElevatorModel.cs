@@ -116,7 +116,7 @@ public class ElevatorModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
+			float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.gasTank[3];
 			ElevatorModel elevatorModel = (ElevatorModel)this.monsterModel;
@@ -136,7 +136,7 @@ public class ElevatorModel : MonsterModel
 			else
 			{
 				this.lockedRenderer.sprite = this.monsterModel.level.gm.spriteManager.gasTank[5];
-				this.frame += num;
+				this.frame += deltaTimeRate;
 				if (elevatorModel.direction == ElevatorModel.Directions.Up)
 				{
 					this.lockedRenderer.enabled = ((this.frame % 40f) < 20f);

@@ -205,10 +205,10 @@ public class MummyModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		if (BlinkingInvulnerableTimer > 0f)
 		{
-			BlinkingInvulnerableTimer -= num;
+			BlinkingInvulnerableTimer -= deltaTimeRate;
 			if (BlinkingInvulnerableTimer < 0f)
 			{
 				BlinkingInvulnerableTimer = 0f;
@@ -216,7 +216,7 @@ public class MummyModel : MonsterModel
 		}
 		if (!dead && !isProne)
 		{
-			HandleAlertMovement(num);
+			HandleAlertMovement(deltaTimeRate);
 		}
 		else if (isProne)
 		{
@@ -224,7 +224,7 @@ public class MummyModel : MonsterModel
 		}
 		else
 		{
-			velocity.y -= 1f * num * 0.75f;
+			velocity.y -= 1f * deltaTimeRate * 0.75f;
 			if (velocity.y < -14f)
 			{
 				velocity.y = -14f;

@@ -148,7 +148,7 @@ public class KidModel : MonsterModel
 
         public override void Update()
         {
-            float num = Time.deltaTime / Time.fixedDeltaTime;
+            float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
             if (((KidModel)monsterModel).facingRight)
             {
@@ -161,7 +161,7 @@ public class KidModel : MonsterModel
             KidModel.KidNames kidName = ((KidModel)monsterModel).kidName;
             bool isToy = ((KidModel)monsterModel).isToy;
             bool isHappy = ((KidModel)monsterModel).isHappy;
-            frame += num;
+            frame += deltaTimeRate;
             string text = null;
             string text2 = null;
             if (!isToy)

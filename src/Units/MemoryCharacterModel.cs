@@ -45,7 +45,7 @@ public class MemoryCharacterModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float num = Time.deltaTime / Time.fixedDeltaTime;
+        float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
         if (level.chris.position.x < position.x)
         {
             facingRight = false;
@@ -63,7 +63,7 @@ public class MemoryCharacterModel : MonsterModel
         position.y += hoverYAdjust;
         if (FadingIn)
         {
-            alpha += num * 0.02f;
+            alpha += deltaTimeRate * 0.02f;
             if (alpha > 0.9f)
             {
                 alpha = 0.9f;
@@ -73,7 +73,7 @@ public class MemoryCharacterModel : MonsterModel
         {
             if (FadingOut)
             {
-                alpha -= num * 0.02f;
+                alpha -= deltaTimeRate * 0.02f;
                 if (alpha < 0f)
                 {
                     alpha = 0f;
@@ -142,7 +142,7 @@ public class MemoryCharacterModel : MonsterModel
 
         public override void Update()
         {
-            float num = Time.deltaTime / Time.fixedDeltaTime;
+            float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
             if (((MemoryCharacterModel)monsterModel).facingRight)
             {
@@ -153,7 +153,7 @@ public class MemoryCharacterModel : MonsterModel
                 spriteRenderer.flipX = false;
             }
             MemoryCharacterModel.ObjectTypes objectType = ((MemoryCharacterModel)monsterModel).objectType;
-            frame += num;
+            frame += deltaTimeRate;
             string text = null;
             string text2 = null;
             if (objectType == MemoryCharacterModel.ObjectTypes.PECoach)

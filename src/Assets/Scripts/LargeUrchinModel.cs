@@ -108,10 +108,10 @@ public class LargeUrchinModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		if (this.BlinkingInvulnerableTimer > 0f)
 		{
-			this.BlinkingInvulnerableTimer -= num;
+			this.BlinkingInvulnerableTimer -= deltaTimeRate;
 			if (this.BlinkingInvulnerableTimer < 0f)
 			{
 				this.BlinkingInvulnerableTimer = 0f;
@@ -119,7 +119,7 @@ public class LargeUrchinModel : MonsterModel
 		}
 		if (this.isCombat)
 		{
-			this.CombatMovement(num);
+			this.CombatMovement(deltaTimeRate);
 		}
 		base.FixedUpdateMovement();
 	}
@@ -530,7 +530,7 @@ public class LargeUrchinModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
+			float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			if (this.largeUrchinModel.facingRight)
 			{
@@ -546,7 +546,7 @@ public class LargeUrchinModel : MonsterModel
 			}
 			else
 			{
-				this.frame += num;
+				this.frame += deltaTimeRate;
 				if (this.frame > 48f)
 				{
 					this.frame -= 48f;

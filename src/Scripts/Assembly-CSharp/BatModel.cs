@@ -40,7 +40,7 @@ public class BatModel : MonsterModel{
 	}
 
 	public override void Move(bool blockControls){
-		float num=Time.deltaTime/Time.fixedDeltaTime;
+		float deltaTimeRate=Time.deltaTime/Time.fixedDeltaTime;
 		if(this.isPortal){
 			this.velocity=new Vector2(0f,0f);
 			return;
@@ -94,7 +94,7 @@ public class BatModel : MonsterModel{
 				}
 			}
 		}else{
-			this.velocity.y-=1f*num*0.75f;
+			this.velocity.y-=1f*deltaTimeRate*0.75f;
 			if(this.velocity.y<-14f){
 				this.velocity.y=-14f;
 			}
@@ -140,7 +140,7 @@ public class BatModel : MonsterModel{
 		}
 		
 		public override void Update(){
-			float num=Time.deltaTime/Time.fixedDeltaTime;
+			float deltaTimeRate=Time.deltaTime/Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position=monsterModel.GetInterpolatedUpdatePosition();
 			if(this.monsterModel.IsDead()){
 				this.spriteRenderer.sprite=this.monsterModel.level.gm.spriteManager.bat[4];
@@ -152,7 +152,7 @@ public class BatModel : MonsterModel{
 			}else{
 				this.spriteRenderer.flipX=!this.batModel.facingRight;
 				if(!this.batModel.isPortal){
-					this.frame+=num;
+					this.frame+=deltaTimeRate;
 					if(this.frame>12f){
 						this.frame-=12f;
 						if(!this.audioSource3.isPlaying&&this.monsterModel.level.IsInCameraStrict(this.monsterModel,0f)){

@@ -33,7 +33,7 @@ public class BalloonPuppyModel : MonsterModel{
 	}
 
 	public override void Move(bool blockControls){
-		float num=Time.deltaTime/Time.fixedDeltaTime;
+		float deltaTimeRate=Time.deltaTime/Time.fixedDeltaTime;
 		if(this.tetherInfo!=null){
 			if(UnityEngine.Random.Range(0,12)==0){
 				this.tetherInfo.rigidBody.AddForce(new Vector2(2f,0f));
@@ -46,7 +46,7 @@ public class BalloonPuppyModel : MonsterModel{
 		}
 		if(this.behaviorState==BalloonPuppyModel.BehaviorStates.IDLE){
 			if(!this.hopping){
-				this.paceTimer+=num;
+				this.paceTimer+=deltaTimeRate;
 				if(this.facingRight){
 					this.velocity.x=1f;
 				}else{
@@ -66,7 +66,7 @@ public class BalloonPuppyModel : MonsterModel{
 					}
 				}
 			}else{
-				this.hopYAccel-=num;
+				this.hopYAccel-=deltaTimeRate;
 				if(this.hopYAccel<=-6f){
 					this.hopYAccel=0f;
 					this.hopping=false;

@@ -108,9 +108,9 @@ public class BlowDartModel : MonsterModel
 
         public override void Update()
         {
-            float num = Time.deltaTime / Time.fixedDeltaTime;
+            float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
             this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
-            this.frame += num;
+            this.frame += deltaTimeRate;
 
             if ((double)this.frame % 3.0 < 1.0)
                 this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.templeTraps[5];

@@ -45,8 +45,8 @@ public class EggGrenadeModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float num = Time.deltaTime / Time.fixedDeltaTime;
-        this.velocity.y -= 1f * num * 0.75f;
+        float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
+        this.velocity.y -= 1f * deltaTimeRate * 0.75f;
         
         if ((double) this.velocity.y < -14.0)
             this.velocity.y = -14f;

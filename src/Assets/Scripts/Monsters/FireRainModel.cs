@@ -171,9 +171,9 @@ public class FireRainModel : MonsterModel
 
         public override void Update()
         {
-            float num = Time.deltaTime / Time.fixedDeltaTime;
+            float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
             this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
-            this.frame += num;
+            this.frame += deltaTimeRate;
             
             if ((double) this.frame > 9.0)
                 this.frame -= 9f;

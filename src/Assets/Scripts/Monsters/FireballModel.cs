@@ -43,8 +43,8 @@ public class FireballModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float num = Time.deltaTime / Time.fixedDeltaTime;
-        this.FormingTimer += num;
+        float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
+        this.FormingTimer += deltaTimeRate;
         
         if ((double)this.FormingTimer > 16.0)
         {
@@ -164,7 +164,7 @@ public class FireballModel : MonsterModel
 
         public override void Update()
         {
-            float num = Time.deltaTime / Time.fixedDeltaTime;
+            float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
             this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 
             if ((double) ((FireballModel)this.monsterModel).FormingTimer > 16.0)
@@ -182,7 +182,7 @@ public class FireballModel : MonsterModel
                     localRotation.eulerAngles = new Vector3(0.0f, 0.0f, (float) (((FireballModel) this.monsterModel).ChasingAngle / Math.PI * 180.0));
                     this.spriteRenderer.transform.localRotation = localRotation;
                 }
-                this.frame += num;
+                this.frame += deltaTimeRate;
 
                 int index = (int)this.frame % 8;
 

@@ -123,9 +123,9 @@ public class HomingLaserModel : MonsterModel
 
         public override void Update()
         {
-            float num = Time.deltaTime / Time.fixedDeltaTime;
+            float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
             this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
-            this.frame += num;
+            this.frame += deltaTimeRate;
             
             int index = (int)this.frame % 8;
             
