@@ -123,8 +123,8 @@ public class CountJuniorBossModel : MonsterModel
 	public override Rect GetHitbox ()
 	{
 		if (behaviorState == BehaviorStates.BEAM_DOWN){
-			Rect beamDownrect = new Rect(position.x - 0.9f, position.y + 2.4f, CountJuniorBossModel.BOSS_WIDTH, 1.6f);
-			return beamDownrect;
+			Rect beamDownHitbox = new Rect(position.x - 0.9f, position.y + 2.4f, CountJuniorBossModel.BOSS_WIDTH, 1.6f);
+			return beamDownHitbox;
 		}
 		
 		Rect rect = new Rect(position.x - 0.9f, position.y + 0.4f, CountJuniorBossModel.BOSS_WIDTH, CountJuniorBossModel.BOSS_HEIGHT);

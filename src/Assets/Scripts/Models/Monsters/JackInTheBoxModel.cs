@@ -152,10 +152,10 @@ public class JackInTheBoxModel : MonsterModel {
 
 			base.monsterPrefab.transform.position = interpolatedPosition;
 
-			Vector2 tempVector2 = base.monsterPrefab.transform.localScale;
-			tempVector2.x = 1.1f;
-			tempVector2.y = 1.10f;
-			base.monsterPrefab.transform.localScale = tempVector2;
+			Vector2 scale = base.monsterPrefab.transform.localScale;
+			scale.x = 1.1f;
+			scale.y = 1.10f;
+			base.monsterPrefab.transform.localScale = scale;
 			
 			headPrefab.transform.position = base.monsterPrefab.transform.position;
 			headPrefab.transform.localScale = monsterPrefab.transform.localScale;
