@@ -178,29 +178,29 @@ public class LargeUrchinModel : MonsterModel
 	{
 		if (this.ShootPhase == 0)
 		{
-			Vector2 vector;
+			Vector2 cornerTarget;
 			if (this.ShootCorner == 0)
 			{
-				vector = new Vector2(1.5f, -2.4f);
+				cornerTarget = new Vector2(1.5f, -2.4f);
 			}
 			else if (this.ShootCorner == 1)
 			{
-				vector = new Vector2(1.5f, -9.4f);
+				cornerTarget = new Vector2(1.5f, -9.4f);
 			}
 			else if (this.ShootCorner == 2)
 			{
-				vector = new Vector2(14.6f, -2.4f);
+				cornerTarget = new Vector2(14.6f, -2.4f);
 			}
 			else
 			{
-				vector = new Vector2(14.6f, -9.4f);
+				cornerTarget = new Vector2(14.6f, -9.4f);
 			}
-			this.velocity = (vector - (Vector2)this.position).normalized * 6.5f;
+			this.velocity = (cornerTarget - (Vector2)this.position).normalized * 6.5f;
 			if (this.level.gm.gameData.IsMeanMode())
 			{
 				this.velocity *= 1.25f;
 			}
-			if ((vector - (Vector2)this.position).magnitude <= 0.5f)
+			if ((cornerTarget - (Vector2)this.position).magnitude <= 0.5f)
 			{
 				this.velocity = new Vector2(0f, 0f);
 				this.ShootPhase = 1;
@@ -229,10 +229,10 @@ public class LargeUrchinModel : MonsterModel
 			this.velocity = new Vector2(0f, 0f);
 			if (this.AnimationFrame <= 0f)
 			{
-				Vector2 vector2 = new Vector2((float)Math.Cos((double)this.ShootAngle), (float)Math.Sin((double)this.ShootAngle));
-				Vector2 vector3 = (Vector2)this.position + new Vector2(0f, 1f) * 0.8f + 0.9f * vector2;
-				LargeUrchinSpineModel largeUrchinSpineModel = new LargeUrchinSpineModel(this.level, vector3.x, vector3.y);
-				largeUrchinSpineModel.velocity = vector2 * 12f;
+				Vector2 shootDirection = new Vector2((float)Math.Cos((double)this.ShootAngle), (float)Math.Sin((double)this.ShootAngle));
+				Vector2 spineStart = (Vector2)this.position + new Vector2(0f, 1f) * 0.8f + 0.9f * shootDirection;
+				LargeUrchinSpineModel largeUrchinSpineModel = new LargeUrchinSpineModel(this.level, spineStart.x, spineStart.y);
+				largeUrchinSpineModel.velocity = shootDirection * 12f;
 				largeUrchinSpineModel.dir = largeUrchinSpineModel.velocity;
 				largeUrchinSpineModel.urchin = this;
 				largeUrchinSpineModel.Activate();
@@ -256,13 +256,13 @@ public class LargeUrchinModel : MonsterModel
 	{
 		if (this.ShootPhase == 0)
 		{
-			Vector2 vector = new Vector2((float)this.level.tiles.tileCols * this.level.tiles.tileWidth / 2f, -(float)this.level.tiles.tileRows * this.level.tiles.tileHeight / 2f - 0.9f);
-			this.velocity = (vector - (Vector2)this.position).normalized * 6.5f;
+			Vector2 arenaCenter = new Vector2((float)this.level.tiles.tileCols * this.level.tiles.tileWidth / 2f, -(float)this.level.tiles.tileRows * this.level.tiles.tileHeight / 2f - 0.9f);
+			this.velocity = (arenaCenter - (Vector2)this.position).normalized * 6.5f;
 			if (this.level.gm.gameData.IsMeanMode())
 			{
 				this.velocity *= 1.25f;
 			}
-			if ((vector - (Vector2)this.position).magnitude <= 0.5f)
+			if ((arenaCenter - (Vector2)this.position).magnitude <= 0.5f)
 			{
 				this.velocity = new Vector2(0f, 0f);
 				this.ShootPhase = 1;
@@ -276,10 +276,10 @@ public class LargeUrchinModel : MonsterModel
 			this.velocity = new Vector2(0f, 0f);
 			if (this.AnimationFrame <= 0f)
 			{
-				Vector2 vector2 = new Vector2((float)Math.Cos((double)this.ShootAngle), (float)Math.Sin((double)this.ShootAngle));
-				Vector2 vector3 = (Vector2)this.position + new Vector2(0f, 1f) * 0.8f + 0.9f * vector2;
-				LargeUrchinSpineModel largeUrchinSpineModel = new LargeUrchinSpineModel(this.level, vector3.x, vector3.y);
-				largeUrchinSpineModel.velocity = vector2 * 12f;
+				Vector2 shootDirection = new Vector2((float)Math.Cos((double)this.ShootAngle), (float)Math.Sin((double)this.ShootAngle));
+				Vector2 spineStart = (Vector2)this.position + new Vector2(0f, 1f) * 0.8f + 0.9f * shootDirection;
+				LargeUrchinSpineModel largeUrchinSpineModel = new LargeUrchinSpineModel(this.level, spineStart.x, spineStart.y);
+				largeUrchinSpineModel.velocity = shootDirection * 12f;
 				largeUrchinSpineModel.dir = largeUrchinSpineModel.velocity;
 				largeUrchinSpineModel.urchin = this;
 				largeUrchinSpineModel.Activate();
@@ -307,22 +307,22 @@ public class LargeUrchinModel : MonsterModel
 			if (this.Crosshairs == null)
 			{
 				this.DashTarget = new Vector2(this.level.chris.position.x + UnityEngine.Random.Range(-2f, 2f), this.level.chris.position.y + UnityEngine.Random.Range(-2f, 2f));
-				int num = 0;
-				while (num < 100 && (this.DashTarget.x < 1.5f || this.DashTarget.x > (float)this.level.tiles.tileWidth * (float)this.level.tiles.tileCols - 1.5f || this.DashTarget.y > -1.5f || this.DashTarget.y < -this.level.tiles.tileHeight * (float)this.level.tiles.tileRows + 1.5f))
+				int tries = 0;
+				while (tries < 100 && (this.DashTarget.x < 1.5f || this.DashTarget.x > (float)this.level.tiles.tileWidth * (float)this.level.tiles.tileCols - 1.5f || this.DashTarget.y > -1.5f || this.DashTarget.y < -this.level.tiles.tileHeight * (float)this.level.tiles.tileRows + 1.5f))
 				{
 					this.DashTarget = new Vector2(this.level.chris.position.x + UnityEngine.Random.Range(-2f, 2f), this.level.chris.position.y + UnityEngine.Random.Range(-2f, 2f));
-					num++;
+					tries++;
 				}
 				this.Crosshairs = new CrosshairsModel(this.level, this.DashTarget.x, this.DashTarget.y + 0.9f);
 				this.level.AddMonster(this.Crosshairs);
 			}
 			this.DashTimer += deltaTimeRate;
-			int num2 = 26;
+			int dashWindupFrames = 26;
 			if (this.level.gm.gameData.IsMeanMode())
 			{
-				num2 = 18;
+				dashWindupFrames = 18;
 			}
-			if (this.DashTimer >= (float)num2)
+			if (this.DashTimer >= (float)dashWindupFrames)
 			{
 				SoundManager.PlaySound(this.level.gm.soundManager.portalUnsuckSound, this.view.audioSource2, 1f, 1f, 0.8f, 0.9f, true, (Vector2)this.position);
 				this.DashTimer = 0f;
@@ -410,14 +410,14 @@ public class LargeUrchinModel : MonsterModel
 				return;
 			}
 		}
-		int num = UnityEngine.Random.Range(0, 3);
-		if (num == 0 && this.behaviorState != LargeUrchinModel.BehaviorStates.SHOOTING_CENTER && this.CombatPhase == 1)
+		int nextAttack = UnityEngine.Random.Range(0, 3);
+		if (nextAttack == 0 && this.behaviorState != LargeUrchinModel.BehaviorStates.SHOOTING_CENTER && this.CombatPhase == 1)
 		{
 			this.behaviorState = LargeUrchinModel.BehaviorStates.SHOOTING_CENTER;
 			this.ShootPhase = 0;
 			this.ShootCount = 0;
 		}
-		else if (num == 1 && this.behaviorState != LargeUrchinModel.BehaviorStates.SHOOTING_CORNER && this.CombatPhase == 1)
+		else if (nextAttack == 1 && this.behaviorState != LargeUrchinModel.BehaviorStates.SHOOTING_CORNER && this.CombatPhase == 1)
 		{
 			this.behaviorState = LargeUrchinModel.BehaviorStates.SHOOTING_CORNER;
 			this.ShootPhase = 0;
