@@ -60,23 +60,23 @@ public class Blue32Model : MonsterModel
 
 	private void HandleMovement(float deltaTimeRate)
 	{
-		float num = this.level.gm.player.GetAxisRaw("Move Vertical");
-		float num2 = this.level.gm.player.GetAxisRaw("Move Horizontal");
-		if ((double)Math.Abs(num) < 0.3)
+		float verticalInput = this.level.gm.player.GetAxisRaw("Move Vertical");
+		float horizontalInput = this.level.gm.player.GetAxisRaw("Move Horizontal");
+		if ((double)Math.Abs(verticalInput) < 0.3)
 		{
-			num = 0f;
+			verticalInput = 0f;
 		}
-		if ((double)Math.Abs(num2) < 0.3)
+		if ((double)Math.Abs(horizontalInput) < 0.3)
 		{
-			num2 = 0f;
+			horizontalInput = 0f;
 		}
 		if (this.level.chris.DeathState != ChrisModel.DeathStateEnum.ALIVE)
 		{
-			num = 0f;
-			num2 = 0f;
+			verticalInput = 0f;
+			horizontalInput = 0f;
 		}
-		this.velocity.y = this.velocity.y + num * deltaTimeRate;
-		if (num == 0f)
+		this.velocity.y = this.velocity.y + verticalInput * deltaTimeRate;
+		if (verticalInput == 0f)
 		{
 			if ((double)this.velocity.y > 0.01)
 			{
@@ -107,8 +107,8 @@ public class Blue32Model : MonsterModel
 		{
 			this.position.y = -this.level.tiles.tileHeight * (float)this.level.tiles.tileRows - 2f;
 		}
-		this.velocity.x = this.velocity.x + num2 * deltaTimeRate;
-		if ((double)num2 == 0.0)
+		this.velocity.x = this.velocity.x + horizontalInput * deltaTimeRate;
+		if ((double)horizontalInput == 0.0)
 		{
 			if ((double)this.velocity.x > 0.01)
 			{
@@ -144,50 +144,50 @@ public class Blue32Model : MonsterModel
 			this.facingRight = ((double)this.velocity.x > 0.0);
 		}
 		Rect hitbox = this.GetHitbox();
-		bool flag = this.level.tiles.getObstacle(hitbox.xMin - 0.1f, hitbox.center.y);
-		bool flag2 = this.level.tiles.getObstacle(hitbox.xMax + 0.1f, hitbox.center.y);
-		bool flag3 = this.level.tiles.getObstacle(hitbox.xMin - 0.1f, hitbox.yMin + 0.2f, false, false, true);
-		bool flag4 = this.level.tiles.getObstacle(hitbox.xMax + 0.1f, hitbox.yMin + 0.2f, false, false, true);
-		bool flag5 = this.level.tiles.getObstacle(hitbox.xMin - 0.1f, hitbox.yMax - 0.2f, true);
-		bool flag6 = this.level.tiles.getObstacle(hitbox.xMax + 0.1f, hitbox.yMax - 0.2f, true);
-		if (this.velocity.x < 0f && (flag3 || flag || flag5))
+		bool wallLeftMiddle = this.level.tiles.getObstacle(hitbox.xMin - 0.1f, hitbox.center.y);
+		bool wallRightMiddle = this.level.tiles.getObstacle(hitbox.xMax + 0.1f, hitbox.center.y);
+		bool wallLeftLow = this.level.tiles.getObstacle(hitbox.xMin - 0.1f, hitbox.yMin + 0.2f, false, false, true);
+		bool wallRightLow = this.level.tiles.getObstacle(hitbox.xMax + 0.1f, hitbox.yMin + 0.2f, false, false, true);
+		bool wallLeftHigh = this.level.tiles.getObstacle(hitbox.xMin - 0.1f, hitbox.yMax - 0.2f, true);
+		bool wallRightHigh = this.level.tiles.getObstacle(hitbox.xMax + 0.1f, hitbox.yMax - 0.2f, true);
+		if (this.velocity.x < 0f && (wallLeftLow || wallLeftMiddle || wallLeftHigh))
 		{
 			this.velocity.x = 0f;
 			this.position.x = (float)((int)Math.Floor((double)(this.position.x / this.level.tiles.tileWidth))) * this.level.tiles.tileWidth + 1f + 0.05f;
 		}
-		if (this.velocity.x > 0f && (flag6 || flag2 || flag4))
+		if (this.velocity.x > 0f && (wallRightHigh || wallRightMiddle || wallRightLow))
 		{
 			this.velocity.x = 0f;
 			this.position.x = (float)((int)Math.Floor((double)(this.position.x / this.level.tiles.tileWidth)) + 1) * this.level.tiles.tileWidth - 1f - 0.05f;
 		}
 		hitbox = this.GetHitbox();
-		bool flag7 = this.level.tiles.getObstacle(this.position.x, hitbox.yMin - 0.1f, false, false, true);
-		bool flag8 = this.level.tiles.getObstacle(this.position.x, hitbox.yMax + 0.09f, true);
-		flag3 = this.level.tiles.getObstacle(hitbox.xMin, hitbox.yMin - 0.1f, false, false, true);
-		flag4 = this.level.tiles.getObstacle(hitbox.xMax, hitbox.yMin - 0.1f, false, false, true);
-		flag5 = this.level.tiles.getObstacle(hitbox.xMin, hitbox.yMax + 0.09f, true);
-		flag6 = this.level.tiles.getObstacle(hitbox.xMax, hitbox.yMax + 0.09f, true);
-		if (this.velocity.y < 0f && (flag3 || flag7 || flag4))
+		bool floorBelow = this.level.tiles.getObstacle(this.position.x, hitbox.yMin - 0.1f, false, false, true);
+		bool ceilingAbove = this.level.tiles.getObstacle(this.position.x, hitbox.yMax + 0.09f, true);
+		bool floorBelowLeft = this.level.tiles.getObstacle(hitbox.xMin, hitbox.yMin - 0.1f, false, false, true);
+		bool floorBelowRight = this.level.tiles.getObstacle(hitbox.xMax, hitbox.yMin - 0.1f, false, false, true);
+		bool ceilingAboveLeft = this.level.tiles.getObstacle(hitbox.xMin, hitbox.yMax + 0.09f, true);
+		bool ceilingAboveRight = this.level.tiles.getObstacle(hitbox.xMax, hitbox.yMax + 0.09f, true);
+		if (this.velocity.y < 0f && (floorBelowLeft || floorBelow || floorBelowRight))
 		{
-			float num3 = this.position.y;
-			while (num3 <= 0f && (this.level.tiles.getObstacle(hitbox.xMin, num3 - 0.1f, false, false, true) || this.level.tiles.getObstacle(this.position.x, num3 - 0.1f, false, false, true) || this.level.tiles.getObstacle(hitbox.xMax, num3 - 0.1f, false, false, true)))
+			float landingY = this.position.y;
+			while (landingY <= 0f && (this.level.tiles.getObstacle(hitbox.xMin, landingY - 0.1f, false, false, true) || this.level.tiles.getObstacle(this.position.x, landingY - 0.1f, false, false, true) || this.level.tiles.getObstacle(hitbox.xMax, landingY - 0.1f, false, false, true)))
 			{
-				num3 += 0.5f;
+				landingY += 0.5f;
 			}
 			float num4 = 1f;
-			this.position.y = (float)((int)Math.Ceiling((double)(num3 - 0.11f))) - num4 + 0.05f;
+			this.position.y = (float)((int)Math.Ceiling((double)(landingY - 0.11f))) - num4 + 0.05f;
 			this.velocity.y = 0f;
 		}
-		if (this.velocity.y > 0f && (flag5 || flag8 || flag6))
+		if (this.velocity.y > 0f && (ceilingAboveLeft || ceilingAbove || ceilingAboveRight))
 		{
 			this.velocity.y = 0f;
-			float num5 = this.position.y;
-			while (num5 >= -this.level.tiles.tileHeight * (float)this.level.tiles.tileRows && (this.level.tiles.getObstacle(hitbox.xMin, num5 + 1.5f + 0.09f, true) || this.level.tiles.getObstacle(this.position.x, num5 + 1.5f + 0.09f, true) || this.level.tiles.getObstacle(hitbox.xMax, num5 + 1.5f + 0.09f, true)))
+			float ceilingY = this.position.y;
+			while (ceilingY >= -this.level.tiles.tileHeight * (float)this.level.tiles.tileRows && (this.level.tiles.getObstacle(hitbox.xMin, ceilingY + 1.5f + 0.09f, true) || this.level.tiles.getObstacle(this.position.x, ceilingY + 1.5f + 0.09f, true) || this.level.tiles.getObstacle(hitbox.xMax, ceilingY + 1.5f + 0.09f, true)))
 			{
-				num5 -= 1f;
+				ceilingY -= 1f;
 			}
 			float num6 = 1f;
-			this.position.y = (float)((int)Math.Floor((double)(num5 + 1.5f + 0.09f))) + num6 - 1.5f - 0.04f;
+			this.position.y = (float)((int)Math.Floor((double)(ceilingY + 1.5f + 0.09f))) + num6 - 1.5f - 0.04f;
 		}
 		if ((double)this.velocity.magnitude > 0.45)
 		{
@@ -247,36 +247,36 @@ public class Blue32Model : MonsterModel
 		{
 			this.ShootingLeft = !this.ShootingLeft;
 			this.TorpedoCooldownTimer = 20f;
-			Vector2 vector;
+			Vector2 torpedoStart;
 			if (this.ShootingLeft)
 			{
 				if (this.facingRight)
 				{
-					vector = new Vector2(this.position.x + 0.8f, this.position.y + 0.65f);
+					torpedoStart = new Vector2(this.position.x + 0.8f, this.position.y + 0.65f);
 				}
 				else
 				{
-					vector = new Vector2(this.position.x - 0.8f, this.position.y + 0.65f);
+					torpedoStart = new Vector2(this.position.x - 0.8f, this.position.y + 0.65f);
 				}
 			}
 			else if (this.facingRight)
 			{
-				vector = new Vector2(this.position.x + 0.75f, this.position.y + 0.69f);
+				torpedoStart = new Vector2(this.position.x + 0.75f, this.position.y + 0.69f);
 			}
 			else
 			{
-				vector = new Vector2(this.position.x - 0.75f, this.position.y + 0.69f);
+				torpedoStart = new Vector2(this.position.x - 0.75f, this.position.y + 0.69f);
 			}
-			SpellModel spellModel = new SpellModel("Torpedo", this.level, vector.x, vector.y);
+			SpellModel spellModel = new SpellModel("Torpedo", this.level, torpedoStart.x, torpedoStart.y);
 			spellModel.velocity = new Vector2(this.velocity.x + (float)(this.facingRight ? 9 : -9), this.velocity.y);
 			spellModel.initialVelocity = new Vector2(this.velocity.x, this.velocity.y);
 			for (int i = 0; i < 5; i++)
 			{
-				Util.ThrowOffBubble(this.level, vector, spellModel.velocity * 0.73f, true, 1f);
-				Util.ThrowOffBubble(this.level, vector, spellModel.velocity * 0.78f, true, 1f);
-				Util.ThrowOffBubble(this.level, vector, spellModel.velocity * 0.75f, true, 1f);
-				Util.ThrowOffBubble(this.level, vector, spellModel.velocity * 0.71f, true, 1f);
-				Util.ThrowOffBubble(this.level, vector, spellModel.velocity * 0.73f, true, 1f);
+				Util.ThrowOffBubble(this.level, torpedoStart, spellModel.velocity * 0.73f, true, 1f);
+				Util.ThrowOffBubble(this.level, torpedoStart, spellModel.velocity * 0.78f, true, 1f);
+				Util.ThrowOffBubble(this.level, torpedoStart, spellModel.velocity * 0.75f, true, 1f);
+				Util.ThrowOffBubble(this.level, torpedoStart, spellModel.velocity * 0.71f, true, 1f);
+				Util.ThrowOffBubble(this.level, torpedoStart, spellModel.velocity * 0.73f, true, 1f);
 			}
 			if (this.ShootingLeft)
 			{
@@ -425,29 +425,29 @@ public class Blue32Model : MonsterModel
 			{
 				if (this.blue32Model.ShootingLeft)
 				{
-					Vector2 vector = this.leftArmRenderer.transform.position;
+					Vector2 leftArmPosition = this.leftArmRenderer.transform.position;
 					if (this.blue32Model.facingRight)
 					{
-						vector.x -= this.blue32Model.TorpedoCooldownTimer * 0.005f;
+						leftArmPosition.x -= this.blue32Model.TorpedoCooldownTimer * 0.005f;
 					}
 					else
 					{
-						vector.x += (this.blue32Model.TorpedoCooldownTimer - 10f) * 0.005f;
+						leftArmPosition.x += (this.blue32Model.TorpedoCooldownTimer - 10f) * 0.005f;
 					}
-					this.leftArmRenderer.transform.position = vector;
+					this.leftArmRenderer.transform.position = leftArmPosition;
 				}
 				else
 				{
-					Vector2 vector2 = this.rightArmRenderer.transform.position;
+					Vector2 rightArmPosition = this.rightArmRenderer.transform.position;
 					if (this.blue32Model.facingRight)
 					{
-						vector2.x -= this.blue32Model.TorpedoCooldownTimer * 0.005f;
+						rightArmPosition.x -= this.blue32Model.TorpedoCooldownTimer * 0.005f;
 					}
 					else
 					{
-						vector2.x += (this.blue32Model.TorpedoCooldownTimer - 10f) * 0.005f;
+						rightArmPosition.x += (this.blue32Model.TorpedoCooldownTimer - 10f) * 0.005f;
 					}
-					this.rightArmRenderer.transform.position = vector2;
+					this.rightArmRenderer.transform.position = rightArmPosition;
 				}
 			}
 			base.UpdateShadingAndLighting(null, null, false, false, 1f);
