@@ -174,8 +174,7 @@ public class Blue32Model : MonsterModel
 			{
 				landingY += 0.5f;
 			}
-			float num4 = 1f;
-			this.position.y = (float)((int)Math.Ceiling((double)(landingY - 0.11f))) - num4 + 0.05f;
+			this.position.y = (float)((int)Math.Ceiling((double)(landingY - 0.11f))) - 1f + 0.05f;
 			this.velocity.y = 0f;
 		}
 		if (this.velocity.y > 0f && (ceilingAboveLeft || ceilingAbove || ceilingAboveRight))
@@ -186,8 +185,7 @@ public class Blue32Model : MonsterModel
 			{
 				ceilingY -= 1f;
 			}
-			float num6 = 1f;
-			this.position.y = (float)((int)Math.Floor((double)(ceilingY + 1.5f + 0.09f))) + num6 - 1.5f - 0.04f;
+			this.position.y = (float)((int)Math.Floor((double)(ceilingY + 1.5f + 0.09f))) + 1f - 1.5f - 0.04f;
 		}
 		if ((double)this.velocity.magnitude > 0.45)
 		{
