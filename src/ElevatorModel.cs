@@ -40,15 +40,15 @@ public class ElevatorModel : MonsterModel
 		}
 		else
 		{
-			bool flag = true;
+			bool allReceptaclesFilled = true;
 			for (int i = 0; i < this.level.monsters.Count; i++)
 			{
 				if (this.level.monsters[i].type == "gas_receptacle" && !((GasReceptacleModel)this.level.monsters[i]).isFilled)
 				{
-					flag = false;
+					allReceptaclesFilled = false;
 				}
 			}
-			this.isLocked = !flag;
+			this.isLocked = !allReceptaclesFilled;
 		}
 		base.FixedUpdateMovement();
 	}

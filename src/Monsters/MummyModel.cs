@@ -258,8 +258,8 @@ public class MummyModel : MonsterModel
 				facingRight = !facingRight;
 			}
 		}
-		Vector2 vector = new Vector2(position.x, GetHitbox().center.y + 1.6f);
-		if (facingRight == level.chris.position.x > position.x && !level.tiles.IsLineObstructed(level.chris.GetHitbox().center, vector) && level.IsInCameraStrict(this, 0.5f))
+		Vector2 eyePoint = new Vector2(position.x, GetHitbox().center.y + 1.6f);
+		if (facingRight == level.chris.position.x > position.x && !level.tiles.IsLineObstructed(level.chris.GetHitbox().center, eyePoint) && level.IsInCameraStrict(this, 0.5f))
 		{
 			if (!IsShooting)
 			{

@@ -162,8 +162,8 @@ public class KidModel : MonsterModel
             bool isToy = ((KidModel)monsterModel).isToy;
             bool isHappy = ((KidModel)monsterModel).isHappy;
             frame += deltaTimeRate;
-            string text = null;
-            string text2 = null;
+            string highlightSpriteName = null;
+            string shadingSpriteName = null;
             if (!isToy)
             {
                 if (kidName == KidModel.KidNames.Ganaraj)
@@ -280,7 +280,7 @@ public class KidModel : MonsterModel
                                     }
                                 }
                             }
-                            text2 = "GuillermoHappy1";
+                            shadingSpriteName = "GuillermoHappy1";
                         }
                     }
                     else
@@ -566,7 +566,7 @@ public class KidModel : MonsterModel
                     {
                         if (kidName == KidModel.KidNames.Josh)
                         {
-                            text2 = "JoshToy1";
+                            shadingSpriteName = "JoshToy1";
                             if (frame > 80f)
                             {
                                 frame -= 80f;
@@ -660,7 +660,7 @@ public class KidModel : MonsterModel
                                 {
                                     if (kidName == KidModel.KidNames.Suntah)
                                     {
-                                        text = "SuntahToy1";
+                                        highlightSpriteName = "SuntahToy1";
                                         if (frame > 28f)
                                         {
                                             frame -= 28f;
@@ -768,7 +768,7 @@ public class KidModel : MonsterModel
                     }
                 }
             }
-            UpdateShadingAndLighting(text, text2, false, false, 1f);
+            UpdateShadingAndLighting(highlightSpriteName, shadingSpriteName, false, false, 1f);
         }
     }
 }

@@ -154,8 +154,8 @@ public class MemoryCharacterModel : MonsterModel
             }
             MemoryCharacterModel.ObjectTypes objectType = ((MemoryCharacterModel)monsterModel).objectType;
             frame += deltaTimeRate;
-            string text = null;
-            string text2 = null;
+            string highlightSpriteName = null;
+            string shadingSpriteName = null;
             if (objectType == MemoryCharacterModel.ObjectTypes.PECoach)
             {
                 if (frame % 32f < 8f)
@@ -204,7 +204,7 @@ public class MemoryCharacterModel : MonsterModel
                             }
                         }
                     }
-                    text2 = spriteRenderer.sprite.name.Substring(0, spriteRenderer.sprite.name.Length - 1);
+                    shadingSpriteName = spriteRenderer.sprite.name.Substring(0, spriteRenderer.sprite.name.Length - 1);
                 }
             }
             else
@@ -313,16 +313,16 @@ public class MemoryCharacterModel : MonsterModel
                                 }
                             }
                         }
-                        text2 = spriteRenderer.sprite.name.Substring(0, spriteRenderer.sprite.name.Length - 1);
+                        shadingSpriteName = spriteRenderer.sprite.name.Substring(0, spriteRenderer.sprite.name.Length - 1);
                     }
                     if (frame % 48f < 24f)
                     {
-                        text2 = "BasketballPrep01";
+                        shadingSpriteName = "BasketballPrep01";
                     }
                 }
             }
             spriteRenderer.color = new Color(0.3f, 0.7f, 0.5f, ((MemoryCharacterModel)monsterModel).alpha);
-            UpdateShadingAndLighting(text, text2, false, false, 1f);
+            UpdateShadingAndLighting(highlightSpriteName, shadingSpriteName, false, false, 1f);
         }
 
         public override void Undraw()

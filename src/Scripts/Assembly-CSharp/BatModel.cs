@@ -75,21 +75,21 @@ public class BatModel : MonsterModel{
 				if(chasing){
 					this.velocity.y+=Mathf.Clamp((center.y-this.position.y)*2f,-2f,2f);
 				}
-				bool obstacle=this.level.tiles.getObstacle(this.position.x-BatModel.BAT_WIDTH*0.5f-0.05f,this.position.y,false,true,false);
-				bool obstacle2=this.level.tiles.getObstacle(this.position.x+BatModel.BAT_WIDTH*0.5f+0.05f,this.position.y,false,true,false);
-				bool obstacle3=this.level.tiles.getObstacle(this.position.x,this.position.y-BatModel.BAT_HEIGHT*0.5f-0.1f,false,false,true);
-				bool obstacle4=this.level.tiles.getObstacle(this.position.x,this.position.y+BatModel.BAT_HEIGHT*0.5f+0.1f,true,false,false);
-				if(this.velocity.x<0f&&obstacle){
+				bool wallLeft=this.level.tiles.getObstacle(this.position.x-BatModel.BAT_WIDTH*0.5f-0.05f,this.position.y,false,true,false);
+				bool wallRight=this.level.tiles.getObstacle(this.position.x+BatModel.BAT_WIDTH*0.5f+0.05f,this.position.y,false,true,false);
+				bool floorBelow=this.level.tiles.getObstacle(this.position.x,this.position.y-BatModel.BAT_HEIGHT*0.5f-0.1f,false,false,true);
+				bool ceilingAbove=this.level.tiles.getObstacle(this.position.x,this.position.y+BatModel.BAT_HEIGHT*0.5f+0.1f,true,false,false);
+				if(this.velocity.x<0f&&wallLeft){
 					this.facingRight=true;
 					this.velocity.x=speed;
-				}else if(this.velocity.x>0f&&obstacle2){
+				}else if(this.velocity.x>0f&&wallRight){
 					this.facingRight=false;
 					this.velocity.x=-speed;
 				}
-				if(this.velocity.y<0f&&obstacle3){
+				if(this.velocity.y<0f&&floorBelow){
 					this.velocity.y=0f;
 				}
-				if(this.velocity.y>0f&&obstacle4){
+				if(this.velocity.y>0f&&ceilingAbove){
 					this.velocity.y=0f;
 				}
 			}

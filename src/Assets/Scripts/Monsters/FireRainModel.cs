@@ -78,13 +78,13 @@ public class FireRainModel : MonsterModel
     {
         string animationName;
 
-        float num = UnityEngine.Random.Range(0, 4);
+        float sparkVariant = UnityEngine.Random.Range(0, 4);
 
-        if ((double) num < 1.0)
+        if ((double) sparkVariant < 1.0)
             animationName = "Firespark1";
-        else if ((double) num < 2.0)
+        else if ((double) sparkVariant < 2.0)
             animationName = "Firespark2";
-        else if ((double) num < 3.0)
+        else if ((double) sparkVariant < 3.0)
             animationName = "Firespark3";
         else
             return;
@@ -165,8 +165,8 @@ public class FireRainModel : MonsterModel
 
         public FireRainView(FireRainModel monsterModel, float startX, float startY) : base(monsterModel, startX, startY)
         {
-            float num = UnityEngine.Random.Range(0.7f, 1f);
-            this.spriteRenderer.transform.localScale = new Vector3(num, num, num);
+            float scale = UnityEngine.Random.Range(0.7f, 1f);
+            this.spriteRenderer.transform.localScale = new Vector3(scale, scale, scale);
         }
 
         public override void Update()
