@@ -220,7 +220,7 @@ public class LargeUrchinModel : MonsterModel
 				}
 				else
 				{
-					this.ShootAngle = 3.14159274f + UnityEngine.Random.Range(-0.15f, 0.15f);
+					this.ShootAngle = Mathf.PI + UnityEngine.Random.Range(-0.15f, 0.15f);
 				}
 			}
 		}
@@ -239,7 +239,7 @@ public class LargeUrchinModel : MonsterModel
 				this.level.AddMonster(largeUrchinSpineModel);
 				this.AnimationFrame = 6f;
 				this.ShootCount++;
-				this.ShootAngle -= 3.14159274f / 6f;
+				this.ShootAngle -= Mathf.PI / 6f;
 			}
 			else
 			{
