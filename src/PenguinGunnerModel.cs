@@ -46,7 +46,7 @@ public class PenguinGunnerModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float d = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		if (!this.dead)
 		{
 			if (this.RechargeTimer <= 0f)
@@ -62,7 +62,7 @@ public class PenguinGunnerModel : MonsterModel
 			}
 			else
 			{
-				this.RechargeTimer -= d;
+				this.RechargeTimer -= deltaTimeRate;
 			}
 			Rect hitbox = this.GetHitbox();
 			Rect hitbox2 = this.level.chris.GetHitbox(false);
@@ -82,7 +82,7 @@ public class PenguinGunnerModel : MonsterModel
 				{
 					num += 360.0;
 				}
-				this.RunningTimer -= d;
+				this.RunningTimer -= deltaTimeRate;
 				if (this.RunningTimer <= 0f && !this.level.tiles.IsLineObstructed(hitbox.center, hitbox2.center))
 				{
 					if ((num < 45.0 || num > 315.0 || (num > 135.0 && num < 215.0)) && this.facingRight == (this.level.chris.position.x > this.position.x) && this.level.IsInCameraStrict(this, 0f, 0f, 0f, 0f) && this.RechargeTimer <= 0f)
@@ -128,7 +128,7 @@ public class PenguinGunnerModel : MonsterModel
 				this.velocity.x = 0f;
 				if (this.FiringModeTimer > 0f)
 				{
-					this.FiringModeTimer -= d;
+					this.FiringModeTimer -= deltaTimeRate;
 					if (this.FiringModeTimer <= 0f)
 					{
 						this.FiringModeTimer = 0f;
@@ -136,7 +136,7 @@ public class PenguinGunnerModel : MonsterModel
 						this.RunningTimer = 60f;
 						this.RechargeTimer = 10f;
 					}
-					this.ShotFiredTimer -= d;
+					this.ShotFiredTimer -= deltaTimeRate;
 					if (this.ShotFiredTimer <= 0f)
 					{
 						this.ShotFiredTimer += 12f;
@@ -175,7 +175,7 @@ public class PenguinGunnerModel : MonsterModel
 		}
 		else
 		{
-			this.velocity.y = this.velocity.y - 1f * d * 0.75f;
+			this.velocity.y = this.velocity.y - 1f * deltaTimeRate * 0.75f;
 			if (this.velocity.y < -14f)
 			{
 				this.velocity.y = -14f;
@@ -223,7 +223,7 @@ public class PenguinGunnerModel : MonsterModel
 
 		public override void Update()
 		{
-			float d = Time.deltaTime / Time.fixedDeltaTime;
+			float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			Vector3 position = this.monsterPrefab.transform.position;
 			this.monsterPrefab.transform.position = position;
@@ -247,7 +247,7 @@ public class PenguinGunnerModel : MonsterModel
 				PenguinGunnerModel penguinGunnerModel = (PenguinGunnerModel)this.monsterModel;
 				if (penguinGunnerModel.IsRunning)
 				{
-					this.frame += d;
+					this.frame += deltaTimeRate;
 					if (this.frame > 24f)
 					{
 						this.frame -= 24f;

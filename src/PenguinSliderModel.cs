@@ -40,7 +40,7 @@ public class PenguinSliderModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float d = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		if (!this.dead)
 		{
 			if (!this.launched)
@@ -76,7 +76,7 @@ public class PenguinSliderModel : MonsterModel
 			}
 			if (flag)
 			{
-				this.velocity.y = this.velocity.y - 1f * d * 0.75f;
+				this.velocity.y = this.velocity.y - 1f * deltaTimeRate * 0.75f;
 				if (this.velocity.y < -14f)
 				{
 					this.velocity.y = -14f;
@@ -89,7 +89,7 @@ public class PenguinSliderModel : MonsterModel
 		}
 		else
 		{
-			this.velocity.y = this.velocity.y - 1f * d * 0.75f;
+			this.velocity.y = this.velocity.y - 1f * deltaTimeRate * 0.75f;
 			if (this.velocity.y < -14f)
 			{
 				this.velocity.y = -14f;
@@ -134,7 +134,7 @@ public class PenguinSliderModel : MonsterModel
 
 		public override void Update()
 		{
-			float d = Time.deltaTime / Time.fixedDeltaTime;
+			float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			Vector3 position = this.monsterPrefab.transform.position;
 			this.monsterPrefab.transform.position = position;
@@ -155,7 +155,7 @@ public class PenguinSliderModel : MonsterModel
 			{
 				this.eyesRenderer.enabled = true;
 				PenguinSliderModel penguinSliderModel = (PenguinSliderModel)this.monsterModel;
-				this.frame += d;
+				this.frame += deltaTimeRate;
 				if (this.frame > 8f)
 				{
 					this.frame -= 8f;
@@ -202,7 +202,7 @@ public class PenguinSliderModel : MonsterModel
 				}
 				if (this.TurnTimer > 0f)
 				{
-					this.TurnTimer -= d;
+					this.TurnTimer -= deltaTimeRate;
 					if (this.TurnTimer < 0f)
 					{
 						this.TurnTimer = 0f;

@@ -117,10 +117,10 @@ public class PokerbillModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float d = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		if (this.framesToActivation > 0f)
 		{
-			this.framesToActivation -= d;
+			this.framesToActivation -= deltaTimeRate;
 			if (this.framesToActivation <= 0f)
 			{
 				if (this.facingRight)
@@ -148,16 +148,16 @@ public class PokerbillModel : MonsterModel
 			{
 				num = 0f;
 			}
-			this.velocity.y = this.velocity.y + num * d;
+			this.velocity.y = this.velocity.y + num * deltaTimeRate;
 			if (num == 0f)
 			{
 				if ((double)this.velocity.y > 0.01)
 				{
-					this.velocity.y = this.velocity.y - 0.05f * d;
+					this.velocity.y = this.velocity.y - 0.05f * deltaTimeRate;
 				}
 				if ((double)this.velocity.y < -0.01)
 				{
-					this.velocity.y = this.velocity.y + 0.05f * d;
+					this.velocity.y = this.velocity.y + 0.05f * deltaTimeRate;
 				}
 			}
 			if (this.velocity.y > 5f)
@@ -179,7 +179,7 @@ public class PokerbillModel : MonsterModel
 		}
 		if (this.dead)
 		{
-			this.velocity.y = this.velocity.y - 1f * d * 0.75f;
+			this.velocity.y = this.velocity.y - 1f * deltaTimeRate * 0.75f;
 			if (this.velocity.y < -14f)
 			{
 				this.velocity.y = -14f;
@@ -257,7 +257,7 @@ public class PokerbillModel : MonsterModel
 
 		public override void Update()
 		{
-			float d = Time.deltaTime / Time.fixedDeltaTime;
+			float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			if (this.monsterModel.velocity.x < 0f)
 			{
@@ -281,7 +281,7 @@ public class PokerbillModel : MonsterModel
 			}
 			else
 			{
-				this.frame += d;
+				this.frame += deltaTimeRate;
 				if (this.frame > 46f)
 				{
 					this.frame -= 46f;

@@ -33,7 +33,7 @@ public class NinjaCatStarModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
+			float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 			monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 			Vector3 position = monsterPrefab.transform.position;
 			position.y -= 0.5f;
@@ -66,7 +66,7 @@ public class NinjaCatStarModel : MonsterModel
 			{
 				if (ninjaCatStarModel.mode == Modes.IDLE)
 				{
-					frame += num;
+					frame += deltaTimeRate;
 					if (frame > 32f)
 					{
 						frame -= 32f;
@@ -131,7 +131,7 @@ public class NinjaCatStarModel : MonsterModel
 				}
 				else if (ninjaCatStarModel.mode == Modes.WALK)
 				{
-					frame += num;
+					frame += deltaTimeRate;
 					if (frame > 30f)
 					{
 						frame -= 30f;
@@ -569,7 +569,7 @@ public class NinjaCatStarModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		if (waitingOnBlock)
 		{
 			if (level.chris.Blocking && level.chris.PunchTimer <= 0f)
@@ -582,14 +582,14 @@ public class NinjaCatStarModel : MonsterModel
 		}
 		if (ShadeAppearedTimer > 0f)
 		{
-			ShadeAppearedTimer -= num;
+			ShadeAppearedTimer -= deltaTimeRate;
 			return;
 		}
 		if (!dead)
 		{
 			if (BlinkingInvulnerableTimer > 0f)
 			{
-				BlinkingInvulnerableTimer -= num;
+				BlinkingInvulnerableTimer -= deltaTimeRate;
 				if (BlinkingInvulnerableTimer < 0f)
 				{
 					BlinkingInvulnerableTimer = 0f;
@@ -598,7 +598,7 @@ public class NinjaCatStarModel : MonsterModel
 			if (mode == Modes.IDLE)
 			{
 				velocity = new Vector2(0f, 0f);
-				AnimationTimer += num;
+				AnimationTimer += deltaTimeRate;
 				if (AnimationTimer >= 64f)
 				{
 					mode = Modes.WALK;
@@ -608,7 +608,7 @@ public class NinjaCatStarModel : MonsterModel
 			}
 			else if (mode == Modes.WALK)
 			{
-				AnimationTimer += num;
+				AnimationTimer += deltaTimeRate;
 				if (facingRight)
 				{
 					velocity.x = 4f;
@@ -636,7 +636,7 @@ public class NinjaCatStarModel : MonsterModel
 			else if (mode == Modes.ALARM)
 			{
 				velocity = new Vector2(0f, 0f);
-				AnimationTimer += num;
+				AnimationTimer += deltaTimeRate;
 				facingRight = level.chris.position.x > position.x;
 				if (AnimationTimer > 9f)
 				{
@@ -646,7 +646,7 @@ public class NinjaCatStarModel : MonsterModel
 			else if (mode == Modes.SHOOT)
 			{
 				velocity = new Vector2(0f, 0f);
-				AnimationTimer += num;
+				AnimationTimer += deltaTimeRate;
 				facingRight = level.chris.position.x > position.x;
 				if (AnimationTimer > 6f && !FiredStar)
 				{
@@ -663,7 +663,7 @@ public class NinjaCatStarModel : MonsterModel
 				{
 					if (AngryTimer > 0f)
 					{
-						AngryTimer -= num;
+						AngryTimer -= deltaTimeRate;
 					}
 					if (AngryTimer <= 0f)
 					{
@@ -677,7 +677,7 @@ public class NinjaCatStarModel : MonsterModel
 		}
 		else
 		{
-			velocity.y -= 1f * num * 0.75f;
+			velocity.y -= 1f * deltaTimeRate * 0.75f;
 			if (velocity.y < -14f)
 			{
 				velocity.y = -14f;

@@ -46,9 +46,9 @@ public class SmokestackModel : MonsterModel
     public override void Move(bool blockControls)
     {
 
-        float DeltaTime = Time.deltaTime / Time.fixedDeltaTime;
+        float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
         
-        ShootTimer -= DeltaTime;
+        ShootTimer -= deltaTimeRate;
         
         if (ShootTimer <= 0)
         {

@@ -43,7 +43,7 @@ public class SpearTrapModel : MonsterModel
     public override void Move(bool blockControls)
     {
 
-        float DeltaTime = Time.deltaTime / Time.fixedDeltaTime;
+        float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 
         if (behaviorState == BehaviorStates.ASLEEP)
         {
@@ -63,7 +63,7 @@ public class SpearTrapModel : MonsterModel
         {
             if (AlertedTimer > 0)
             {
-                AlertedTimer -= DeltaTime;
+                AlertedTimer -= deltaTimeRate;
             }
             else
             {
@@ -72,7 +72,7 @@ public class SpearTrapModel : MonsterModel
 
                 if (Extension < 1)
                 {
-                    Extension += DeltaTime * SPEAR_TRAP_WIDTH;
+                    Extension += deltaTimeRate * SPEAR_TRAP_WIDTH;
                 }
                 else
                 {
@@ -86,7 +86,7 @@ public class SpearTrapModel : MonsterModel
         {
             if (AlertedTimer > 0)
             {
-                AlertedTimer -= DeltaTime;
+                AlertedTimer -= deltaTimeRate;
             }
             else
             {
@@ -100,7 +100,7 @@ public class SpearTrapModel : MonsterModel
 
                 if (Extension > 0)
                 {
-                    Extension -= DeltaTime * 0.01f;
+                    Extension -= deltaTimeRate * 0.01f;
                 }
                 else
                 {
@@ -193,7 +193,7 @@ public class SpearTrapModel : MonsterModel
 
         public override void Update()
         {
-            float DeltaTime = Time.deltaTime / Time.fixedDeltaTime;
+            float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 
             Vector2 oldPosition = monsterPrefab.transform.position;
 
@@ -217,7 +217,7 @@ public class SpearTrapModel : MonsterModel
             float clippedHeight = fullBounds.size.y * (1f - spearTrapModel.Extension);
             finalPosition.y -= clippedHeight;
 
-            monsterPrefab.transform.position = Vector2.Lerp(oldPosition, finalPosition, DeltaTime);
+            monsterPrefab.transform.position = Vector2.Lerp(oldPosition, finalPosition, deltaTimeRate);
 
             float wipedPixels = fullPosition.y - monsterPrefab.transform.position.y + 0.052f;
             spriteRenderer.material.SetFloat("_WipeY", wipedPixels);

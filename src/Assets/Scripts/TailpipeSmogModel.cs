@@ -72,9 +72,9 @@ public class TailpipeSmogModel : MonsterModel
     public override void Move(bool blockControls)
     {
 
-        float DeltaTime = Time.deltaTime / Time.fixedDeltaTime;
+        float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
         
-        ShootTimer -= DeltaTime * 1.25f;
+        ShootTimer -= deltaTimeRate * 1.25f;
 
         if (ShootTimer <= 0)
         {

@@ -40,7 +40,7 @@ public class SpiderModel : MonsterModel{
 	}
 
 	public override void Move(bool blockControls){
-		float num=Time.deltaTime/Time.fixedDeltaTime;
+		float deltaTimeRate=Time.deltaTime/Time.fixedDeltaTime;
 		if(!this.dead){
 			this.velocity.y=0f;
 			if(!this.waiting){
@@ -69,7 +69,7 @@ public class SpiderModel : MonsterModel{
 				}
 			}
 		}else{
-			this.velocity.y-=1f*num*0.75f;
+			this.velocity.y-=1f*deltaTimeRate*0.75f;
 			if(this.velocity.y<-14f){
 				this.velocity.y=-14f;
 			}
@@ -123,7 +123,7 @@ public class SpiderModel : MonsterModel{
 		}
 		
 		public override void Update(){
-			float num=Time.deltaTime/Time.fixedDeltaTime;
+			float deltaTimeRate=Time.deltaTime/Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position=monsterModel.GetInterpolatedUpdatePosition();
 			Vector3 position=this.monsterPrefab.transform.position;
 			this.monsterPrefab.transform.position=position;
@@ -135,7 +135,7 @@ public class SpiderModel : MonsterModel{
 					this.spriteRenderer.flipX=true;
 				}
 			}else{
-				this.frame+=num;
+				this.frame+=deltaTimeRate;
 				if(this.frame>24f){
 					this.frame-=24f;
 				}
@@ -168,7 +168,7 @@ public class SpiderModel : MonsterModel{
 					this.spriteRenderer.flipX=false;
 				}
 				if(this.TurnTimer>0f){
-					this.TurnTimer-=num;
+					this.TurnTimer-=deltaTimeRate;
 					if(this.TurnTimer<0f){
 						this.TurnTimer=0f;
 					}

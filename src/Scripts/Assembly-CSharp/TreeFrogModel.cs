@@ -56,7 +56,7 @@ public class TreeFrogModel : MonsterModel{
 	}
 
 	public override void Move(bool blockControls){
-		float num=Time.deltaTime/Time.fixedDeltaTime;
+		float deltaTimeRate=Time.deltaTime/Time.fixedDeltaTime;
 		if(this.isPortal){
 			this.velocity=new Vector2(0f,0f);
 			return;
@@ -73,7 +73,7 @@ public class TreeFrogModel : MonsterModel{
 				}else{
 					this.velocity.x=-5f;
 				}
-				this.velocity.y-=1f*num;
+				this.velocity.y-=1f*deltaTimeRate;
 				if(this.velocity.y<-14f){
 					this.velocity.y=-14f;
 				}
@@ -117,7 +117,7 @@ public class TreeFrogModel : MonsterModel{
 				this.velocity.x=0f;
 				this.velocity.y=0f;
 				if(this.AttackTimer>0f&&this.hasBeenSeen){
-					this.AttackTimer-=num;
+					this.AttackTimer-=deltaTimeRate;
 					if(this.AttackTimer<=0f){
 						this.AttackTimer=0f;
 						this.behaviorState=TreeFrogModel.BehaviorStates.JUMPING;
@@ -134,7 +134,7 @@ public class TreeFrogModel : MonsterModel{
 				}
 			}
 		}else{
-			this.velocity.y-=1f*num*0.75f;
+			this.velocity.y-=1f*deltaTimeRate*0.75f;
 			if(this.velocity.y<-14f){
 				this.velocity.y=-14f;
 			}

@@ -102,10 +102,10 @@ public class NinjaCatSwordModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		if (ShadeAppearedTimer > 0f)
 		{
-			ShadeAppearedTimer -= num;
+			ShadeAppearedTimer -= deltaTimeRate;
 			return;
 		}
 		if (!this.dead)
@@ -113,7 +113,7 @@ public class NinjaCatSwordModel : MonsterModel
 			if (this.mode == NinjaCatSwordModel.Modes.IDLE)
 			{
 				this.velocity = new Vector2(0f, 0f);
-				this.AnimationTimer += num;
+				this.AnimationTimer += deltaTimeRate;
 				if (this.AnimationTimer >= 36f)
 				{
 					this.mode = NinjaCatSwordModel.Modes.WALK;
@@ -123,7 +123,7 @@ public class NinjaCatSwordModel : MonsterModel
 			}
 			else if (this.mode == NinjaCatSwordModel.Modes.WALK)
 			{
-				this.AnimationTimer += num;
+				this.AnimationTimer += deltaTimeRate;
 				if (this.facingRight)
 				{
 					this.velocity.x = 4f;
@@ -151,7 +151,7 @@ public class NinjaCatSwordModel : MonsterModel
 			else if (this.mode == NinjaCatSwordModel.Modes.BLOCK)
 			{
 				this.velocity = new Vector2(0f, 0f);
-				this.AnimationTimer += num;
+				this.AnimationTimer += deltaTimeRate;
 				if (this.AnimationTimer >= 16f)
 				{
 					this.mode = NinjaCatSwordModel.Modes.IDLE;
@@ -185,7 +185,7 @@ public class NinjaCatSwordModel : MonsterModel
 				else if (this.mode == NinjaCatSwordModel.Modes.SLASH)
 				{
 					this.velocity = new Vector2(0f, 0f);
-					this.AnimationTimer += num;
+					this.AnimationTimer += deltaTimeRate;
 					if (this.AnimationTimer >= 16f)
 					{
 						this.mode = NinjaCatSwordModel.Modes.IDLE;
@@ -196,7 +196,7 @@ public class NinjaCatSwordModel : MonsterModel
 		}
 		else
 		{
-			this.velocity.y = this.velocity.y - 1f * num * 0.75f;
+			this.velocity.y = this.velocity.y - 1f * deltaTimeRate * 0.75f;
 			if (this.velocity.y < -14f)
 			{
 				this.velocity.y = -14f;
@@ -267,7 +267,7 @@ public class NinjaCatSwordModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
+			float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			Vector3 position = this.monsterPrefab.transform.position;
 			position.y -= 0.5f;
@@ -289,7 +289,7 @@ public class NinjaCatSwordModel : MonsterModel
 			{
 				if (ninjaCatSwordModel.mode == NinjaCatSwordModel.Modes.IDLE)
 				{
-					this.frame += num;
+					this.frame += deltaTimeRate;
 					if (this.frame > 32f)
 					{
 						this.frame -= 32f;
@@ -313,7 +313,7 @@ public class NinjaCatSwordModel : MonsterModel
 				}
 				else if (ninjaCatSwordModel.mode == NinjaCatSwordModel.Modes.WALK)
 				{
-					this.frame += num;
+					this.frame += deltaTimeRate;
 					if (this.frame > 30f)
 					{
 						this.frame -= 30f;
@@ -356,7 +356,7 @@ public class NinjaCatSwordModel : MonsterModel
 				}
 				else if (ninjaCatSwordModel.mode == NinjaCatSwordModel.Modes.DASH)
 				{
-					this.frame += num;
+					this.frame += deltaTimeRate;
 					if (this.frame > 8f)
 					{
 						this.frame -= 8f;

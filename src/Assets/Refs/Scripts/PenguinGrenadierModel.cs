@@ -41,11 +41,11 @@ public class PenguinGrenadierModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		if (!this.dead)
 		{
 			this.facingRight = (this.level.chris.position.x > this.position.x);
-			this.ThrowTimer += num;
+			this.ThrowTimer += deltaTimeRate;
 			if (this.ThrowTimer >= 40f)
 			{
 				this.ThrowTimer -= 40f;
@@ -58,7 +58,7 @@ public class PenguinGrenadierModel : MonsterModel
 		}
 		else
 		{
-			this.velocity.y = this.velocity.y - 1f * num * 0.75f;
+			this.velocity.y = this.velocity.y - 1f * deltaTimeRate * 0.75f;
 			if (this.velocity.y < -14f)
 			{
 				this.velocity.y = -14f;

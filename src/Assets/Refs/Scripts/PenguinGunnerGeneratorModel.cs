@@ -35,14 +35,14 @@ public class PenguinGunnerGeneratorModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		if (!this.level.IsInCamera(this, -1f))
 		{
 			if (this.level.gm.gameData.IsMeanMode() || (this.position.x > this.level.chris.position.x + 4f && (this.lastAddedPenguin == null || this.lastAddedPenguin.IsDead())))
 			{
 				if (this.ShootPenguinTimer > 0f)
 				{
-					this.ShootPenguinTimer -= num;
+					this.ShootPenguinTimer -= deltaTimeRate;
 				}
 				if (this.ShootPenguinTimer <= 0f)
 				{

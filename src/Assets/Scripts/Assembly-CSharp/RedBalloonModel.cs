@@ -164,7 +164,7 @@ public class RedBalloonModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		hoverFrame += Time.deltaTime;
 		if (hoverFrame > 4f)
 		{
@@ -180,7 +180,7 @@ public class RedBalloonModel : MonsterModel
 		}
 		if (behaviorState == BehaviorStates.LAUGHING)
 		{
-			LaughTimer -= num;
+			LaughTimer -= deltaTimeRate;
 			if (LaughTimer <= 0f)
 			{
 				LaughTimer = 0f;

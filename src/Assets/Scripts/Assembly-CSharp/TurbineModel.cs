@@ -228,9 +228,9 @@ public class TurbineModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
+			float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
-			this.frame += num;
+			this.frame += deltaTimeRate;
 			if (this.turbineModel.direction == TurbineModel.Directions.Up || this.turbineModel.direction == TurbineModel.Directions.UpN)
 			{
 				if ((int)this.frame % 2 == 0 || this.turbineModel.off)

@@ -69,7 +69,7 @@ public class TurretModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
+		float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 		if (this.IsDead())
 		{
 			this.BlinkingInvulnerableTimer = 0f;
@@ -90,7 +90,7 @@ public class TurretModel : MonsterModel
 		}
 		if (this.BlinkingInvulnerableTimer > 0f)
 		{
-			this.BlinkingInvulnerableTimer -= num;
+			this.BlinkingInvulnerableTimer -= deltaTimeRate;
 			if (this.BlinkingInvulnerableTimer < 0f)
 			{
 				this.BlinkingInvulnerableTimer = 0f;
@@ -100,7 +100,7 @@ public class TurretModel : MonsterModel
 		{
 			if (this.CooldownTimer >= 0f)
 			{
-				this.CooldownTimer -= num;
+				this.CooldownTimer -= deltaTimeRate;
 			}
 			double num2 = Math.Atan2((double)(this.level.chris.position.y - this.position.y), (double)(this.level.chris.position.x - this.position.x));
 			if (num2 - this.AimingAngle > Math.PI)
@@ -129,7 +129,7 @@ public class TurretModel : MonsterModel
 		}
 		if (!this.IsAiming)
 		{
-			this.ShootTimer -= num;
+			this.ShootTimer -= deltaTimeRate;
 			if (this.ShootTimer <= 0f)
 			{
 				this.ShootTimer = 0f;

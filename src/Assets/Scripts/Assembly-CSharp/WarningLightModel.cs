@@ -121,8 +121,8 @@ public class WarningLightModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
-			this.frame += num;
+			float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
+			this.frame += deltaTimeRate;
 			if (this.frame > 18f)
 			{
 				this.frame -= 18f;

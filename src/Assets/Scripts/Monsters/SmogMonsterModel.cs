@@ -113,9 +113,9 @@ public class SmogMonsterModel : MonsterModel {
 	}
 	
 	public override void Move(bool blockControls) {
-		float num = UnityEngine.Time.deltaTime / UnityEngine.Time.fixedDeltaTime;
+		float deltaTimeRate = UnityEngine.Time.deltaTime / UnityEngine.Time.fixedDeltaTime;
 		if (this.BlinkingInvulnerableTimer > 0f) {
-			this.BlinkingInvulnerableTimer -= num;
+			this.BlinkingInvulnerableTimer -= deltaTimeRate;
 			if (this.BlinkingInvulnerableTimer < 0f) {
 				this.BlinkingInvulnerableTimer = 0f;
 			}
@@ -154,10 +154,10 @@ public class SmogMonsterModel : MonsterModel {
 				this.FlyToNextFreewayChasePosition();
 			} else if (this.FreewayShootDelayTimer > 0f) {
 				if (this.level.IsInCamera(this, 0f)) {
-					this.FreewayShootDelayTimer -= num;
+					this.FreewayShootDelayTimer -= deltaTimeRate;
 				}
 			} else {
-				this.ShootSmogBallTimer -= num;
+				this.ShootSmogBallTimer -= deltaTimeRate;
 				if (this.ShootSmogBallTimer <= 40f && !this.FiredSmogBall) {
 					this.FiredSmogBall = true;
 					if (this.level.IsInCamera(this, 0f)) {
@@ -177,14 +177,14 @@ public class SmogMonsterModel : MonsterModel {
 			this.facingRight = true;
 			this.velocity = new UnityEngine.Vector2(7f, 0.1f);
 		} else if (this.behaviorState == SmogMonsterModel.BehaviorStates.POSING) {
-			this.AnimationTimer += num;
+			this.AnimationTimer += deltaTimeRate;
 			this.velocity = new UnityEngine.Vector2(0f, 0f);
 			this.facingRight = (this.level.chris.position.x > this.position.x);
 		} else if (this.behaviorState == SmogMonsterModel.BehaviorStates.PUDDING) {
-			this.AnimationTimer += num;
+			this.AnimationTimer += deltaTimeRate;
 			this.velocity.x = 0f;
 			if (!this.onGround) {
-				this.velocity.y = this.velocity.y - 1f * num * 0.75f;
+				this.velocity.y = this.velocity.y - 1f * deltaTimeRate * 0.75f;
 				if (this.velocity.y < -14f) {
 					this.velocity.y = -14f;
 				}
@@ -202,7 +202,7 @@ public class SmogMonsterModel : MonsterModel {
 			}
 			this.facingRight = (this.level.chris.position.x > this.position.x);
 		} else {
-			this.CombatMovement(num);
+			this.CombatMovement(deltaTimeRate);
 		}
 		base.FixedUpdateMovement();
 		SmogMonsterModel.SmogMonsterView smogMonsterView = (SmogMonsterModel.SmogMonsterView)this.view;
@@ -750,7 +750,7 @@ public class SmogMonsterModel : MonsterModel {
 		}
 		
 		public override void Update() {
-			float num = UnityEngine.Time.deltaTime / UnityEngine.Time.fixedDeltaTime;
+			float deltaTimeRate = UnityEngine.Time.deltaTime / UnityEngine.Time.fixedDeltaTime;
 			string dynamicLightObstacleName = null;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			if (this.smogMonsterModel.facingRight) {
@@ -759,7 +759,7 @@ public class SmogMonsterModel : MonsterModel {
 				this.spriteRenderer.flipX = false;
 			}
 			if (this.smogMonsterModel.behaviorState == SmogMonsterModel.BehaviorStates.IDLE || this.smogMonsterModel.behaviorState == SmogMonsterModel.BehaviorStates.FREEWAY_CHASE_FLYING || (this.smogMonsterModel.behaviorState == SmogMonsterModel.BehaviorStates.FREEWAY_CHASE_SHOOTING && this.smogMonsterModel.ShootSmogBallTimer < 8f) || (this.smogMonsterModel.behaviorState == SmogMonsterModel.BehaviorStates.FREEWAY_CHASE_SHOOTING && this.smogMonsterModel.FreewayShootDelayTimer > 0f) || this.smogMonsterModel.behaviorState == SmogMonsterModel.BehaviorStates.FREEWAY_CHASE_FLEEING || this.smogMonsterModel.behaviorState == SmogMonsterModel.BehaviorStates.CROSS_TO_POSITION || this.smogMonsterModel.behaviorState == SmogMonsterModel.BehaviorStates.PREPARING_TO_SEPARATE || (this.smogMonsterModel.behaviorState == SmogMonsterModel.BehaviorStates.POSING && this.smogMonsterModel.AnimationTimer >= 104f)) {
-				this.frame += num;
+				this.frame += deltaTimeRate;
 				if (this.frame > 56f) {
 					this.frame -= 56f;
 				}
@@ -1041,7 +1041,7 @@ public class SmogMonsterModel : MonsterModel {
 					this.eyesRenderer.sprite = this.monsterModel.level.gm.spriteManager.smogMonster[98];
 				}
 			} else if (this.smogMonsterModel.behaviorState == SmogMonsterModel.BehaviorStates.SPIDER_SPINNING || this.smogMonsterModel.behaviorState == SmogMonsterModel.BehaviorStates.CROSSING_IN_PIECES) {
-				this.frame += num;
+				this.frame += deltaTimeRate;
 				if (this.frame > 56f) {
 					this.frame -= 56f;
 				}
@@ -1090,7 +1090,7 @@ public class SmogMonsterModel : MonsterModel {
 					dynamicLightObstacleName = "SmogMonsterHead4";
 				}
 			} else if (this.smogMonsterModel.behaviorState == SmogMonsterModel.BehaviorStates.PUDDING) {
-				this.frame += num;
+				this.frame += deltaTimeRate;
 				if (this.frame > 28f) {
 					this.frame -= 28f;
 				}

@@ -204,10 +204,10 @@ public class YukiModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float num = Time.deltaTime / Time.fixedDeltaTime;
+        float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
         if (this.BlinkingInvulnerableTimer > 0f)
         {
-            this.BlinkingInvulnerableTimer -= num;
+            this.BlinkingInvulnerableTimer -= deltaTimeRate;
             if (this.BlinkingInvulnerableTimer < 0f)
             {
                 this.BlinkingInvulnerableTimer = 0f;
@@ -226,7 +226,7 @@ public class YukiModel : MonsterModel
         if (this.behaviorState == YukiModel.BehaviorStates.NONCOMBAT_JUMPING)
         {
             this.velocity.y = this.yAccel;
-            this.yAccel -= 1f * num;
+            this.yAccel -= 1f * deltaTimeRate;
             if (this.yAccel < -14f)
             {
                 this.yAccel = -14f;
@@ -265,7 +265,7 @@ public class YukiModel : MonsterModel
                 }
                 if (this.PreJumpingTimer > 0f)
                 {
-                    this.PreJumpingTimer -= num;
+                    this.PreJumpingTimer -= deltaTimeRate;
                     if (this.PreJumpingTimer <= 0f)
                     {
                         this.PreJumpingTimer = 0f;
@@ -282,7 +282,7 @@ public class YukiModel : MonsterModel
                 }
                 if (this.JustLandedTimer > 0f)
                 {
-                    this.JustLandedTimer -= num;
+                    this.JustLandedTimer -= deltaTimeRate;
                     if (this.JustLandedTimer <= 0f)
                     {
                         this.JustLandedTimer = 0f;
@@ -290,12 +290,12 @@ public class YukiModel : MonsterModel
                 }
             } else if (this.behaviorState == YukiModel.BehaviorStates.SQUASHED || this.behaviorState == YukiModel.BehaviorStates.POSING)
             {
-                this.AnimationFrame += num;
+                this.AnimationFrame += deltaTimeRate;
             } else if (this.behaviorState == YukiModel.BehaviorStates.NONCOMBAT_DASHING)
             {
                 if (this.PreJumpingTimer > 0f)
                 {
-                    this.PreJumpingTimer -= num;
+                    this.PreJumpingTimer -= deltaTimeRate;
                     this.velocity = new Vector2(0f, 0f);
                     if (this.PreJumpingTimer <= 0f)
                     {
@@ -320,7 +320,7 @@ public class YukiModel : MonsterModel
                 }
             }
         }
-        this.UpdateCombatMovement(num);
+        this.UpdateCombatMovement(deltaTimeRate);
         this.FixedUpdateMovement();
     }
 
@@ -896,7 +896,7 @@ public class YukiModel : MonsterModel
 
         public override void Update()
         {
-            float num = Time.deltaTime / Time.fixedDeltaTime;
+            float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
             this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
             if (this.yukiModel.facingRight)
             {
@@ -915,7 +915,7 @@ public class YukiModel : MonsterModel
                     this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.yuki[8];
                 } else
                 {
-                    this.idleFrame += num;
+                    this.idleFrame += deltaTimeRate;
                     if (this.idleFrame > 64f)
                     {
                         this.idleFrame -= 64f;
@@ -948,7 +948,7 @@ public class YukiModel : MonsterModel
                 }
             } else if (this.yukiModel.behaviorState == YukiModel.BehaviorStates.NONCOMBAT_JUMPING)
             {
-                this.jumpFrame += num;
+                this.jumpFrame += deltaTimeRate;
                 if (this.jumpFrame > 16f)
                 {
                     this.jumpFrame -= 16f;
@@ -998,7 +998,7 @@ public class YukiModel : MonsterModel
                 }
             } else if (this.yukiModel.behaviorState == YukiModel.BehaviorStates.IDLE || (this.yukiModel.behaviorState == YukiModel.BehaviorStates.RECOVERING && this.yukiModel.AnimationFrame > 16f))
             {
-                this.fightIdleFrame += num;
+                this.fightIdleFrame += deltaTimeRate;
                 if (this.fightIdleFrame > 16f)
                 {
                     this.fightIdleFrame -= 16f;
@@ -1042,7 +1042,7 @@ public class YukiModel : MonsterModel
                 }
             } else if (this.yukiModel.behaviorState == YukiModel.BehaviorStates.DASHING)
             {
-                this.dashFrame += num;
+                this.dashFrame += deltaTimeRate;
                 if (this.dashFrame > 8f)
                 {
                     this.dashFrame -= 8f;
@@ -1112,7 +1112,7 @@ public class YukiModel : MonsterModel
                     this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.yuki[33];
                 } else
                 {
-                    this.jumpFrame += num;
+                    this.jumpFrame += deltaTimeRate;
                     if (this.jumpFrame > 16f)
                     {
                         this.jumpFrame -= 16f;
@@ -1137,10 +1137,10 @@ public class YukiModel : MonsterModel
                     Quaternion localRotation = this.spriteRenderer.transform.localRotation;
                     if (this.monsterModel.velocity.x < 0f)
                     {
-                        this.angle -= num * 30f;
+                        this.angle -= deltaTimeRate * 30f;
                     } else
                     {
-                        this.angle += num * 30f;
+                        this.angle += deltaTimeRate * 30f;
                     }
                     if (this.angle > 360f)
                     {
@@ -1185,7 +1185,7 @@ public class YukiModel : MonsterModel
                     }
                 } else
                 {
-                    this.dashFrame += num;
+                    this.dashFrame += deltaTimeRate;
                     if (this.dashFrame > 8f)
                     {
                         this.dashFrame -= 8f;

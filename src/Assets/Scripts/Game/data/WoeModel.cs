@@ -140,10 +140,10 @@ public class WoeModel : MonsterModel {
     }
 
     override public void Move(bool blockControls) {
-        float bitmapDeltaTime = Time.deltaTime / Time.fixedDeltaTime;
+        float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
 
         if (BlinkingInvulnerableTimer > 0) {
-            BlinkingInvulnerableTimer -= bitmapDeltaTime;
+            BlinkingInvulnerableTimer -= deltaTimeRate;
             if (BlinkingInvulnerableTimer < 0) {
                 BlinkingInvulnerableTimer = 0;
             }
@@ -172,7 +172,7 @@ public class WoeModel : MonsterModel {
                 TransitionOutOfDartThrowTimer = 10;
             } else {
                 if (WaitToThrowTimer > 0) {
-                    WaitToThrowTimer -= bitmapDeltaTime;
+                    WaitToThrowTimer -= deltaTimeRate;
                 }
 
                 position.y = level.chris.position.y + 4.5f;
@@ -204,7 +204,7 @@ public class WoeModel : MonsterModel {
         } else if (behaviorState == BehaviorStates.THROWING_DART) {
             position.y = level.chris.position.y + 4.5f;
 
-            ThrowingDartTimer -= bitmapDeltaTime;
+            ThrowingDartTimer -= deltaTimeRate;
             if (!ThrownDart && ThrowingDartTimer <= 43) {
                 ThrownDart = true;
 
@@ -225,13 +225,13 @@ public class WoeModel : MonsterModel {
         } else if (behaviorState == BehaviorStates.FINISHED_WITH_DARTS) {
             position.y = level.chris.position.y + 4.5f;
             if (TransitionOutOfDartThrowTimer > 0) {
-                TransitionOutOfDartThrowTimer -= bitmapDeltaTime;
+                TransitionOutOfDartThrowTimer -= deltaTimeRate;
             }
         } else if (behaviorState == BehaviorStates.POSING) {
             velocity = new Vector2(0, 0);
-            this.AnimationFrame += bitmapDeltaTime;
+            this.AnimationFrame += deltaTimeRate;
         } else if (behaviorState >= BehaviorStates.FLYING_STRAIGHT) {
-            CombatMovement(bitmapDeltaTime);
+            CombatMovement(deltaTimeRate);
         }
 
         this.FixedUpdateMovement();
@@ -1092,7 +1092,7 @@ public class WoeModel : MonsterModel {
         }
 
         public override void Update() {
-            float bitmapDeltaTime = Time.deltaTime / Time.fixedDeltaTime;
+            float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
             
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 
@@ -1126,7 +1126,7 @@ public class WoeModel : MonsterModel {
                 } else if (woeModel.TransitionOutOfSummonTimer > 0) {
                     this.spriteRenderer.sprite = monsterModel.level.gm.spriteManager.woe[24];
                 } else {
-                    frame += bitmapDeltaTime;
+                    frame += deltaTimeRate;
                     if (frame > 49) {
                         frame -= 49;
                     }
@@ -1147,7 +1147,7 @@ public class WoeModel : MonsterModel {
                     }
                 }
             } else if (woeModel.behaviorState == BehaviorStates.AIMING_DART || woeModel.behaviorState == BehaviorStates.PHASE2_AIMING_DART || woeModel.behaviorState == BehaviorStates.PHASE2_AIMING_DART2) {
-                frame += bitmapDeltaTime;
+                frame += deltaTimeRate;
                 if (frame > 27) {
                     frame -= 27;
                 }

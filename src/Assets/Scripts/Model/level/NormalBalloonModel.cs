@@ -61,7 +61,7 @@ public class NormalBalloonModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float num = Time.deltaTime / Time.fixedDeltaTime;
+        float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
         if (popped)
         {
             if (!view.audioSource.isPlaying && !view.audioSource2.isPlaying)
@@ -115,7 +115,7 @@ public class NormalBalloonModel : MonsterModel
                 }
                 if (MovementTimer > 0f)
                 {
-                    MovementTimer -= num;
+                    MovementTimer -= deltaTimeRate;
                     if (MovementTimer <= 0f)
                     {
                         MovementPhase++;
@@ -229,7 +229,7 @@ public class NormalBalloonModel : MonsterModel
 
         public override void Update()
         {
-            float num = Time.deltaTime / Time.fixedDeltaTime;
+            float deltaTimeRate = Time.deltaTime / Time.fixedDeltaTime;
             spriteRenderer.transform.localScale = new Vector2(((NormalBalloonModel)monsterModel).scale, ((NormalBalloonModel)monsterModel).scale);
             if (((NormalBalloonModel)monsterModel).popped)
             {
@@ -258,7 +258,7 @@ public class NormalBalloonModel : MonsterModel
                 glowPrefab.transform.localScale = spriteRenderer.transform.localScale;
                 glowRenderer.flipX = spriteRenderer.flipX;
                 glowRenderer.enabled = spriteRenderer.enabled;
-                glowFrame += num;
+                glowFrame += deltaTimeRate;
                 if (glowFrame > 36f)
                 {
                     glowFrame -= 36f;
