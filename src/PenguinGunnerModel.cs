@@ -98,11 +98,11 @@ public class PenguinGunnerModel : MonsterModel
 				}
 				if (this.IsRunning)
 				{
-					bool obstacle = this.level.tiles.getObstacle(this.position.x - 1.7249999f / 2f - 0.05f, this.position.y + 0.5f, false, true, false);
-					bool flag = !this.level.tiles.getObstacle(this.position.x - 1.7249999f / 2f - 0.05f, this.position.y - 0.3f, false, true, false);
-					bool obstacle2 = this.level.tiles.getObstacle(this.position.x + 1.7249999f / 2f + 0.05f, this.position.y + 0.5f, false, true, false);
-					bool flag2 = !this.level.tiles.getObstacle(this.position.x + 1.7249999f / 2f + 0.05f, this.position.y - 0.3f, false, true, false);
-					if ((this.velocity.x < 0f && (obstacle || flag)) || (this.velocity.x > 0f && (obstacle2 || flag2)))
+					bool wallLeft = this.level.tiles.getObstacle(this.position.x - 1.7249999f / 2f - 0.05f, this.position.y + 0.5f, false, true, false);
+					bool ledgeLeft = !this.level.tiles.getObstacle(this.position.x - 1.7249999f / 2f - 0.05f, this.position.y - 0.3f, false, true, false);
+					bool wallRight = this.level.tiles.getObstacle(this.position.x + 1.7249999f / 2f + 0.05f, this.position.y + 0.5f, false, true, false);
+					bool ledgeRight = !this.level.tiles.getObstacle(this.position.x + 1.7249999f / 2f + 0.05f, this.position.y - 0.3f, false, true, false);
+					if ((this.velocity.x < 0f && (wallLeft || ledgeLeft)) || (this.velocity.x > 0f && (wallRight || ledgeRight)))
 					{
 						if (this.RechargeTimer <= 0f)
 						{

@@ -61,20 +61,20 @@ public class PenguinSliderModel : MonsterModel
 			{
 				this.velocity.x = this.velocity.x * 1.5f;
 			}
-			bool obstacle = this.level.tiles.getObstacle(this.position.x - 1.0f - 0.05f, this.position.y + 0.7f, false, true, false);
-			bool flag = !this.level.tiles.getObstacle(this.position.x, this.position.y + 0.2f, false, true, false);
-			bool obstacle2 = this.level.tiles.getObstacle(this.position.x + 1.0f + 0.05f, this.position.y + 0.7f, false, true, false);
-			if (obstacle && this.velocity.x < 0f)
+			bool wallLeft = this.level.tiles.getObstacle(this.position.x - 1.0f - 0.05f, this.position.y + 0.7f, false, true, false);
+			bool noFloorBelow = !this.level.tiles.getObstacle(this.position.x, this.position.y + 0.2f, false, true, false);
+			bool wallRight = this.level.tiles.getObstacle(this.position.x + 1.0f + 0.05f, this.position.y + 0.7f, false, true, false);
+			if (wallLeft && this.velocity.x < 0f)
 			{
 				this.velocity.x = this.velocity.x * -1f;
 				this.facingRight = !this.facingRight;
 			}
-			if (obstacle2 && this.velocity.x > 0f)
+			if (wallRight && this.velocity.x > 0f)
 			{
 				this.velocity.x = this.velocity.x * -1f;
 				this.facingRight = !this.facingRight;
 			}
-			if (flag)
+			if (noFloorBelow)
 			{
 				this.velocity.y = this.velocity.y - 1f * deltaTimeRate * 0.75f;
 				if (this.velocity.y < -14f)

@@ -617,11 +617,11 @@ public class NinjaCatStarModel : MonsterModel
 				{
 					velocity.x = -4f;
 				}
-				bool obstacle = level.tiles.getObstacle(position.x - 0.4f - 0.05f, position.y + 0.5f, false, true, false);
-				bool obstacle2 = (!level.tiles.getObstacle(position.x - 0.4f - 0.05f, position.y - 0.3f, false, true, false));
-				bool obstacle3 = level.tiles.getObstacle(position.x + 0.4f + 0.05f, position.y + 0.5f, false, true, false);
-				bool obstacle4 = (!level.tiles.getObstacle(position.x + 0.4f + 0.05f, position.y - 0.3f, false, true, false));
-				if ((velocity.x < 0f && (obstacle || obstacle2)) || (velocity.x > 0f && (obstacle3 || obstacle4)))
+				bool wallLeft = level.tiles.getObstacle(position.x - 0.4f - 0.05f, position.y + 0.5f, false, true, false);
+				bool ledgeLeft = (!level.tiles.getObstacle(position.x - 0.4f - 0.05f, position.y - 0.3f, false, true, false));
+				bool wallRight = level.tiles.getObstacle(position.x + 0.4f + 0.05f, position.y + 0.5f, false, true, false);
+				bool ledgeRight = (!level.tiles.getObstacle(position.x + 0.4f + 0.05f, position.y - 0.3f, false, true, false));
+				if ((velocity.x < 0f && (wallLeft || ledgeLeft)) || (velocity.x > 0f && (wallRight || ledgeRight)))
 				{
 					facingRight = !facingRight;
 					velocity.x *= -1f;

@@ -52,17 +52,17 @@ public class SpiderModel : MonsterModel{
 				if(this.meanBoss){
 					this.velocity.x*=4f;
 				}
-				bool obstacle=this.level.tiles.getObstacle(this.position.x-0.86249995f-0.05f,this.position.y+0.2f,false,true,false);
-				bool obstacle2=!this.level.tiles.getObstacle(this.position.x-0.86249995f-0.05f,this.position.y-0.3f,false,true,false);
-				bool obstacle3=this.level.tiles.getObstacle(this.position.x+0.86249995f+0.05f,this.position.y+0.2f,false,true,false);
-				bool obstacle4=!this.level.tiles.getObstacle(this.position.x+0.86249995f+0.05f,this.position.y-0.3f,false,true,false);
+				bool wallLeft=this.level.tiles.getObstacle(this.position.x-0.86249995f-0.05f,this.position.y+0.2f,false,true,false);
+				bool ledgeLeft=!this.level.tiles.getObstacle(this.position.x-0.86249995f-0.05f,this.position.y-0.3f,false,true,false);
+				bool wallRight=this.level.tiles.getObstacle(this.position.x+0.86249995f+0.05f,this.position.y+0.2f,false,true,false);
+				bool ledgeRight=!this.level.tiles.getObstacle(this.position.x+0.86249995f+0.05f,this.position.y-0.3f,false,true,false);
 				if(this.velocity.x<0f){
-					if(obstacle||obstacle2){
+					if(wallLeft||ledgeLeft){
 						this.facingRight=true;
 						this.velocity.x=3f;
 					}
 				}else if(this.velocity.x>0f){
-					if(obstacle3||obstacle4){
+					if(wallRight||ledgeRight){
 						this.facingRight=false;
 						this.velocity.x=-3f;
 					}

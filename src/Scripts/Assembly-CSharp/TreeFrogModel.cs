@@ -66,8 +66,8 @@ public class TreeFrogModel : MonsterModel{
 				this.hasBeenSeen=true;
 			}
 			if(this.behaviorState==TreeFrogModel.BehaviorStates.JUMPING){
-				bool obstacle=this.level.tiles.getObstacle(this.position.x-0.82500005f-0.05f,this.position.y+0.2f,false,true,false);
-				bool obstacle2=this.level.tiles.getObstacle(this.position.x+0.82500005f+0.05f,this.position.y+0.2f,false,true,false);
+				bool wallLeft=this.level.tiles.getObstacle(this.position.x-0.82500005f-0.05f,this.position.y+0.2f,false,true,false);
+				bool wallRight=this.level.tiles.getObstacle(this.position.x+0.82500005f+0.05f,this.position.y+0.2f,false,true,false);
 				if(this.facingRight){
 					this.velocity.x=5f;
 				}else{
@@ -77,16 +77,16 @@ public class TreeFrogModel : MonsterModel{
 				if(this.velocity.y<-14f){
 					this.velocity.y=-14f;
 				}
-				if(!this.facingRight&&obstacle){
+				if(!this.facingRight&&wallLeft){
 					this.velocity.x=0f;
 					this.position.x=(float)(((int)Math.Floor((double)(this.position.x/(base.level.tiles.tileWidth))))*(base.level.tiles.tileWidth))+0.82500005f+0.1f;
-				}else if(this.facingRight&&obstacle2){
+				}else if(this.facingRight&&wallRight){
 					this.velocity.x=0f;
 					this.position.x=(float)((((int)Math.Floor((double)(this.position.x/(base.level.tiles.tileWidth))))+1)*(base.level.tiles.tileWidth))-TreeFrogModel.TREE_FROG_WIDTH*0.5f-0.1f;
 				}
-				bool obstacle3=this.level.tiles.getObstacle(this.position.x-0.82500005f-0.05f,this.position.y-0.1f,false,true,false);
-				bool obstacle4=this.level.tiles.getObstacle(this.position.x+0.82500005f+0.05f,this.position.y-0.1f,false,true,false);
-				if(obstacle3||obstacle4){
+				bool floorLeft=this.level.tiles.getObstacle(this.position.x-0.82500005f-0.05f,this.position.y-0.1f,false,true,false);
+				bool floorRight=this.level.tiles.getObstacle(this.position.x+0.82500005f+0.05f,this.position.y-0.1f,false,true,false);
+				if(floorLeft||floorRight){
 					if(this.velocity.y<0f){
 						this.velocity.x=0f;
 						this.velocity.y=0f;
@@ -106,9 +106,9 @@ public class TreeFrogModel : MonsterModel{
 						SoundManager.PlaySound(this.level.gm.soundManager.GetLandSound(soundClass),this.view.audioSource,0.45f,0.6f,0.8f,1.2f,true,this.position);
 					}
 				}
-				bool obstacle5=this.level.tiles.getObstacle(this.position.x-0.82500005f-0.05f,this.position.y+TreeFrogModel.TREE_FROG_HEIGHT+0.1f,false,true,false);
-				bool obstacle6=this.level.tiles.getObstacle(this.position.x+0.82500005f+0.05f,this.position.y+TreeFrogModel.TREE_FROG_HEIGHT+0.1f,false,true,false);
-				if(obstacle5||obstacle6){
+				bool ceilingLeft=this.level.tiles.getObstacle(this.position.x-0.82500005f-0.05f,this.position.y+TreeFrogModel.TREE_FROG_HEIGHT+0.1f,false,true,false);
+				bool ceilingRight=this.level.tiles.getObstacle(this.position.x+0.82500005f+0.05f,this.position.y+TreeFrogModel.TREE_FROG_HEIGHT+0.1f,false,true,false);
+				if(ceilingLeft||ceilingRight){
 					if(this.velocity.y>0f){
 						this.velocity.y=0f;
 					}

@@ -132,11 +132,11 @@ public class NinjaCatSwordModel : MonsterModel
 				{
 					this.velocity.x = -4f;
 				}
-				bool obstacle = this.level.tiles.getObstacle(this.position.x - 0.4f - 0.05f, this.position.y + 0.5f, false, true, false);
-				bool obstacle2 = !this.level.tiles.getObstacle(this.position.x - 0.4f - 0.05f, this.position.y - 0.3f, false, true, false);
-				bool obstacle3 = this.level.tiles.getObstacle(this.position.x + 0.4f + 0.05f, this.position.y + 0.5f, false, true, false);
-				bool obstacle4 = !this.level.tiles.getObstacle(this.position.x + 0.4f + 0.05f, this.position.y - 0.3f, false, true, false);
-				if ((this.velocity.x < 0f && (obstacle || obstacle2)) || (this.velocity.x > 0f && (obstacle3 || obstacle4)))
+				bool wallLeft = this.level.tiles.getObstacle(this.position.x - 0.4f - 0.05f, this.position.y + 0.5f, false, true, false);
+				bool ledgeLeft = !this.level.tiles.getObstacle(this.position.x - 0.4f - 0.05f, this.position.y - 0.3f, false, true, false);
+				bool wallRight = this.level.tiles.getObstacle(this.position.x + 0.4f + 0.05f, this.position.y + 0.5f, false, true, false);
+				bool ledgeRight = !this.level.tiles.getObstacle(this.position.x + 0.4f + 0.05f, this.position.y - 0.3f, false, true, false);
+				if ((this.velocity.x < 0f && (wallLeft || ledgeLeft)) || (this.velocity.x > 0f && (wallRight || ledgeRight)))
 				{
 					this.facingRight = !this.facingRight;
 					this.velocity.x = this.velocity.x * -1f;
@@ -170,11 +170,11 @@ public class NinjaCatSwordModel : MonsterModel
 					{
 						this.velocity = new Vector2(-8f, 0f);
 					}
-					bool obstacle5 = this.level.tiles.getObstacle(this.position.x - 0.4f - 0.05f, this.position.y + 0.5f, false, true, false);
-					bool obstacle6 = !this.level.tiles.getObstacle(this.position.x - 0.4f - 0.05f, this.position.y - 0.3f, false, true, false);
-					bool obstacle7 = this.level.tiles.getObstacle(this.position.x + 0.4f + 0.05f, this.position.y + 0.5f, false, true, false);
-					bool obstacle8 = !this.level.tiles.getObstacle(this.position.x + 0.4f + 0.05f, this.position.y - 0.3f, false, true, false);
-					if ((this.velocity.x < 0f && (obstacle5 || obstacle6)) || (this.velocity.x > 0f && (obstacle7 || obstacle8)))
+					bool wallLeft = this.level.tiles.getObstacle(this.position.x - 0.4f - 0.05f, this.position.y + 0.5f, false, true, false);
+					bool ledgeLeft = !this.level.tiles.getObstacle(this.position.x - 0.4f - 0.05f, this.position.y - 0.3f, false, true, false);
+					bool wallRight = this.level.tiles.getObstacle(this.position.x + 0.4f + 0.05f, this.position.y + 0.5f, false, true, false);
+					bool ledgeRight = !this.level.tiles.getObstacle(this.position.x + 0.4f + 0.05f, this.position.y - 0.3f, false, true, false);
+					if ((this.velocity.x < 0f && (wallLeft || ledgeLeft)) || (this.velocity.x > 0f && (wallRight || ledgeRight)))
 					{
 						this.velocity.x = 0f;
 						this.mode = NinjaCatSwordModel.Modes.SLASH;

@@ -626,11 +626,11 @@ public class YukiModel : MonsterModel
             {
                 this.LeaveShadow();
             }
-            bool obstacle = this.level.tiles.getObstacle(this.position.x - 0.5f - 0.05f, this.position.y + 0.5f, false, true, false);
-            bool flag = !this.level.tiles.getObstacle(this.position.x - 0.5f - 0.05f, this.position.y - 0.3f, false, true, false);
-            bool obstacle2 = this.level.tiles.getObstacle(this.position.x + 0.5f + 0.05f, this.position.y + 0.5f, false, true, false);
-            bool flag2 = !this.level.tiles.getObstacle(this.position.x + 0.5f + 0.05f, this.position.y - 0.3f, false, true, false);
-            if ((this.velocity.x < 0f && (obstacle || flag)) || (this.velocity.x > 0f && (obstacle2 || flag2)))
+            bool wallLeft = this.level.tiles.getObstacle(this.position.x - 0.5f - 0.05f, this.position.y + 0.5f, false, true, false);
+            bool ledgeLeft = !this.level.tiles.getObstacle(this.position.x - 0.5f - 0.05f, this.position.y - 0.3f, false, true, false);
+            bool wallRight = this.level.tiles.getObstacle(this.position.x + 0.5f + 0.05f, this.position.y + 0.5f, false, true, false);
+            bool ledgeRight = !this.level.tiles.getObstacle(this.position.x + 0.5f + 0.05f, this.position.y - 0.3f, false, true, false);
+            if ((this.velocity.x < 0f && (wallLeft || ledgeLeft)) || (this.velocity.x > 0f && (wallRight || ledgeRight)))
             {
                 this.Slash();
             }
@@ -774,10 +774,10 @@ public class YukiModel : MonsterModel
         } else if (this.behaviorState == YukiModel.BehaviorStates.DEFEATED)
         {
             this.AnimationFrame += Time.deltaTime / Time.fixedDeltaTime;
-            bool obstaclef = level.tiles.getObstacle(position.x - 0.5f - 0.04f, position.y - 0.1f, false, true, false);
-            bool obstacleff2 = level.tiles.getObstacle(position.x + 0.5f + 0.04f, position.y - 0.1f, false, true, false);
+            bool groundBelowLeft = level.tiles.getObstacle(position.x - 0.5f - 0.04f, position.y - 0.1f, false, true, false);
+            bool groundBelowRight = level.tiles.getObstacle(position.x + 0.5f + 0.04f, position.y - 0.1f, false, true, false);
             velocity.x = 0;
-            if (obstaclef || obstacleff2)
+            if (groundBelowLeft || groundBelowRight)
             {
                 if (velocity.y < 0)
                 {
