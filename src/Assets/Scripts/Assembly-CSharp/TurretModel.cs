@@ -134,9 +134,9 @@ public class TurretModel : MonsterModel
 			{
 				this.ShootTimer = 0f;
 				Vector2 vector = (Vector2)this.position + 1.3f * new Vector2((float)Math.Cos(this.AimingAngle), (float)Math.Sin(this.AimingAngle));
-				LaserBoltModel m = new LaserBoltModel(this.level, vector.x, vector.y);
-				m.velocity = (vector - (Vector2)this.position).normalized * 10f;
-				this.level.AddMonster(m);
+				LaserBoltModel laserBolt = new LaserBoltModel(this.level, vector.x, vector.y);
+				laserBolt.velocity = (vector - (Vector2)this.position).normalized * 10f;
+				this.level.AddMonster(laserBolt);
 				SoundManager.PlaySound(this.level.gm.soundManager.laserLoSound, this.view.audioSource2, 0.8f, 0.8f, 0.9f, 1.1f, true, this.position);
 				this.CooldownTimer = 24f;
 				this.IsAiming = true;

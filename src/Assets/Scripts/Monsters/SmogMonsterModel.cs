@@ -162,10 +162,10 @@ public class SmogMonsterModel : MonsterModel {
 					this.FiredSmogBall = true;
 					if (this.level.IsInCamera(this, 0f)) {
 						SoundManager.PlaySound(this.level.gm.soundManager.superBounceStartSound, this.view.audioSource2, 0.8f, 0.8f, 0.68f, 0.72f, true, this.position);
-						SmogballModel smogballModel2 = new SmogballModel(this.level, this.position.x - 0.5f, this.position.y - 0.8f);
-						smogballModel2.velocity = (this.level.chris.GetHitbox(false).center - (UnityEngine.Vector2)smogballModel2.position).normalized * 10f;
-						smogballModel2.startScale = 0.5f;
-						this.level.AddMonster(smogballModel2);
+						SmogballModel smogball = new SmogballModel(this.level, this.position.x - 0.5f, this.position.y - 0.8f);
+						smogball.velocity = (this.level.chris.GetHitbox(false).center - (UnityEngine.Vector2)smogball.position).normalized * 10f;
+						smogball.startScale = 0.5f;
+						this.level.AddMonster(smogball);
 					}
 				}
 				if (this.ShootSmogBallTimer <= 0f) {

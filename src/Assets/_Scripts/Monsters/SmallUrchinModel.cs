@@ -165,7 +165,7 @@ public class SmallUrchinModel : MonsterModel
             float deltaTimeRate = (Time.deltaTime / Time.fixedDeltaTime);
 
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
-            SmallUrchinModel this_model = (SmallUrchinModel)monsterModel;
+            SmallUrchinModel smallUrchinModel = (SmallUrchinModel)monsterModel;
             Quaternion rot = spriteRenderer.transform.localRotation;
 
             string xmlAnimationName = null;
@@ -207,7 +207,7 @@ public class SmallUrchinModel : MonsterModel
                 }
 
                 // Finally rotate to point toward stuff
-                double angle = -Vector2.SignedAngle(this_model.aiming, new Vector2(-1f, 0f));
+                double angle = -Vector2.SignedAngle(smallUrchinModel.aiming, new Vector2(-1f, 0f));
 
                 rot.eulerAngles = new Vector3(0, 0, (float)(angle + 90));
 

@@ -107,8 +107,8 @@ public class SelqetModel : MonsterModel
 
     public override Rect GetHitbox()
     {
-        Rect aarect = new Rect(position.x - SELQET_WIDTH / 2f, position.y + 0.3f, SELQET_WIDTH, SELQET_HEIGHT);
-        return aarect;
+        Rect hitbox = new Rect(position.x - SELQET_WIDTH / 2f, position.y + 0.3f, SELQET_WIDTH, SELQET_HEIGHT);
+        return hitbox;
     }
     public override void Move(bool blockControls)
     {
