@@ -237,12 +237,12 @@ public class YukiModel : MonsterModel
             {
                 if (this.velocity.y < 0f)
                 {
-                    float num2 = this.position.y;
-                    while (num2 <= 0f && (this.level.tiles.getObstacle(this.position.x - 0.44f, num2 - 0.1f, false, true, false) || this.level.tiles.getObstacle(this.position.x + 0.44f, num2 - 0.1f, false, true, false)))
+                    float landingY = this.position.y;
+                    while (landingY <= 0f && (this.level.tiles.getObstacle(this.position.x - 0.44f, landingY - 0.1f, false, true, false) || this.level.tiles.getObstacle(this.position.x + 0.44f, landingY - 0.1f, false, true, false)))
                     {
-                        num2 += 1f;
+                        landingY += 1f;
                     }
-                    this.position.y = (float)Math.Ceiling((double)(num2 - 0.1f)) - 1f + 0.05f;
+                    this.position.y = (float)Math.Ceiling((double)(landingY - 0.1f)) - 1f + 0.05f;
                     if (this.velocity.y < -4f)
                     {
                         this.JustLandedTimer = 8f;
@@ -440,8 +440,8 @@ public class YukiModel : MonsterModel
             this.FlipPhase = 0;
             return;
         }
-        int num = UnityEngine.Random.Range(0, 2);
-        if (num == 0 && this.behaviorState != YukiModel.BehaviorStates.THROWING && this.TimesStarsThrown < 2 && (!this.ScaredOfReflection || !this.level.chris.Blocking || !this.level.gm.gameData.IsMeanMode()))
+        int nextMove = UnityEngine.Random.Range(0, 2);
+        if (nextMove == 0 && this.behaviorState != YukiModel.BehaviorStates.THROWING && this.TimesStarsThrown < 2 && (!this.ScaredOfReflection || !this.level.chris.Blocking || !this.level.gm.gameData.IsMeanMode()))
         {
             this.TimesStarsThrown++;
             this.behaviorState = YukiModel.BehaviorStates.THROWING;
@@ -488,12 +488,12 @@ public class YukiModel : MonsterModel
         {
             this.velocity = new Vector2(0f, 0f);
             this.AnimationFrame += deltaTimeRate;
-            float num = 20f;
+            float windUpFrames = 20f;
             if (this.level.gm.gameData.IsMeanMode())
             {
-                num = 10f;
+                windUpFrames = 10f;
             }
-            if (this.AnimationFrame >= num)
+            if (this.AnimationFrame >= windUpFrames)
             {
                 this.AnimationFrame = 0f;
                 if (this.behaviorState == YukiModel.BehaviorStates.PREFLIP)
@@ -503,13 +503,13 @@ public class YukiModel : MonsterModel
                     if (UnityEngine.Random.Range(0, 2) < 1)
                     {
                         this.behaviorState = YukiModel.BehaviorStates.FLIPPING1;
-                        float num2 = float.MaxValue;
+                        float closestDistance = float.MaxValue;
                         for (int i = 0; i < this.FlipPoints1.Length; i++)
                         {
-                            float magnitude = ((Vector2)this.position - this.FlipPoints1[i]).magnitude;
-                            if (magnitude < num2)
+                            float distance = ((Vector2)this.position - this.FlipPoints1[i]).magnitude;
+                            if (distance < closestDistance)
                             {
-                                num2 = magnitude;
+                                closestDistance = distance;
                                 this.CurFlipPoint = i;
                             }
                         }
@@ -517,13 +517,13 @@ public class YukiModel : MonsterModel
                     } else
                     {
                         this.behaviorState = YukiModel.BehaviorStates.FLIPPING2;
-                        float num3 = float.MaxValue;
+                        float closestDistance = float.MaxValue;
                         for (int j = 0; j < this.FlipPoints2.Length; j++)
                         {
-                            float magnitude2 = ((Vector2)this.position - this.FlipPoints2[j]).magnitude;
-                            if (magnitude2 < num3)
+                            float distance = ((Vector2)this.position - this.FlipPoints2[j]).magnitude;
+                            if (distance < closestDistance)
                             {
-                                num3 = magnitude2;
+                                closestDistance = distance;
                                 this.CurFlipPoint = j;
                             }
                         }
@@ -574,12 +574,12 @@ public class YukiModel : MonsterModel
         {
             this.velocity = new Vector2(0f, 0f);
             this.AnimationFrame += deltaTimeRate;
-            float num4 = 100f;
+            float injuredFrames = 100f;
             if (this.level.gm.gameData.IsMeanMode())
             {
-                num4 = 30f;
+                injuredFrames = 30f;
             }
-            if (this.AnimationFrame >= num4)
+            if (this.AnimationFrame >= injuredFrames)
             {
                 this.AnimationFrame = 0f;
                 this.behaviorState = YukiModel.BehaviorStates.RECOVERING;
@@ -602,8 +602,8 @@ public class YukiModel : MonsterModel
                 Rect hitbox = this.level.chris.GetHitbox(false);
                 this.FiredStar = true;
                 NinjaStarModel ninjaStarModel = new NinjaStarModel(this.level, this.position.x + (this.facingRight ? 0.4f : -0.4f), this.position.y + 1.85f);
-                Vector2 b = new Vector2(hitbox.center.x, hitbox.center.y + 0.3f);
-                ninjaStarModel.velocity = (b - (Vector2)ninjaStarModel.position).normalized * 12f;
+                Vector2 starTarget = new Vector2(hitbox.center.x, hitbox.center.y + 0.3f);
+                ninjaStarModel.velocity = (starTarget - (Vector2)ninjaStarModel.position).normalized * 12f;
                 this.level.AddMonster(ninjaStarModel);
                 SoundManager.PlaySound(this.level.gm.soundManager.superBounceStartSound, this.view.audioSource2, 0.8f, 0.8f, 1.3f, 1.4f, true, this.position);
                 this.StarsThrown++;
@@ -694,18 +694,18 @@ public class YukiModel : MonsterModel
         } else if (this.behaviorState == YukiModel.BehaviorStates.FLIPPING1)
         {
             this.AnimationFrame += deltaTimeRate;
-            Vector2 a = this.FlipPoints1[this.CurFlipPoint] - (Vector2)this.position;
-            this.velocity = a.normalized * 11f;
+            Vector2 toFlipPoint = this.FlipPoints1[this.CurFlipPoint] - (Vector2)this.position;
+            this.velocity = toFlipPoint.normalized * 11f;
             if (this.level.gm.gameData.IsMeanMode())
             {
                 this.velocity *= 1.5f;
             }
-            float num5 = 0.15f;
+            float arrivalDistance = 0.15f;
             if (this.level.gm.gameData.IsMeanMode())
             {
-                num5 = 0.2f;
+                arrivalDistance = 0.2f;
             }
-            if (a.magnitude < num5)
+            if (toFlipPoint.magnitude < arrivalDistance)
             {
                 if (this.facingRight)
                 {
@@ -734,18 +734,18 @@ public class YukiModel : MonsterModel
         } else if (this.behaviorState == YukiModel.BehaviorStates.FLIPPING2)
         {
             this.AnimationFrame += deltaTimeRate;
-            Vector2 a2 = this.FlipPoints2[this.CurFlipPoint] - (Vector2)this.position;
-            this.velocity = a2.normalized * 12f;
+            Vector2 toFlipPoint = this.FlipPoints2[this.CurFlipPoint] - (Vector2)this.position;
+            this.velocity = toFlipPoint.normalized * 12f;
             if (this.level.gm.gameData.IsMeanMode())
             {
                 this.velocity *= 1.5f;
             }
-            float num6 = 0.15f;
+            float arrivalDistance = 0.15f;
             if (this.level.gm.gameData.IsMeanMode())
             {
-                num6 = 0.2f;
+                arrivalDistance = 0.2f;
             }
-            if (a2.magnitude < num6)
+            if (toFlipPoint.magnitude < arrivalDistance)
             {
                 if (this.facingRight)
                 {
@@ -799,12 +799,12 @@ public class YukiModel : MonsterModel
 
     private void Land()
     {
-        float num = this.position.y;
-        while (num <= 0f && (this.level.tiles.getObstacle(this.position.x - 0.44f, num - 0.1f, false, true, false) || this.level.tiles.getObstacle(this.position.x + 0.44f, num - 0.1f, false, true, false)))
+        float landingY = this.position.y;
+        while (landingY <= 0f && (this.level.tiles.getObstacle(this.position.x - 0.44f, landingY - 0.1f, false, true, false) || this.level.tiles.getObstacle(this.position.x + 0.44f, landingY - 0.1f, false, true, false)))
         {
-            num += 1f;
+            landingY += 1f;
         }
-        this.position.y = (float)Math.Ceiling((double)(num - 0.1f)) - 1f + 0.05f;
+        this.position.y = (float)Math.Ceiling((double)(landingY - 0.1f)) - 1f + 0.05f;
         if (this.velocity.y < -4f)
         {
             this.JustLandedTimer = 8f;
@@ -1202,9 +1202,9 @@ public class YukiModel : MonsterModel
             if (this.yukiModel.behaviorState != YukiModel.BehaviorStates.FLIPPING1 && this.yukiModel.behaviorState != YukiModel.BehaviorStates.FLIPPING2)
             {
                 this.angle = 0f;
-                Quaternion localRotation2 = this.spriteRenderer.transform.localRotation;
-                localRotation2.eulerAngles = new Vector3(0f, 0f, this.angle);
-                this.spriteRenderer.transform.localRotation = localRotation2;
+                Quaternion uprightRotation = this.spriteRenderer.transform.localRotation;
+                uprightRotation.eulerAngles = new Vector3(0f, 0f, this.angle);
+                this.spriteRenderer.transform.localRotation = uprightRotation;
             }
             if (this.yukiModel.BlinkingInvulnerableTimer > 0f)
             {
