@@ -129,20 +129,20 @@ public class SmogMonsterModel : MonsterModel {
 			if (this.hoverFrame > 4f) {
 				this.hoverFrame -= 4f;
 			}
-			float num2 = (float)Math.Sin((double)(this.hoverFrame / 2f * 3.14159274f)) / 144f;
-			this.position.y = this.position.y + num2;
+			float hoverOffset = (float)Math.Sin((double)(this.hoverFrame / 2f * 3.14159274f)) / 144f;
+			this.position.y = this.position.y + hoverOffset;
 		}
 		if (this.behaviorState == SmogMonsterModel.BehaviorStates.IDLE) {
 		} else if (this.behaviorState == SmogMonsterModel.BehaviorStates.FREEWAY_CHASE_FLYING) {
 			this.facingRight = true;
-			Vector2 vector;
+			Vector2 chaseTarget;
 			if (this.level.gm.gameData.IsMeanMode()) {
-				vector = this.meanModeFreewayChasePositions[this.currentFreewayChasePosition];
+				chaseTarget = this.meanModeFreewayChasePositions[this.currentFreewayChasePosition];
 			} else {
-				vector = this.freewayChasePositions[this.currentFreewayChasePosition];
+				chaseTarget = this.freewayChasePositions[this.currentFreewayChasePosition];
 			}
-			this.velocity = (vector - (UnityEngine.Vector2)this.position).normalized * 7f;
-			if (UnityEngine.Vector2.Distance(vector, this.position) < 0.2f) {
+			this.velocity = (chaseTarget - (UnityEngine.Vector2)this.position).normalized * 7f;
+			if (UnityEngine.Vector2.Distance(chaseTarget, this.position) < 0.2f) {
 				this.behaviorState = SmogMonsterModel.BehaviorStates.FREEWAY_CHASE_SHOOTING;
 				this.ShootSmogBallTimer = 50f;
 				this.FiredSmogBall = false;
@@ -231,14 +231,14 @@ public class SmogMonsterModel : MonsterModel {
 	
 	private void BlowCigarPuff() {
 		string type = "Cigar Puff";
-		float num = this.view.monsterPrefab.transform.position.x;
+		float puffX = this.view.monsterPrefab.transform.position.x;
 		if (this.facingRight) {
-			num += 0.4f;
+			puffX += 0.4f;
 		} else {
-			num -= 0.4f;
+			puffX -= 0.4f;
 		}
-		float num2 = this.view.monsterPrefab.transform.position.y + 0.88f;
-		ParticleModel particleModel = new ParticleModel(type, this.level, num, num2);
+		float puffY = this.view.monsterPrefab.transform.position.y + 0.88f;
+		ParticleModel particleModel = new ParticleModel(type, this.level, puffX, puffY);
 		particleModel.checkCollisions = false;
 		particleModel.velocity.x = this.velocity.x;
 		particleModel.velocity.y = this.velocity.y;
@@ -369,8 +369,8 @@ public class SmogMonsterModel : MonsterModel {
 	
 	private void CombatStartCrossToPosition() {
 		this.behaviorState = SmogMonsterModel.BehaviorStates.CROSS_TO_POSITION;
-		bool flag = true;
-		while (flag) {
+		bool keepPicking = true;
+		while (keepPicking) {
 			float value = UnityEngine.Random.Range(0f, 1f);
 			if (value < 0.25f) {
 				this.currentCrossToPosition = new UnityEngine.Vector2(4.3f, -3f);
@@ -382,7 +382,7 @@ public class SmogMonsterModel : MonsterModel {
 				this.currentCrossToPosition = new UnityEngine.Vector2(4.3f, -7f);
 			}
 			if (this.currentCrossToPosition.x < this.position.x - 0.5f || this.currentCrossToPosition.x > this.position.x + 0.5f || this.currentCrossToPosition.y < this.position.y - 0.5f || this.currentCrossToPosition.y > this.position.y + 0.5f) {
-				flag = false;
+				keepPicking = false;
 			}
 		}
 	}
@@ -484,15 +484,15 @@ public class SmogMonsterModel : MonsterModel {
 	}
 	
 	private void CombatMoveCrossToPosition(float deltaTimeRate) {
-		float num = 6f;
+		float speed = 6f;
 		if (this.combatPhase == 3) {
-			num = 8f;
+			speed = 8f;
 		}
 		if (this.level.gm.gameData.IsMeanMode()) {
-			num *= 1.5f;
+			speed *= 1.5f;
 		}
 		UnityEngine.Vector2 vector = this.currentCrossToPosition;
-		this.velocity = (vector - (UnityEngine.Vector2)this.position).normalized * num;
+		this.velocity = (vector - (UnityEngine.Vector2)this.position).normalized * speed;
 		this.facingRight = (this.velocity.x > 0f);
 		if (UnityEngine.Vector2.Distance(vector, this.position) < 0.2f) {
 			this.CombatChooseNextAttack();
@@ -539,31 +539,31 @@ public class SmogMonsterModel : MonsterModel {
 				this.SmogTendrils[i].position = (UnityEngine.Vector2)this.position + this.AnimationTimer / 10f * (this.wallPoint2 - (UnityEngine.Vector2)this.position) * this.SmogTendrils[i].distPercentage;
 			}
 		} else {
-			float num = 1f;
+			float spreadSpeed = 1f;
 			if (this.level.gm.gameData.IsMeanMode()) {
-				num = 1.5f;
+				spreadSpeed = 1.5f;
 			}
 			if (this.wallPoint1IsOn == 1) {
-				this.wallPoint1.x = this.wallPoint1.x - 0.2f * num;
-				this.wallPoint2.x = this.wallPoint2.x + 0.2f * num;
+				this.wallPoint1.x = this.wallPoint1.x - 0.2f * spreadSpeed;
+				this.wallPoint2.x = this.wallPoint2.x + 0.2f * spreadSpeed;
 				if (this.wallPoint1.x <= 1.15f) {
 					this.wallPoint1IsOn = 2;
 				}
 			} else if (this.wallPoint1IsOn == 2) {
-				this.wallPoint1.y = this.wallPoint1.y - 0.2f * num;
-				this.wallPoint2.y = this.wallPoint2.y + 0.2f * num;
+				this.wallPoint1.y = this.wallPoint1.y - 0.2f * spreadSpeed;
+				this.wallPoint2.y = this.wallPoint2.y + 0.2f * spreadSpeed;
 				if (this.wallPoint1.y <= -10f) {
 					this.wallPoint1IsOn = 3;
 				}
 			} else if (this.wallPoint1IsOn == 3) {
-				this.wallPoint1.x = this.wallPoint1.x + 0.2f * num;
-				this.wallPoint2.x = this.wallPoint2.x - 0.2f * num;
+				this.wallPoint1.x = this.wallPoint1.x + 0.2f * spreadSpeed;
+				this.wallPoint2.x = this.wallPoint2.x - 0.2f * spreadSpeed;
 				if (this.wallPoint1.x >= 14.95f) {
 					this.wallPoint1IsOn = 4;
 				}
 			} else {
-				this.wallPoint1.y = this.wallPoint1.y + 0.2f * num;
-				this.wallPoint2.y = this.wallPoint2.y - 0.2f * num;
+				this.wallPoint1.y = this.wallPoint1.y + 0.2f * spreadSpeed;
+				this.wallPoint2.y = this.wallPoint2.y - 0.2f * spreadSpeed;
 				if (this.wallPoint1.y >= -1f) {
 					this.wallPoint1IsOn = 1;
 				}
@@ -590,9 +590,9 @@ public class SmogMonsterModel : MonsterModel {
 	}
 	
 	private void CombatMovePreparingToSeparate(float deltaTimeRate) {
-		float num = 8f;
+		float speed = 8f;
 		UnityEngine.Vector2 vector = this.currentCrossToPosition;
-		this.velocity = (vector - (UnityEngine.Vector2)this.position).normalized * num;
+		this.velocity = (vector - (UnityEngine.Vector2)this.position).normalized * speed;
 		this.facingRight = (this.velocity.x > 0f);
 		if (UnityEngine.Vector2.Distance(vector, this.position) < 0.2f) {
 			this.CombatStartSeparating();
@@ -637,13 +637,13 @@ public class SmogMonsterModel : MonsterModel {
 				this.CombatStartReconstituting();
 			} else {
 				this.AnimationTimer -= 48f;
-				bool flag = true;
+				bool allTendrilsCrossed = true;
 				for (int i = 0; i < 5; i++) {
 					if (!this.HasTendrilCrossed[i]) {
-						flag = false;
+						allTendrilsCrossed = false;
 					}
 				}
-				if (flag) {
+				if (allTendrilsCrossed) {
 					this.currentCrossingTendril = -2;
 					SoundManager.PlaySound(this.level.gm.soundManager.portalSuckSound, this.view.audioSource2, 1f, 1f, 1f, 1f, true, this.position);
 				} else {
@@ -780,30 +780,30 @@ public class SmogMonsterModel : MonsterModel {
 				} else {
 					this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.smogMonster[17];
 				}
-				float num2 = this.frame % 28f;
-				if (num2 < 7f) {
+				float idleFrame = this.frame % 28f;
+				if (idleFrame < 7f) {
 					this.smogRenderer.sprite = this.monsterModel.level.gm.spriteManager.smogMonster[22];
-				} else if (num2 < 14f) {
+				} else if (idleFrame < 14f) {
 					this.smogRenderer.sprite = this.monsterModel.level.gm.spriteManager.smogMonster[23];
-				} else if (num2 < 21f) {
+				} else if (idleFrame < 21f) {
 					this.smogRenderer.sprite = this.monsterModel.level.gm.spriteManager.smogMonster[24];
 				} else {
 					this.smogRenderer.sprite = this.monsterModel.level.gm.spriteManager.smogMonster[25];
 				}
-				if (num2 < 7f) {
+				if (idleFrame < 7f) {
 					dynamicLightObstacleName = "SmogMonsterIdle1";
-				} else if (num2 < 14f) {
+				} else if (idleFrame < 14f) {
 					dynamicLightObstacleName = "SmogMonsterIdle2";
-				} else if (num2 < 21f) {
+				} else if (idleFrame < 21f) {
 					dynamicLightObstacleName = "SmogMonsterIdle3";
 				} else {
 					dynamicLightObstacleName = "SmogMonsterIdle4";
 				}
-				if (num2 < 7f) {
+				if (idleFrame < 7f) {
 					this.eyesRenderer.sprite = this.monsterModel.level.gm.spriteManager.smogMonster[18];
-				} else if (num2 < 14f) {
+				} else if (idleFrame < 14f) {
 					this.eyesRenderer.sprite = this.monsterModel.level.gm.spriteManager.smogMonster[19];
-				} else if (num2 < 21f) {
+				} else if (idleFrame < 21f) {
 					this.eyesRenderer.sprite = this.monsterModel.level.gm.spriteManager.smogMonster[20];
 				} else {
 					this.eyesRenderer.sprite = this.monsterModel.level.gm.spriteManager.smogMonster[21];
