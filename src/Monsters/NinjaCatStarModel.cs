@@ -353,9 +353,9 @@ public class NinjaCatStarModel : MonsterModel
 			}
 			if (ninjaCatStarModel.isShade)
 			{
-				float num2 = 0.5f * (ninjaCatStarModel.ShadeAppearedTimer / 60f);
-				float a = 0.55f - num2;
-				spriteRenderer.color = new Color(origColor.r - num2 * 2f, origColor.g - num2 * 2f, origColor.b - num2, a);
+				float shadeFade = 0.5f * (ninjaCatStarModel.ShadeAppearedTimer / 60f);
+				float alpha = 0.55f - shadeFade;
+				spriteRenderer.color = new Color(origColor.r - shadeFade * 2f, origColor.g - shadeFade * 2f, origColor.b - shadeFade, alpha);
 			}
 			UpdateShadingAndLighting(null, yellowSpriteName);
 		}
@@ -508,10 +508,10 @@ public class NinjaCatStarModel : MonsterModel
 			return;
 		}
 		Rect hitbox = GetHitbox();
-		Rect hitbox2 = level.chris.GetHitbox();
-		Vector2 b = new Vector2(hitbox2.center.x, hitbox2.center.y + 0.3f);
-		Vector2 a = new Vector2(hitbox.center.x, hitbox.center.y - 0.1f);
-		if (!level.tiles.IsLineObstructed(a, b))
+		Rect chrisHitbox = level.chris.GetHitbox();
+		Vector2 chrisPoint = new Vector2(chrisHitbox.center.x, chrisHitbox.center.y + 0.3f);
+		Vector2 eyePoint = new Vector2(hitbox.center.x, hitbox.center.y - 0.1f);
+		if (!level.tiles.IsLineObstructed(eyePoint, chrisPoint))
 		{
 			SoundManager.PlaySound(level.gm.soundManager.meowSound, view.audioSource, 0.5f, 0.5f, 1.3f, 1.5f, true, position);
 			AnimationTimer = 0f;
@@ -530,36 +530,36 @@ public class NinjaCatStarModel : MonsterModel
 
 	private void CheckForUnalert()
 	{
-		bool flag = false;
+		bool shouldUnalert = false;
 		if (level.chris.position.x >= position.x && !facingRight)
 		{
-			flag = true;
+			shouldUnalert = true;
 		}
 		if (level.chris.position.x <= position.x && facingRight)
 		{
-			flag = true;
+			shouldUnalert = true;
 		}
 		if (!level.IsInCameraStrict(this, 0f, 0.1f, 1f, 0.1f))
 		{
-			flag = true;
+			shouldUnalert = true;
 		}
-		if (!flag)
+		if (!shouldUnalert)
 		{
 			Rect hitbox = GetHitbox();
-			Rect hitbox2 = level.chris.GetHitbox();
-			Vector2 b = new Vector2(hitbox2.center.x, hitbox2.center.y + 0.3f);
-			Vector2 a = new Vector2(hitbox.center.x, hitbox.center.y - 0.1f);
-			if (level.tiles.IsLineObstructed(a, b))
+			Rect chrisHitbox = level.chris.GetHitbox();
+			Vector2 chrisPoint = new Vector2(chrisHitbox.center.x, chrisHitbox.center.y + 0.3f);
+			Vector2 eyePoint = new Vector2(hitbox.center.x, hitbox.center.y - 0.1f);
+			if (level.tiles.IsLineObstructed(eyePoint, chrisPoint))
 			{
-				flag = true;
+				shouldUnalert = true;
 			}
 		}
 		if (starsThrown > 15)
 		{
-			flag = true;
+			shouldUnalert = true;
 			facingRight = !facingRight;
 		}
-		if (flag)
+		if (shouldUnalert)
 		{
 			AnimationTimer = 0f;
 			mode = Modes.IDLE;
@@ -653,8 +653,8 @@ public class NinjaCatStarModel : MonsterModel
 					Rect hitbox = level.chris.GetHitbox();
 					FiredStar = true;
 					NinjaStarModel ninjaStarModel = new NinjaStarModel(level, position.x + (facingRight ? 0.4f : (-0.4f)), position.y + 1.25f);
-					Vector2 vector = new Vector2(hitbox.center.x, hitbox.center.y + 0.3f);
-					ninjaStarModel.velocity = (vector - (Vector2)ninjaStarModel.position).normalized * 16f;
+					Vector2 starTarget = new Vector2(hitbox.center.x, hitbox.center.y + 0.3f);
+					ninjaStarModel.velocity = (starTarget - (Vector2)ninjaStarModel.position).normalized * 16f;
 					level.AddMonster(ninjaStarModel);
 					SoundManager.PlaySound(level.gm.soundManager.superBounceStartSound, view.audioSource2, 0.8f, 0.8f, 1.3f, 1.4f, true, position);
 					starsThrown++;

@@ -87,9 +87,9 @@ public class NinjaCatSwordModel : MonsterModel
 				if (this.level.IsInCameraStrict(this, 0f, 0f, 0f, 0f))
 				{
 					Rect hitbox = this.GetHitbox();
-					Rect hitbox2 = this.level.chris.GetHitbox(false);
-					Vector2 b = new Vector2(hitbox2.center.x, hitbox2.center.y + 0.3f);
-					if (!this.level.tiles.IsLineObstructed(hitbox.center, b) && this.level.chris.position.y > this.position.y - 1f && this.level.chris.position.y < this.position.y + 1f)
+					Rect chrisHitbox = this.level.chris.GetHitbox(false);
+					Vector2 chrisPoint = new Vector2(chrisHitbox.center.x, chrisHitbox.center.y + 0.3f);
+					if (!this.level.tiles.IsLineObstructed(hitbox.center, chrisPoint) && this.level.chris.position.y > this.position.y - 1f && this.level.chris.position.y < this.position.y + 1f)
 					{
 						this.AnimationTimer = 0f;
 						this.mode = NinjaCatSwordModel.Modes.DASH;
@@ -400,9 +400,9 @@ public class NinjaCatSwordModel : MonsterModel
 			}
 			if (ninjaCatSwordModel.isShade)
 			{
-				float num2 = 0.5f * (ninjaCatSwordModel.ShadeAppearedTimer / 60f);
-				float a = 0.55f - num2;
-				this.spriteRenderer.color = new Color(this.origColor.r - num2 * 2f, this.origColor.g - num2 * 2f, this.origColor.b - num2, a);
+				float shadeFade = 0.5f * (ninjaCatSwordModel.ShadeAppearedTimer / 60f);
+				float alpha = 0.55f - shadeFade;
+				this.spriteRenderer.color = new Color(this.origColor.r - shadeFade * 2f, this.origColor.g - shadeFade * 2f, this.origColor.b - shadeFade, alpha);
 			}
 			this.UpdateShadingAndLighting(null, null, false, false, 1f);
 		}
