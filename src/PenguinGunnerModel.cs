@@ -65,8 +65,8 @@ public class PenguinGunnerModel : MonsterModel
 				this.RechargeTimer -= deltaTimeRate;
 			}
 			Rect hitbox = this.GetHitbox();
-			Rect hitbox2 = this.level.chris.GetHitbox(false);
-			Vector2 vector = new Vector2(this.position.x + ((!this.facingRight) ? -1.16f : 1.16f), this.position.y + 1.49f);
+			Rect chrisHitbox = this.level.chris.GetHitbox(false);
+			Vector2 muzzle = new Vector2(this.position.x + ((!this.facingRight) ? -1.16f : 1.16f), this.position.y + 1.49f);
 			if (this.IsRunning)
 			{
 				if (this.facingRight)
@@ -77,15 +77,15 @@ public class PenguinGunnerModel : MonsterModel
 				{
 					this.velocity.x = -4f;
 				}
-				double num = Math.Atan2((double)(hitbox2.center.y - vector.y), (double)(hitbox2.center.x - vector.x)) * 180.0 / 3.1415926535897931;
-				if (num < 0.0)
+				double aimAngleDegrees = Math.Atan2((double)(chrisHitbox.center.y - muzzle.y), (double)(chrisHitbox.center.x - muzzle.x)) * 180.0 / 3.1415926535897931;
+				if (aimAngleDegrees < 0.0)
 				{
-					num += 360.0;
+					aimAngleDegrees += 360.0;
 				}
 				this.RunningTimer -= deltaTimeRate;
-				if (this.RunningTimer <= 0f && !this.level.tiles.IsLineObstructed(hitbox.center, hitbox2.center))
+				if (this.RunningTimer <= 0f && !this.level.tiles.IsLineObstructed(hitbox.center, chrisHitbox.center))
 				{
-					if ((num < 45.0 || num > 315.0 || (num > 135.0 && num < 215.0)) && this.facingRight == (this.level.chris.position.x > this.position.x) && this.level.IsInCameraStrict(this, 0f, 0f, 0f, 0f) && this.RechargeTimer <= 0f)
+					if ((aimAngleDegrees < 45.0 || aimAngleDegrees > 315.0 || (aimAngleDegrees > 135.0 && aimAngleDegrees < 215.0)) && this.facingRight == (this.level.chris.position.x > this.position.x) && this.level.IsInCameraStrict(this, 0f, 0f, 0f, 0f) && this.RechargeTimer <= 0f)
 					{
 						this.RunningTimer = 0f;
 						this.RechargeTimer = 0f;
@@ -143,12 +143,12 @@ public class PenguinGunnerModel : MonsterModel
 						if (this.FiringModeTimer > 6f && this.level.IsInCamera(this, 0f))
 						{
 							this.facingRight = (this.level.chris.position.x > this.position.x);
-							vector = new Vector2(this.position.x + ((!this.facingRight) ? -1.16f : 1.16f), this.position.y + 1.49f);
+							muzzle = new Vector2(this.position.x + ((!this.facingRight) ? -1.16f : 1.16f), this.position.y + 1.49f);
 							this.ShotsFired++;
-							Vector2 a = vector + (hitbox2.center - vector).normalized * 0.25f;
-							LaserBoltModel laserBoltModel = new LaserBoltModel(this.level, a.x, a.y);
-							Vector2 v = new Vector2(hitbox2.center.x, hitbox2.center.y + 0.3f);
-							laserBoltModel.velocity = (v - (Vector2)laserBoltModel.position).normalized * 10f;
+							Vector2 shotStart = muzzle + (chrisHitbox.center - muzzle).normalized * 0.25f;
+							LaserBoltModel laserBoltModel = new LaserBoltModel(this.level, shotStart.x, shotStart.y);
+							Vector2 shotTarget = new Vector2(chrisHitbox.center.x, chrisHitbox.center.y + 0.3f);
+							laserBoltModel.velocity = (shotTarget - (Vector2)laserBoltModel.position).normalized * 10f;
 							if (this.ShotsFired == 1)
 							{
 								this.SavedShotVelocity = laserBoltModel.velocity;
@@ -161,7 +161,7 @@ public class PenguinGunnerModel : MonsterModel
 							SoundManager.PlaySound(this.level.gm.soundManager.laserHiSound, this.view.audioSource2, 0.8f, 0.8f, 0.9f, 1.1f, true, this.position);
 						}
 					}
-					if (this.level.tiles.IsLineObstructed(hitbox.center, hitbox2.center) || (this.level.chris.position.x >= this.position.x - 1.5f && this.level.chris.position.x <= this.position.x + 1.5f))
+					if (this.level.tiles.IsLineObstructed(hitbox.center, chrisHitbox.center) || (this.level.chris.position.x >= this.position.x - 1.5f && this.level.chris.position.x <= this.position.x + 1.5f))
 					{
 						this.FiringModeTimer = 0f;
 						this.IsRunning = true;

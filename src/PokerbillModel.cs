@@ -44,8 +44,8 @@ public class PokerbillModel : MonsterModel
 				catch
 				{
 				}
-				float num = level.tiles.tileWidth * (float)level.tiles.tileCols;
-				if (startX > num / 2f)
+				float levelWidth = level.tiles.tileWidth * (float)level.tiles.tileCols;
+				if (startX > levelWidth / 2f)
 				{
 					this.facingRight = false;
 					this.velocity = new Vector2(0f, 0f);
@@ -64,11 +64,11 @@ public class PokerbillModel : MonsterModel
 					this.velocity = new Vector2(0f, 0f);
 					if (level.gm.LEVEL_BUILDER_MODE)
 					{
-						this.SetX(num);
+						this.SetX(levelWidth);
 					}
 					else
 					{
-						this.SetX(num + 2f);
+						this.SetX(levelWidth + 2f);
 					}
 				}
 			}
@@ -143,13 +143,13 @@ public class PokerbillModel : MonsterModel
 		}
 		if (this.behaviorType == PokerbillModel.BehaviorTypes.CONTROLLABLE && !blockControls && this.level.chris.DeathState == 0)
 		{
-			float num = this.level.gm.player.GetAxisRaw("Move Vertical");
-			if (Math.Abs(num) < 0.1)
+			float verticalInput = this.level.gm.player.GetAxisRaw("Move Vertical");
+			if (Math.Abs(verticalInput) < 0.1)
 			{
-				num = 0f;
+				verticalInput = 0f;
 			}
-			this.velocity.y = this.velocity.y + num * deltaTimeRate;
-			if (num == 0f)
+			this.velocity.y = this.velocity.y + verticalInput * deltaTimeRate;
+			if (verticalInput == 0f)
 			{
 				if ((double)this.velocity.y > 0.01)
 				{
@@ -194,9 +194,9 @@ public class PokerbillModel : MonsterModel
 		{
 			return;
 		}
-		Vector2 a = Util.ConvertBitmapPointToWorldPoint(this.view.spriteRenderer, new Vector2(297f, 169f), false);
+		Vector2 sparklePosition = Util.ConvertBitmapPointToWorldPoint(this.view.spriteRenderer, new Vector2(297f, 169f), false);
 		string type = "Sparkle";
-		ParticleModel particleModel = new ParticleModel(type, this.level, a.x, a.y);
+		ParticleModel particleModel = new ParticleModel(type, this.level, sparklePosition.x, sparklePosition.y);
 		particleModel.checkCollisions = false;
 		particleModel.velocity.x = this.velocity.x;
 		particleModel.velocity.y = this.velocity.y;
