@@ -178,8 +178,8 @@ public class RedBalloonKnightModel : MonsterModel
 		{
 			hoverFrame -= 4f;
 		}
-		float num2 = Mathf.Sin(hoverFrame / 2f * 3.14159274f) / 144f;
-		position.y += num2;
+		float hoverOffset = Mathf.Sin(hoverFrame / 2f * 3.14159274f) / 144f;
+		position.y += hoverOffset;
 		if (isPortal)
 		{
 			velocity = new Vector2(0f, 0f);
@@ -230,7 +230,7 @@ public class RedBalloonKnightModel : MonsterModel
 					velocity.x = 0f;
 				}
 			}
-			bool flag = false;
+			bool hitWall = false;
 			if (level.tiles.getObstacle(position.x + 0.49f, position.y, true, true) && velocity.x > 0f)
 			{
 				velocity.x = 0f;
@@ -242,7 +242,7 @@ public class RedBalloonKnightModel : MonsterModel
 				{
 					velocity.y = -4f;
 				}
-				flag = true;
+				hitWall = true;
 			}
 			if (level.tiles.getObstacle(position.x - 0.49f, position.y, true, true) && velocity.x < 0f)
 			{
@@ -255,12 +255,12 @@ public class RedBalloonKnightModel : MonsterModel
 				{
 					velocity.y = -4f;
 				}
-				flag = true;
+				hitWall = true;
 			}
 			if (level.tiles.getObstacle(position.x, position.y - 0.55f, true, true) && velocity.y < 0f)
 			{
 				velocity.y = 0f;
-				if (!flag)
+				if (!hitWall)
 				{
 					if (position.x <= level.chris.position.x)
 					{
@@ -275,7 +275,7 @@ public class RedBalloonKnightModel : MonsterModel
 			if (level.tiles.getObstacle(position.x, position.y + 0.55f, true, true) && velocity.y > 0f)
 			{
 				velocity.y = 0f;
-				if (!flag)
+				if (!hitWall)
 				{
 					if (position.x <= level.chris.position.x)
 					{
@@ -321,16 +321,16 @@ public class RedBalloonKnightModel : MonsterModel
 				{
 					ThrowOffAirPuff(new Vector2(1027f, 936f), (0f - velocity.x) * 0.66f, 0.2f);
 					ThrowOffAirPuff(new Vector2(1027f, 936f), (0f - velocity.x) * 0.75f, 0.2f);
-					bool flag2 = false;
+					bool hitWall = false;
 					if (level.tiles.getObstacle(position.x + 0.49f, position.y, true, true) && velocity.x > 0f)
 					{
-						flag2 = true;
+						hitWall = true;
 					}
 					if (level.tiles.getObstacle(position.x - 0.49f, position.y, true, true) && velocity.x < 0f)
 					{
-						flag2 = true;
+						hitWall = true;
 					}
-					if (flag2)
+					if (hitWall)
 					{
 						velocity = new Vector2(0f, 0f);
 					}
@@ -431,10 +431,10 @@ public class RedBalloonKnightModel : MonsterModel
 	public void ThrowOffAirPuff(Vector2 bitmapStart, float velocityX, float velocityY)
 	{
 		string particleName = "Air Puff";
-		Vector2 vector = Util.ConvertBitmapPointToWorldPoint(view.spriteRenderer, bitmapStart);
-		if (vector.x != 0f || vector.y != 0f)
+		Vector2 puffPosition = Util.ConvertBitmapPointToWorldPoint(view.spriteRenderer, bitmapStart);
+		if (puffPosition.x != 0f || puffPosition.y != 0f)
 		{
-			ParticleModel particleModel = new ParticleModel(particleName, level, vector.x, vector.y);
+			ParticleModel particleModel = new ParticleModel(particleName, level, puffPosition.x, puffPosition.y);
 			particleModel.checkCollisions = false;
 			particleModel.velocity.x = velocityX + UnityEngine.Random.Range(-0.1f, 0.1f);
 			particleModel.velocity.y = velocityY + UnityEngine.Random.Range(-0.1f, 0.1f);
@@ -451,23 +451,23 @@ public class RedBalloonKnightModel : MonsterModel
 
 	public void CreatePoppedPieces()
 	{
-		ParticleModel particleModel = new ParticleModel("Popped Red Balloon Piece", level, position.x + 0.55f, position.y + 0.82500005f);
-		particleModel.checkCollisions = true;
-		particleModel.velocity.x = UnityEngine.Random.Range(5, 15);
-		particleModel.velocity.y = UnityEngine.Random.Range(8, 20);
-		particleModel.scale = 1.5f;
-		level.AddParticle(particleModel);
-		ParticleModel particleModel2 = new ParticleModel("Popped Red Balloon Piece2", level, position.x - 0.55f, position.y + 0.66f);
-		particleModel2.checkCollisions = true;
-		particleModel2.velocity.x = 0f - UnityEngine.Random.Range(5, 15);
-		particleModel2.velocity.y = UnityEngine.Random.Range(8, 20);
-		particleModel2.scale = 1.5f;
-		level.AddParticle(particleModel2);
-		ParticleModel particleModel3 = new ParticleModel("Popped Red Balloon Piece3", level, position.x, position.y + 0.33f);
-		particleModel3.checkCollisions = true;
-		particleModel3.velocity.x = UnityEngine.Random.Range(-3, 3);
-		particleModel3.velocity.y = 0f;
-		particleModel3.scale = 1.5f;
-		level.AddParticle(particleModel3);
+		ParticleModel piece1 = new ParticleModel("Popped Red Balloon Piece", level, position.x + 0.55f, position.y + 0.82500005f);
+		piece1.checkCollisions = true;
+		piece1.velocity.x = UnityEngine.Random.Range(5, 15);
+		piece1.velocity.y = UnityEngine.Random.Range(8, 20);
+		piece1.scale = 1.5f;
+		level.AddParticle(piece1);
+		ParticleModel piece2 = new ParticleModel("Popped Red Balloon Piece2", level, position.x - 0.55f, position.y + 0.66f);
+		piece2.checkCollisions = true;
+		piece2.velocity.x = 0f - UnityEngine.Random.Range(5, 15);
+		piece2.velocity.y = UnityEngine.Random.Range(8, 20);
+		piece2.scale = 1.5f;
+		level.AddParticle(piece2);
+		ParticleModel piece3 = new ParticleModel("Popped Red Balloon Piece3", level, position.x, position.y + 0.33f);
+		piece3.checkCollisions = true;
+		piece3.velocity.x = UnityEngine.Random.Range(-3, 3);
+		piece3.velocity.y = 0f;
+		piece3.scale = 1.5f;
+		level.AddParticle(piece3);
 	}
 }

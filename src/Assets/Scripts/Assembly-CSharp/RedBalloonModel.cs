@@ -132,15 +132,15 @@ public class RedBalloonModel : MonsterModel
 		{
 			return;
 		}
-		int num = 0;
+		int aliveRedBalloons = 0;
 		for (int i = 0; i < level.monsters.Count; i++)
 		{
 			if (level.monsters[i].type == "red_balloon" && !level.monsters[i].IsDead())
 			{
-				num++;
+				aliveRedBalloons++;
 			}
 		}
-		if (num == 0)
+		if (aliveRedBalloons == 0)
 		{
 			level.StartVictoryScript();
 		}
@@ -170,8 +170,8 @@ public class RedBalloonModel : MonsterModel
 		{
 			hoverFrame -= 4f;
 		}
-		float num2 = Mathf.Sin(hoverFrame / 2f * 3.14159274f) / 144f;
-		position.y += num2;
+		float hoverOffset = Mathf.Sin(hoverFrame / 2f * 3.14159274f) / 144f;
+		position.y += hoverOffset;
 		if (level.chris.DeathState != 0 && behaviorState != BehaviorStates.LAUGHING)
 		{
 			LaughTimer = 80 + UnityEngine.Random.Range(-2, 2);
@@ -192,11 +192,11 @@ public class RedBalloonModel : MonsterModel
 			if (level.currentHotspot == null)
 			{
 				facingRight = level.chris.position.x > position.x;
-				Vector2 vector = level.chris.GetHitbox(false).center - (Vector2)position;
-				if ((double)vector.magnitude < 6.0)
+				Vector2 toChris = level.chris.GetHitbox(false).center - (Vector2)position;
+				if ((double)toChris.magnitude < 6.0)
 				{
-					vector.Normalize();
-					velocity = vector * 4.5f;
+					toChris.Normalize();
+					velocity = toChris * 4.5f;
 				}
 				else
 				{
@@ -279,23 +279,23 @@ public class RedBalloonModel : MonsterModel
 
 	public void CreatePoppedPieces()
 	{
-		ParticleModel particleModel = new ParticleModel("Popped Red Balloon Piece", level, position.x + 0.55f, position.y + 0.82500005f);
-		particleModel.checkCollisions = true;
-		particleModel.velocity.x = UnityEngine.Random.Range(5, 15);
-		particleModel.velocity.y = UnityEngine.Random.Range(8, 20);
-		particleModel.scale = 1.5f;
-		level.AddParticle(particleModel);
-		ParticleModel particleModel2 = new ParticleModel("Popped Red Balloon Piece2", level, position.x - 0.55f, position.y + 0.66f);
-		particleModel2.checkCollisions = true;
-		particleModel2.velocity.x = 0f - UnityEngine.Random.Range(5, 15);
-		particleModel2.velocity.y = UnityEngine.Random.Range(8, 20);
-		particleModel2.scale = 1.5f;
-		level.AddParticle(particleModel2);
-		ParticleModel particleModel3 = new ParticleModel("Popped Red Balloon Piece3", level, position.x, position.y + 0.33f);
-		particleModel3.checkCollisions = true;
-		particleModel3.velocity.x = UnityEngine.Random.Range(-3, 3);
-		particleModel3.velocity.y = 0f;
-		particleModel3.scale = 1.5f;
-		level.AddParticle(particleModel3);
+		ParticleModel piece1 = new ParticleModel("Popped Red Balloon Piece", level, position.x + 0.55f, position.y + 0.82500005f);
+		piece1.checkCollisions = true;
+		piece1.velocity.x = UnityEngine.Random.Range(5, 15);
+		piece1.velocity.y = UnityEngine.Random.Range(8, 20);
+		piece1.scale = 1.5f;
+		level.AddParticle(piece1);
+		ParticleModel piece2 = new ParticleModel("Popped Red Balloon Piece2", level, position.x - 0.55f, position.y + 0.66f);
+		piece2.checkCollisions = true;
+		piece2.velocity.x = 0f - UnityEngine.Random.Range(5, 15);
+		piece2.velocity.y = UnityEngine.Random.Range(8, 20);
+		piece2.scale = 1.5f;
+		level.AddParticle(piece2);
+		ParticleModel piece3 = new ParticleModel("Popped Red Balloon Piece3", level, position.x, position.y + 0.33f);
+		piece3.checkCollisions = true;
+		piece3.velocity.x = UnityEngine.Random.Range(-3, 3);
+		piece3.velocity.y = 0f;
+		piece3.scale = 1.5f;
+		level.AddParticle(piece3);
 	}
 }
