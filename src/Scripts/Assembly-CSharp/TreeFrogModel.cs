@@ -43,15 +43,15 @@ public class TreeFrogModel : MonsterModel{
 	}
 
 	public override Rect GetHitbox(){
-		float num=this.position.y;
+		float hitboxY=this.position.y;
 		if(this.behaviorState==TreeFrogModel.BehaviorStates.JUMPING){
 			if(this.velocity.y>5f){
-				num+=1.32f;
+				hitboxY+=1.32f;
 			}else if(this.velocity.y>-8f){
-				num+=1.32f;
+				hitboxY+=1.32f;
 			}
 		}
-		Rect result=new Rect(this.position.x-0.82500005f,num,TreeFrogModel.TREE_FROG_WIDTH,TreeFrogModel.TREE_FROG_HEIGHT);
+		Rect result=new Rect(this.position.x-0.82500005f,hitboxY,TreeFrogModel.TREE_FROG_WIDTH,TreeFrogModel.TREE_FROG_HEIGHT);
 		return result;
 	}
 
@@ -97,11 +97,11 @@ public class TreeFrogModel : MonsterModel{
 						}else{
 							this.facingRight=false;
 						}
-						float num2=this.position.y;
-						while(num2<=0f&&(this.level.tiles.getObstacle(this.position.x-0.82500005f-0.05f,num2-0.1f,false,true,false)||this.level.tiles.getObstacle(this.position.x+0.82500005f+0.05f,num2-0.1f,false,true,false))){
-							num2+=1f;
+						float landingY=this.position.y;
+						while(landingY<=0f&&(this.level.tiles.getObstacle(this.position.x-0.82500005f-0.05f,landingY-0.1f,false,true,false)||this.level.tiles.getObstacle(this.position.x+0.82500005f+0.05f,landingY-0.1f,false,true,false))){
+							landingY+=1f;
 						}
-						this.position.y=(float)((int)Math.Ceiling((double)(num2-0.1f))-1)+0.05f;
+						this.position.y=(float)((int)Math.Ceiling((double)(landingY-0.1f))-1)+0.05f;
 						TilesModel.TileSoundClass soundClass=this.level.tiles.getSoundClass(this.position.x,this.position.y-0.5f);
 						SoundManager.PlaySound(this.level.gm.soundManager.GetLandSound(soundClass),this.view.audioSource,0.45f,0.6f,0.8f,1.2f,true,this.position);
 					}
@@ -234,16 +234,16 @@ public class TreeFrogModel : MonsterModel{
 						this.spriteRenderer.sprite=this.monsterModel.level.gm.spriteManager.treeFrog[3];
 					}
 				}else if(this.treeFrogModel.behaviorState==TreeFrogModel.BehaviorStates.ATTACKING){
-					float num=this.treeFrogModel.MaxAttackTimer-26f;
-					if(this.treeFrogModel.AttackTimer>26f+num*0.8f){
+					float extraAttackFrames=this.treeFrogModel.MaxAttackTimer-26f;
+					if(this.treeFrogModel.AttackTimer>26f+extraAttackFrames*0.8f){
 						this.spriteRenderer.sprite=this.monsterModel.level.gm.spriteManager.treeFrog[0];
-					}else if(this.treeFrogModel.AttackTimer>26f+num*0.76f){
+					}else if(this.treeFrogModel.AttackTimer>26f+extraAttackFrames*0.76f){
 						this.spriteRenderer.sprite=this.monsterModel.level.gm.spriteManager.treeFrog[6];
 						overrideLightTexture="TreeFrogAttack1";
-					}else if(this.treeFrogModel.AttackTimer>26f+num*0.4f){
+					}else if(this.treeFrogModel.AttackTimer>26f+extraAttackFrames*0.4f){
 						this.spriteRenderer.sprite=this.monsterModel.level.gm.spriteManager.treeFrog[7];
 						overrideLightTexture="TreeFrogAttack1";
-					}else if(this.treeFrogModel.AttackTimer>26f+num*0.36f){
+					}else if(this.treeFrogModel.AttackTimer>26f+extraAttackFrames*0.36f){
 						this.spriteRenderer.sprite=this.monsterModel.level.gm.spriteManager.treeFrog[8];
 						overrideLightTexture="TreeFrogAttack1";
 					}else if(this.treeFrogModel.AttackTimer>26f){

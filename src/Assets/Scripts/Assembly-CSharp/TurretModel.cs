@@ -102,20 +102,20 @@ public class TurretModel : MonsterModel
 			{
 				this.CooldownTimer -= deltaTimeRate;
 			}
-			double num2 = Math.Atan2((double)(this.level.chris.position.y - this.position.y), (double)(this.level.chris.position.x - this.position.x));
-			if (num2 - this.AimingAngle > Math.PI)
+			double angleToChris = Math.Atan2((double)(this.level.chris.position.y - this.position.y), (double)(this.level.chris.position.x - this.position.x));
+			if (angleToChris - this.AimingAngle > Math.PI)
 			{
-				num2 -= Math.PI * 2.0;
+				angleToChris -= Math.PI * 2.0;
 			}
-			if (this.AimingAngle - num2 > Math.PI)
+			if (this.AimingAngle - angleToChris > Math.PI)
 			{
-				num2 += Math.PI * 2.0;
+				angleToChris += Math.PI * 2.0;
 			}
-			if (this.AimingAngle > num2 + 6.0 * Math.PI / 180.0)
+			if (this.AimingAngle > angleToChris + 6.0 * Math.PI / 180.0)
 			{
 				this.AimingAngle -= 1.5 * Math.PI / 180.0;
 			}
-			else if (this.AimingAngle < num2 - 6.0 * Math.PI / 180.0)
+			else if (this.AimingAngle < angleToChris - 6.0 * Math.PI / 180.0)
 			{
 				this.AimingAngle += 1.5 * Math.PI / 180.0;
 			}
@@ -133,9 +133,9 @@ public class TurretModel : MonsterModel
 			if (this.ShootTimer <= 0f)
 			{
 				this.ShootTimer = 0f;
-				Vector2 vector = (Vector2)this.position + 1.3f * new Vector2((float)Math.Cos(this.AimingAngle), (float)Math.Sin(this.AimingAngle));
-				LaserBoltModel laserBolt = new LaserBoltModel(this.level, vector.x, vector.y);
-				laserBolt.velocity = (vector - (Vector2)this.position).normalized * 10f;
+				Vector2 muzzle = (Vector2)this.position + 1.3f * new Vector2((float)Math.Cos(this.AimingAngle), (float)Math.Sin(this.AimingAngle));
+				LaserBoltModel laserBolt = new LaserBoltModel(this.level, muzzle.x, muzzle.y);
+				laserBolt.velocity = (muzzle - (Vector2)this.position).normalized * 10f;
 				this.level.AddMonster(laserBolt);
 				SoundManager.PlaySound(this.level.gm.soundManager.laserLoSound, this.view.audioSource2, 0.8f, 0.8f, 0.9f, 1.1f, true, this.position);
 				this.CooldownTimer = 24f;

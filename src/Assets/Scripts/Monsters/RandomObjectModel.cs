@@ -445,14 +445,14 @@ public class RandomObjectModel : MonsterModel
 
     private void AddSparkle()
     {
-        Vector2 vector = this.view.spriteRenderer.bounds.center;
+        Vector2 sparkleCenter = this.view.spriteRenderer.bounds.center;
         if (objectType != RandomObjectModel.ObjectTypes.CheckeredFlag)
         {
-            vector = (Vector2)this.position + new Vector2(0f, 0.4f);
+            sparkleCenter = (Vector2)this.position + new Vector2(0f, 0.4f);
         }
-        Vector2 vector2 = new Vector2(UnityEngine.Random.Range(vector.x - 0.4f, vector.x + 0.4f), UnityEngine.Random.Range(vector.y - 0.4f, vector.y + 0.4f));
+        Vector2 sparklePosition = new Vector2(UnityEngine.Random.Range(sparkleCenter.x - 0.4f, sparkleCenter.x + 0.4f), UnityEngine.Random.Range(sparkleCenter.y - 0.4f, sparkleCenter.y + 0.4f));
         string particleType = "Sparkle";
-        ParticleModel particleModel = new ParticleModel(particleType, this.level, vector2.x, vector2.y);
+        ParticleModel particleModel = new ParticleModel(particleType, this.level, sparklePosition.x, sparklePosition.y);
         particleModel.checkCollisions = false;
         particleModel.velocity.x = 0f;
         particleModel.velocity.y = 4f;
