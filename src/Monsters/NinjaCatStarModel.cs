@@ -38,7 +38,7 @@ public class NinjaCatStarModel : MonsterModel
 			Vector3 position = monsterPrefab.transform.position;
 			position.y -= 0.5f;
 			monsterPrefab.transform.position = position;
-			NinjaCatStarModel ninjaCatStarModel = (NinjaCatStarModel)(object)monsterModel;
+			NinjaCatStarModel ninjaCatStarModel = (NinjaCatStarModel)monsterModel;
 			if (monsterModel.IsDead())
 			{
 				if (ninjaCatStarModel.color == Colors.GRAY)
