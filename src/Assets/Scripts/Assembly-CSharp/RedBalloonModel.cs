@@ -170,7 +170,7 @@ public class RedBalloonModel : MonsterModel
 		{
 			hoverFrame -= 4f;
 		}
-		float hoverOffset = Mathf.Sin(hoverFrame / 2f * 3.14159274f) / 144f;
+		float hoverOffset = Mathf.Sin(hoverFrame / 2f * Mathf.PI) / 144f;
 		position.y += hoverOffset;
 		if (level.chris.DeathState != 0 && behaviorState != BehaviorStates.LAUGHING)
 		{

@@ -129,7 +129,7 @@ public class SmogMonsterModel : MonsterModel {
 			if (this.hoverFrame > 4f) {
 				this.hoverFrame -= 4f;
 			}
-			float hoverOffset = (float)Math.Sin((double)(this.hoverFrame / 2f * 3.14159274f)) / 144f;
+			float hoverOffset = (float)Math.Sin((double)(this.hoverFrame / 2f * Mathf.PI)) / 144f;
 			this.position.y = this.position.y + hoverOffset;
 		}
 		if (this.behaviorState == SmogMonsterModel.BehaviorStates.IDLE) {
