@@ -115,7 +115,6 @@ public class SmokestackModel : MonsterModel
 
         public override void Update()
         {
-            float DeltaTime = Time.deltaTime / Time.fixedDeltaTime;
 
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 

@@ -49,7 +49,6 @@ public class SpikeWallModel : MonsterModel
     public override void Move(bool blockControls)
     {
 
-        float DeltaTime = Time.deltaTime / Time.fixedDeltaTime;
 
         if(level.chris.position.x > position.x + 15f - 2.25f && !moving && !off)
         {
@@ -207,7 +206,6 @@ public class SpikeWallModel : MonsterModel
 
         public override void Update()
         {
-            float DeltaTime = Time.deltaTime / Time.fixedDeltaTime;
 
             Vector2 fullPosition = monsterModel.GetInterpolatedUpdatePosition();
             monsterPrefab.transform.position = new Vector2(fullPosition.x - 1f, fullPosition.y + 1);

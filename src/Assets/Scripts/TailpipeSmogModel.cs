@@ -186,7 +186,6 @@ public class TailpipeSmogModel : MonsterModel
 
         public override void Update()
         {
-            float DeltaTime = Time.deltaTime / Time.fixedDeltaTime;
 
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 

@@ -104,7 +104,6 @@ public class PenguinGrenadierModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			Vector3 position = this.monsterPrefab.transform.position;
 			this.monsterPrefab.transform.position = position;

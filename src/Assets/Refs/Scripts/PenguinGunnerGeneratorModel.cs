@@ -90,7 +90,6 @@ public class PenguinGunnerGeneratorModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			this.spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.penguin[0];
 			if (!monsterModel.level.gm.LEVEL_BUILDER_MODE)

@@ -34,7 +34,6 @@ public class RedBalloonKnightModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
 			monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 			if (redBalloonKnightModel.facingRight)
 			{
@@ -172,7 +171,6 @@ public class RedBalloonKnightModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
 		hoverFrame += Time.deltaTime;
 		if (hoverFrame > 4f)
 		{

@@ -27,7 +27,6 @@ public class RedBalloonModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
 			monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 			if (redBalloonModel.facingRight)
 			{

@@ -65,7 +65,6 @@ public class TurbineModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
 		if (this.level.chris.IsFloating() && !this.off)
 		{
 			Vector2 center = this.level.chris.GetHitbox(false).center;

@@ -233,7 +233,6 @@ public class TurretModel : MonsterModel
 
 		public override void Update()
 		{
-			float num = Time.deltaTime / Time.fixedDeltaTime;
 			this.monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 			TurretModel turretModel = (TurretModel)this.monsterModel;
 			if (turretModel.IsDead())

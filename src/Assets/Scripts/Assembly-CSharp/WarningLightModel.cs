@@ -35,7 +35,6 @@ public class WarningLightModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-		float num = Time.deltaTime / Time.fixedDeltaTime;
 
 		if (this.position.x < -5f)
 		{

@@ -142,7 +142,6 @@ public class PowerboardGeneratorModel : MonsterModel
 
         public override void Update()
         {
-            float timeFactor = Time.deltaTime / Time.fixedDeltaTime;
             monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 
             spriteRenderer.enabled = false;

@@ -33,7 +33,6 @@ public class PowerboardModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float timeFactor = Time.deltaTime / Time.fixedDeltaTime;
 
         if (position.x < -5)
         {

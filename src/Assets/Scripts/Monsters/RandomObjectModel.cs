@@ -419,7 +419,6 @@ public class RandomObjectModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float frameFactor = Time.deltaTime / Time.fixedDeltaTime;
         if (objectType == ObjectTypes.CheckeredFlag ||
             (objectType >= ObjectTypes.FullOrb && objectType <= ObjectTypes.LowerOrb) ||
             objectType == ObjectTypes.MasterBarune || objectType == ObjectTypes.BalloonPatchKit)

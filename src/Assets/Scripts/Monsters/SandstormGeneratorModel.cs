@@ -134,7 +134,6 @@ public class SandstormGeneratorModel : MonsterModel
 
         public override void Update()
         {
-            float timeFactor = Time.deltaTime / Time.fixedDeltaTime;
             monsterPrefab.transform.position = this.monsterModel.GetInterpolatedUpdatePosition();
 
             spriteRenderer.enabled = false;

@@ -35,7 +35,6 @@ public class SeaCucumberModel : MonsterModel {
 
 	public override void Move(bool blockControls) {
 		
-		float deltaMult = Time.deltaTime / Time.fixedDeltaTime;
 		
 		frame = (level.globalFrame + Util.ParseFloat(tag)) % (FRAME_STOP_ATTACK + 20);
 
@@ -143,7 +142,6 @@ public class SeaCucumberModel : MonsterModel {
 
 		public override void Update() {
 			
-			float deltaMult = Time.deltaTime / Time.fixedDeltaTime;
 
 			monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 

@@ -51,7 +51,6 @@ public class SlimeballModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float frames = Time.deltaTime / Time.fixedDeltaTime;
         
         if (FramesTilDead == 1)
         {

@@ -48,7 +48,6 @@ public class SnowballModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float frames = Time.deltaTime / Time.fixedDeltaTime;
         
         if (FramesTilDead == 1)
         {
@@ -155,7 +154,6 @@ public class SnowballModel : MonsterModel
 
         public override void Update()
         {
-            float frames = Time.deltaTime / Time.fixedDeltaTime;
 
             //Set position:
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();

@@ -163,7 +163,6 @@ public class VomitModel : MonsterModel
 
         public override void Update()
         {
-            float frames = Time.deltaTime / Time.fixedDeltaTime;
 
             //Set position:
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();

@@ -52,7 +52,6 @@ public class WindballModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        float frames = Time.deltaTime / Time.fixedDeltaTime;
 
         if (FramesTilDead == 1)
         {

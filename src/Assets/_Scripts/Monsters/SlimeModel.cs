@@ -380,7 +380,6 @@ public class SlimeModel : MonsterModel
 
         public override void Update()
         {
-            float deltaTimeRate = (Time.deltaTime / Time.fixedDeltaTime);
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 
             var top = monsterPrefab.transform.position;
