@@ -44,7 +44,6 @@ public class LichFireballModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-
         if (level.tiles.getObstacle(position.x, position.y + 0.25f, true, false, true))
         {
             Explode();

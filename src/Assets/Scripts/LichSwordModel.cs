@@ -73,7 +73,6 @@ public class LichSwordModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-
         if (isPurple)
         {
             GeneratePurpleSmoke();

@@ -115,7 +115,6 @@ public class SmokestackModel : MonsterModel
 
         public override void Update()
         {
-
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 
             if (monsterModel.level.gm.LEVEL_BUILDER_MODE)

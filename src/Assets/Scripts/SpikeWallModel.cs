@@ -206,7 +206,6 @@ public class SpikeWallModel : MonsterModel
 
         public override void Update()
         {
-
             Vector2 fullPosition = monsterModel.GetInterpolatedUpdatePosition();
             monsterPrefab.transform.position = new Vector2(fullPosition.x - 1f, fullPosition.y + 1);
 

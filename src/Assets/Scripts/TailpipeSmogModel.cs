@@ -186,7 +186,6 @@ public class TailpipeSmogModel : MonsterModel
 
         public override void Update()
         {
-
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 
             TailpipeSmogModel tailModel = (TailpipeSmogModel)monsterModel;

@@ -35,7 +35,6 @@ public class WarningLightModel : MonsterModel
 
 	public override void Move(bool blockControls)
 	{
-
 		if (this.position.x < -5f)
 		{
 			this.active = false;

@@ -40,7 +40,6 @@ public class BlowDartModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-
         if ((double)this.TimeToSparkle > 0.0)
         {
             this.TimeToSparkle -= Time.deltaTime;

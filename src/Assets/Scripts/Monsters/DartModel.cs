@@ -40,7 +40,6 @@ public class DartModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-
         if ((double)this.TimeToSparkle > 0.0)
         {
             this.TimeToSparkle -= Time.deltaTime;
@@ -103,7 +102,6 @@ public class DartModel : MonsterModel
 
         public override void Update()
         {
-            
             if ((double)this.monsterModel.velocity.x > 0.0)
                 this.spriteRenderer.flipX = true;
             else

@@ -44,7 +44,6 @@ public class FireRainModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-
         if(!this.playedSound)
         {
             SoundManager.PlaySound(this.level.gm.soundManager.fireballBigSound, this.view.audioSource, 0.6f, 0.6f, 2f, 2.3f, true, this.position);

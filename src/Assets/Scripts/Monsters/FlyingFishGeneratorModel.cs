@@ -99,7 +99,6 @@ public class FlyingFishGeneratorModel : MonsterModel
 
         public override void Update()
         {
-
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 
             spriteRenderer.sprite = monsterModel.level.gm.spriteManager.flyingFish[0];

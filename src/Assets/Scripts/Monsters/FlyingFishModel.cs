@@ -110,7 +110,6 @@ public class FlyingFishModel : MonsterModel
 
         public override void Update()
         {
-
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
             if (monsterModel.IsDead()) {
                 spriteRenderer.sprite = monsterModel.level.gm.spriteManager.flyingFish[8];

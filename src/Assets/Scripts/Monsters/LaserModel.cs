@@ -59,7 +59,6 @@ public class LaserModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-
         frame = (level.globalFrame + frameOffset) % FRAME_STOP_ATTACK;
         if (frame > FRAME_START_ATTACK)
         {

@@ -115,7 +115,6 @@ public class MayanSpittingFaceModel : MonsterModel
 
         public override void Update()
         {
-
             if (mayanSpittingFaceModel.SpitTimer > mayanSpittingFaceModel.GetSpitFrameCount() - 6)
                 spriteRenderer.sprite = this.monsterModel.level.gm.spriteManager.templeTraps[9];
             else

@@ -33,7 +33,6 @@ public class PowerboardModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-
         if (position.x < -5)
         {
             active = false;

@@ -177,7 +177,6 @@ public class SmallUrchinSpineModel : MonsterModel
 
         public override void Update()
         {
-
             //Set position:
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 

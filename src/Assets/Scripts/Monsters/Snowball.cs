@@ -48,7 +48,6 @@ public class SnowballModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-        
         if (FramesTilDead == 1)
         {
             dead = true;
@@ -154,7 +153,6 @@ public class SnowballModel : MonsterModel
 
         public override void Update()
         {
-
             //Set position:
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 

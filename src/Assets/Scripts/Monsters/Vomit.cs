@@ -163,7 +163,6 @@ public class VomitModel : MonsterModel
 
         public override void Update()
         {
-
             //Set position:
             monsterPrefab.transform.position = monsterModel.GetInterpolatedUpdatePosition();
 

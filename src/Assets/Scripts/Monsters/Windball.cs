@@ -52,7 +52,6 @@ public class WindballModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-
         if (FramesTilDead == 1)
         {
             dead = true;

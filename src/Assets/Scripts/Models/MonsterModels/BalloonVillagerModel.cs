@@ -126,7 +126,6 @@ public class BalloonVillagerModel : MonsterModel
 
     public override void Move(bool blockControls)
     {
-
         if (isDaveFighting)
         {
             UpdateDaveCombat();

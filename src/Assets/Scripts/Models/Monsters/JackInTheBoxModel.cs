@@ -145,7 +145,6 @@ public class JackInTheBoxModel : MonsterModel {
 		
 		// Update() is called at a consistent, yet variable rate calculated to maintain realtime animations
 		public override void Update() {
-
 			Vector2 interpolatedPosition = base.monsterModel.GetInterpolatedUpdatePosition();
 
 			interpolatedPosition.x -= 0.03f;
