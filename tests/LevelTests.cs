@@ -519,8 +519,10 @@ public class LevelTests
             Program program = SpiderAhead(action);
             GameMaster gm = program.gm;
             MonsterModel spider = WaitForSpiderWithin(program, 4f);
+            gm.level.reverbOn = true;
             program.Run("press Punch");
             program.Frames(4);
+            Assert.All(gm.level.spells, spell => Assert.Same(gm.reverbMixerGroup, spell.view.audioSource.outputAudioMixerGroup));
             int cost = action == GameData.ActionEnum.FIREBALL ? 1 : action == GameData.ActionEnum.CRYSTAL ? 3 : 6;
             Assert.True(gm.gameData.mp <= 50 - cost + 1, "magic regenerates one point at most");
             if (action != GameData.ActionEnum.THUNDER)

@@ -83,6 +83,12 @@ public class ScriptTests
         program.Run("wait 100");
         Assert.Equal("Worried", level.currentMessage.expression);
         Assert.Contains("dialog: Chris! Over here! Something is wrong with the sky.", program.Look());
+        MessageModel titleCard = new MessageModel(level);
+        titleCard.face = "titleCard";
+        titleCard.rawMsg = titleCard.msg = "[Happy]Chapter One";
+        level.currentHotspot.scripts.Insert(level.currentScript + 1, titleCard);
+        program.Run("press Jump");
+        Assert.Same(titleCard, level.currentMessage);
         program.Run("press Jump");
         Assert.Equal("Chris", level.currentMessage.face);
         program.Run("wait 120");

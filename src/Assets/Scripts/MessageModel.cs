@@ -128,14 +128,14 @@ public class MessageModel : ScriptModel
 	{
 		level.swallowPunchOnScript = true;
 		currentCharacter = 0;
-		if(face == "titleCard") {
-			currentCharacter = msg.Length;
-		}
 		currentFrame = 0;
 		msg = LocalizationHelper.LocalizeMessage(rawMsg);
 		msg = ParseVariables(msg, level);
 		msg = PopulateAnnotations(msg);
 		msg = ParseControls(level.gm, msg);
+		if(face == "titleCard") {
+			currentCharacter = msg.Length;
+		}
 		expression = GetInitialExpression();
 		level.currentMessage = this;
 		if(!level.allowChrisAnimationsDuringMessages && !level.allowMonsterAnimationsDuringMessages){

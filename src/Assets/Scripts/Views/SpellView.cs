@@ -26,7 +26,7 @@ public class SpellView
 
         if (gm.level.reverbOn)
         {
-            audioSource.outputAudioMixerGroup = audioSource.outputAudioMixerGroup;
+            audioSource.outputAudioMixerGroup = gm.reverbMixerGroup;
         }
 
         if (spellModel.type == "Torpedo")
